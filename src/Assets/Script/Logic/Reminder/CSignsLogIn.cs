@@ -1,0 +1,49 @@
+using ZaldaDor;
+using ZaldaDor.Logic;
+using UnityEngine;
+
+
+public class CSignsLogIn : CSignsBase
+{
+    bool _is_down;
+
+    public CSignsLogIn()
+    {
+        _page_type = enumPersonPage.PersonPage_SignIn;
+        _is_down = false;
+    }
+
+	public override void OnUpdate (int main_type, int sub_type)
+	{
+        if(main_type == (int)enumPersonPage.PersonPage_SignIn)
+        {
+            _is_down = true;
+        }
+	}
+
+    public override void ShowSigns()
+    {
+        if(!_is_down)
+        {
+            return;
+        }
+        _is_down = false;
+        CDataArray data = new CDataArray();
+        if(null != data)
+        {
+            data.Push((int)enumPersonPage.PersonPage_SignIn);
+            CSignsManager.GetInstance().DeleteSigns(enumPersonPage.PersonPage_Main,data);
+        }
+    }
+    
+	public override void DeleteSigns (CDataArray data)
+	{
+        
+	}
+
+	public override void ClearAllSignsObj ()
+	{
+        
+	}
+
+}

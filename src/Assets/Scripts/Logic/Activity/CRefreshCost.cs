@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using ZaldaDor.Framework.Misc;
+using ZaldaDor.Framework.Resource;
+using ZaldaDor.Framework.UI;
+
+namespace ZaldaDor.Logic
+{
+	public class ComulInfo
+	{
+		public float		cond;
+		public int			state;
+		public List<string>	items;
+	};
+}

@@ -1,0 +1,5 @@
+namespace LitJson
+{
+public delegate IJsonWrapper WrapperFactory();
+
+}

@@ -1,0 +1,6 @@
+public enum EmotionPage
+{
+    EmotionPage_One,
+    EmotionPage_Two,
+    EmotionPage_Count
+}

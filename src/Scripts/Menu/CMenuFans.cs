@@ -1,0 +1,10 @@
+namespace ZaldaDor.Logic
+{
+	public class CMenuFans : CMenuBase
+	{
+		public CMenuFans()
+		{
+			LoadMenuConfig("fans");
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace ZaldaDor.Logic
+{
+	public class CMenuFocus : CMenuBase
+	{
+		public CMenuFocus()
+		{
+			LoadMenuConfig("focus");
+		}
+	}
+}

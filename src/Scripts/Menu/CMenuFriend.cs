@@ -1,0 +1,10 @@
+namespace ZaldaDor.Logic
+{
+	public class CMenuFriend : CMenuBase
+	{
+		public CMenuFriend()
+		{
+			LoadMenuConfig("friend");
+		}
+	}
+}

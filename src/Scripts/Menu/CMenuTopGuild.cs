@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ZaldaDor.Logic
+{
+	public class CMenuTopGuild : CMenuBase
+	{
+		public CMenuTopGuild()
+		{
+			LoadMenuConfig("top_guild");
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ZaldaDor.Logic
+{
+	public class CMenuWaitingCommon : CMenuBase
+	{
+		public CMenuWaitingCommon()
+		{
+			LoadMenuConfig("waiting_room_common");
+		}
+	}
+}

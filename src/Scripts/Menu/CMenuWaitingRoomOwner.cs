@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ZaldaDor.Logic
+{
+	public class CMenuWaitingOwner : CMenuBase
+	{
+		public CMenuWaitingOwner()
+		{
+			LoadMenuConfig("waiting_room_owner");
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using ZaldaDor.Framework;
+using ZaldaDor.Framework.Net;
+using ZaldaDor.Logic;
+
+namespace ZaldaDor.Net
+{
+    public static class cbTopRewardList
+    {
+        public static void RefreshRewardList(CDataArray data)
+        {
+            CTopRewardManager.GetInstance().PushRewardsList(data);
+        }
+    }
+}
