@@ -41,7 +41,7 @@ namespace ZaldaDor.Logic
             CAchievementDataMgr.GetInstance().RequestAchItemList(m_userID);
 
             // if the frame has been opened, set it visible
-            Camera curCam = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera curCam = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == curCam)
                 return;
   
@@ -109,7 +109,7 @@ namespace ZaldaDor.Logic
             m_curSpecialPage = 0;
 
             // destroy frame object & com effect
-            Camera curCam = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera curCam = CRoot.GetInstance().GetCamera().GetUICamera();
             Transform windobj = curCam != null ? curCam.transform.Find("Wnd_AchievementMuseum") : null;
             
             if (null != windobj)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.CFG;
 using ZaldaDor.Framework.Misc;
 
 public class ScenePersonalWndCard : MonoBehaviour {

@@ -1,6 +1,5 @@
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.MyResource;
 namespace ZaldaDor.Logic
 {
     public class CSignIn

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZaldaDor.Network;
 using UnityEngine;
 using ZaldaDor.Framework.Misc;
 

@@ -119,7 +119,7 @@ namespace ZaldaDor.Logic
 
         public bool PlayTitleAnim( int titleId )
         {
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
                 return false;
 
@@ -159,7 +159,7 @@ namespace ZaldaDor.Logic
             if (null == desc || string.IsNullOrEmpty(desc.m_effect))
                 return false;
 
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
                 return false;
 
@@ -177,7 +177,7 @@ namespace ZaldaDor.Logic
 
         public void RemoveTitleAnim( bool firstCall, float fTimeDelta, int userData )
         {
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
                 return;
 
@@ -204,7 +204,7 @@ namespace ZaldaDor.Logic
         {
             m_animList.Clear();
 
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
                 return;
 

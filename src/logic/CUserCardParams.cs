@@ -134,7 +134,7 @@ namespace ZaldaDor.Logic
         }
         public void CallPhotoLoad(long userID)
         {
-            CPhotoLibrary library = CPhotoManager.GetInstance().GetPlayerPhotoLib(userID);
+            CPlayerPhotoLib library = CPhotoManager.GetInstance().GetPlayerPhotoLib(userID);
             library.FreshPhotoID(m_PhotoIDArray.ToArray());
         }
 

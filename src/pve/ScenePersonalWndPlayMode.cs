@@ -1,5 +1,4 @@
 using UnityEngine; 
-using UICore; 
 using ZaldaDor; 
 using ZaldaDor.Logic; 
 using ZaldaDor.Framework; 

@@ -1,7 +1,5 @@
-using UICore;
 using ZaldaDor;
 using UnityEngine;
-using MuGame;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;

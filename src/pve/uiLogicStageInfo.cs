@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using UICore;
 using ZaldaDor;
 using UnityEngine;
-using MuGame;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;

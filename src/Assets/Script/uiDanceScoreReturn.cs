@@ -6,7 +6,6 @@ using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Logic;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Framework.UILogic;
 using ZaldaDor.Net;
 
 public class uiDanceScoreReturn : MonoBehaviour

@@ -1,11 +1,7 @@
 using ZaldaDor;
-using ZaldaDor.IData;
 using ZaldaDor.Logic;
-using ZaldaDor.Data;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Schema;
-using ZaldaDor.Framework.Packet;
 
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Sound;
 using ZaldaDor.Framework.Resource;
 
 public class uiButtonItem : MonoBehaviour {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using ZaldaDor.Framework;
-using ZaldaDor.Framework.UI;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Sound;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.DanceMode;
 

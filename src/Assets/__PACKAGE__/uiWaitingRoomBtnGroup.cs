@@ -7,7 +7,6 @@ using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Network;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Login;
 using ZaldaDor.Logic;
 
 public class uiWaitingRoomBtnGroup : MonoBehaviour {
@@ -32,7 +31,7 @@ public class uiWaitingRoomBtnGroup : MonoBehaviour {
 	
 	private void OnClkCard()
     {
-        ISceneBaseObj role = IHelp.GetSceneManager().FindRoleByUserID(m_userID);
+        ISceneRole role = IHelp.GetSceneManager().FindRoleByUserID(m_userID);
         if (role != null)
         {
             long userID = role.GetUserId();
@@ -90,7 +89,7 @@ public class uiWaitingRoomBtnGroup : MonoBehaviour {
 	
 	private void OnClkFocus()
     {
-        ISceneBaseObj role = IHelp.GetSceneManager().FindRoleByUserID(m_userID);
+        ISceneRole role = IHelp.GetSceneManager().FindRoleByUserID(m_userID);
         if (role == null)
         {
             return;
@@ -106,7 +105,7 @@ public class uiWaitingRoomBtnGroup : MonoBehaviour {
 	
 	private void OnClkGift()
     {
-        ISceneBaseObj role = IHelp.GetSceneManager().FindRoleByUserID(m_userID);
+        ISceneRole role = IHelp.GetSceneManager().FindRoleByUserID(m_userID);
         if (role == null)
         {
             return;

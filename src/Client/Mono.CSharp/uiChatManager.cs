@@ -2,18 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using ZaldaDor;
-using ZaldaDor.Network;
 using ZaldaDor.Logic;
-using ZaldaDor.Common;
-using ZaldaDor.Common.Lang;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.UI;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Encrypt;
 using ZaldaDor.Framework.Plugin;
-using ZaldaDor.Framework.GameEvent;
-using ZaldaDor.Framework.Resource.Config;
-using ZaldaDor.Framework.NetWork;
 
 public class uiChatManager : MonoBehaviour
 {

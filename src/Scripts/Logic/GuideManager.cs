@@ -193,7 +193,7 @@ namespace ZaldaDor.Logic
             GameObject guideDlgObj = GetUI();
             if (null == guideDlgObj)
             {
-                Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
+                UnityEngine.Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
                 if (null == uiCam)
                 {
                     return false;
@@ -245,7 +245,7 @@ namespace ZaldaDor.Logic
         public static void OnPlayKnockDoorMidi(bool firstCall, float fTimeDelta, int userData)
         {
             //Play only once
-            Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
             AudioSource source = null != uiCam ? uiCam.GetComponent<AudioSource>() : null;
             if (null != source)
             {
@@ -273,7 +273,7 @@ namespace ZaldaDor.Logic
                 }
 
                 //reset visible
-                Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
+                UnityEngine.Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
                 Transform panelTrans = null != uiCam ? uiCam.transform.Find("Panel") : null;
                 if (null != panelTrans)
                 {
@@ -284,7 +284,7 @@ namespace ZaldaDor.Logic
 
         public GameObject GetUI()
         {
-            Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCam)
             {
                 return null;

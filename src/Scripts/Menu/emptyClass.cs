@@ -72,7 +72,7 @@ namespace ZaldaDor.Logic
 		#region
 		private void OnProcessCardCallBack(CDataArray data)
 		{
-			Camera camera = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera camera = CRoot.GetInstance().GetCamera().GetUICamera();
 			if (null == camera)
 			{
 				return;
@@ -120,7 +120,7 @@ namespace ZaldaDor.Logic
 
 		private void OnProcessChatCallBack(CDataArray data)
 		{
-			Camera camera = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera camera = CRoot.GetInstance().GetCamera().GetUICamera();
 			if (null == camera)
 			{
 				return;

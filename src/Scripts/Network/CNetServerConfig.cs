@@ -5,7 +5,6 @@ using ZaldaDor.Framework.Plugin;
 using ZaldaDor.Framework.Misc;
 using UnityEngine;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Lang;
 
 namespace ZaldaDor.Net
 {

@@ -1,6 +1,5 @@
 using System;
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
-using ZaldaDor.Framework.Plugin.CYunvaSDK;
+using static ZaldaDor.Framework.Plugin.CYunvaSDK;
 using UnityEngine;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ZaldaDor;
-using ZaldaDor.Framework.Plugin.CYunvaSDK;
 
 using UnityEngine;
 using ZaldaDor.Logic;

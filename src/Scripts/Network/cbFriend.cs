@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZaldaDor.Framework.Plugin.CYunvaSDK;
 using UnityEngine;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;

@@ -90,11 +90,11 @@ namespace ZaldaDor.Logic
             return false;
         }
 
-        public bool Invok(Vector3 left, Vector3 right, bool bUseBgImage, uiSysBroadcast.OnSysBroadcastEnd ptrCallBack)
+        public bool Invok(Vector3 left, Vector3 right, bool bUseBgImage = false, uiSysBroadcast.OnSysBroadcastEnd ptrCallBack = null)
         {
             GameObject instNode = CMiscHelp.Instantiate(IResourceManager.GetInstance().GetGameObj("Prefab/wnd_ZZSysBroadcast")) as GameObject;
 
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
                 return false;
 
@@ -171,7 +171,7 @@ namespace ZaldaDor.Logic
 
         private Transform FindUISystemBroadCast()
         {
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
                 return null;
 

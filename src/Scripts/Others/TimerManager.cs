@@ -1,5 +1,4 @@
 using System;
-using ZaldaDor.Util;
 using UnityEngine;
 using ZaldaDor.Framework;
 

@@ -136,7 +136,7 @@ public class ScenePersonalWndGuild : MonoBehaviour
             return;
         }
 
-        Int32 userID = IHelp.GetMainRole().GetUserId();
+        Int64 userID = IHelp.GetMainRole().GetUserId();
         if ( role.Data.UserID == userID )
         {
             return;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZaldaDor.Framework.Misc;
 
 namespace ZaldaDor
 {

@@ -6,8 +6,6 @@ using System.Xml;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Asset;
-using ZaldaDor.Framework.MiniClient;
 namespace ZaldaDor.Framework.Scene
 {
 

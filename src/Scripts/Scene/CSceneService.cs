@@ -4,7 +4,6 @@ using UnityEngine;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.MiniClient;
 namespace ZaldaDor.Framework.Scene
 {
     public class CSceneService : ILogicBase
@@ -322,7 +321,7 @@ namespace ZaldaDor.Framework.Scene
                 return false;
             }
 
-            Camera mainCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera mainCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null == mainCamera)
             {
                 return false;
@@ -430,7 +429,7 @@ namespace ZaldaDor.Framework.Scene
                 evtUpdateUI.Flush();
 
 
-                Camera mainCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+                UnityEngine.Camera mainCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
                 if (null != mainCamera)
                 {
                     mainCamera.transform.position = cachedInfo.m_oldCameraPostion;

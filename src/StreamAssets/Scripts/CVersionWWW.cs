@@ -219,7 +219,7 @@ public class CVersionWWW : MonoBehaviour
         }
 
         // Net Env Check
-        bool IfNetWorkRun = (ZaldaDor.Net.enumNetWorkEnviroment.enumNetWork_None == ZaldaDor.Net.CNetService.GetNetWorkMode() ? false : true);
+        bool IfNetWorkRun = (ZaldaDor.Net.enumNetWorkMode.enumNetWork_None == ZaldaDor.Net.CNetService.GetNetWorkMode() ? false : true);
         if (!IfNetWorkRun)
         {
             if (!s_bPrompUnLinkMsgBox && !CMsgBoxControl.GetInstance().IsMsgBoxActive())

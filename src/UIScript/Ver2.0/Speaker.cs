@@ -1,7 +1,5 @@
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.MyResource;
-using ZaldaDor.Framework.Http;
 
 namespace ZaldaDor.Logic
 {

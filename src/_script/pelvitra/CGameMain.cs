@@ -9,16 +9,12 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Sound;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Movie;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Event;
-using ZaldaDor.Framework.Garbage;
 using ZaldaDor.Net;
 using ZaldaDor.Logic;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Logic.Avatar;
 
 public class CGameMain : MonoBehaviour
 {

@@ -4,10 +4,6 @@ using System;
 using System.Collections.Generic;
 using ZaldaDor.Framework.Network;
 using ZaldaDor.Framework.Scene;
-using ZaldaDor.Logic.DataCenter;
-using ZaldaDor.Logic.Net;
-using LogicCom.DanceData;
-using LogicCom.DressData;
 using UnityEngine;
 
 #endregion

@@ -5,32 +5,6 @@ using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Net;
-//服务器状态
-public enum ServerState : byte
-{
-	IDEL = 0, //空闲
-	LESS_BUSY,//比较闲
-	FINE,//正常
-	BUSY,//忙碌
-	DEPERATE,//数据出现问题
-	CLOSE,//关闭
-	MAINTAIN,
-	EXCLUSIVE,//白名单
-	SOON,//将要开启
-	COUNT,
-    MAX,
-};
-//运营团队控制和推荐服务器
-public enum ServerLabel : byte
-{
-	NORMAL = 0,//默认状态
-	RECOMMAND,//推荐
-	NEW,//新服
-	DEPERATE_VIP,//非常Vip
-	MAINTAIN,//现在维护
-	COUNT,
-    MAX,
-};
 namespace ZaldaDor.Logic
 {
 	//这样划分单个服务器信息其实没有意义，直接可以存放在一个hashtable里面

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZaldaDor.ConfigData;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
 

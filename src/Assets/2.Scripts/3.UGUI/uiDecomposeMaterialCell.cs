@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZaldaDor.Logic;
-using ZaldaDor.ConfigData;
 using ZaldaDor.Framework.Misc;
 
 public class uiDecomposeMaterialCell : MonoBehaviour

@@ -227,7 +227,7 @@ namespace ZaldaDor.Net
 
 		public static void OnMsgBoxRelink( bool bConfirmed, CDataArray userData )
 		{
-			Camera uiCamera = IHelp.GetUICamera();
+			UnityEngine.Camera uiCamera = IHelp.GetUICamera();
 			if( null != uiCamera )
 			{
 				uiCamera.transform.BroadcastMessage( "OnBeforeRelink", SendMessageOptions.DontRequireReceiver );
@@ -255,7 +255,7 @@ namespace ZaldaDor.Net
 			
 			CServerChoice.GetInstance().IsFirstTimeLinked = true;
 			
-			if( CNetService.GetNetWorkMode() == CNetService.enumNetWorkMode.NetWorkMode_Offline )
+			if( CNetService.GetNetWorkMode() == enumNetWorkMode.enumNetWork_None )
 			{
 				CMsgBoxControl.GetInstance().PushUseTextHelp( enumMsgBoxType.enumMsgBox_Confirm, "NoNetEnviroment", OnMsgBoxNeedQuit );
 			}
@@ -488,7 +488,7 @@ namespace ZaldaDor.Net
 		
 		private void OnSMsgFirstLogin( INetMsgBaseS2C msg )
 		{
-			Camera uiCamera = IHelp.GetUICamera();
+			UnityEngine.Camera uiCamera = IHelp.GetUICamera();
 			if ( null == uiCamera ) return;
 			
 			Transform loginPanel = uiCamera.transform.Find("Panel");
@@ -641,7 +641,7 @@ namespace ZaldaDor.Net
 		
 		private void OnSMsgActivationCode( INetMsgBaseS2C msg )
 		{
-			Camera uiCamera = IHelp.GetUICamera();
+			UnityEngine.Camera uiCamera = IHelp.GetUICamera();
 			if( null != uiCamera )
 			{
 				uiCamera.transform.BroadcastMessage( "OnReturnActivationInputWnd", SendMessageOptions.DontRequireReceiver );
@@ -725,7 +725,7 @@ namespace ZaldaDor.Net
 					if( !CurrencyGetManager.CanDo( currencyType ) ) return;
 				}
 				
-				Camera kCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+				UnityEngine.Camera kCamera = CRoot.GetInstance().GetCamera().GetUICamera();
 				if( null != kCamera )
 				{
 					if( kMsgType == GOLD_NOT_ENOUGH )

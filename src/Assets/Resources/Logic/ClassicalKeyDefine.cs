@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 
-using UnityEngine.UI;
 using ZaldaDor.Framework.Scene;
-using ZaldaDor.Data.Common;
 using ZaldaDor.Framework.Movie;
-using ZaldaDor.Framework.Event;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Network;
 
 namespace ZaldaDor.DanceMode
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ZaldaDor.Logic.People;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.People;
 using ZaldaDor.Framework.Misc;
 
 public class uiLoveHisItem : MonoBehaviour

@@ -1,8 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.People;
-using ZaldaDor.Logic.Shop;
 using ZaldaDor.Framework.Misc;
 
 public class uiMarryBless : MonoBehaviour

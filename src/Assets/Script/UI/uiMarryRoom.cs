@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework;
-using ZaldaDor.Framework.Sound;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;

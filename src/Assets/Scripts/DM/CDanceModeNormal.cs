@@ -371,7 +371,7 @@ namespace ZaldaDor.DanceMode
             }
             pRole.Update(0.0005f);
 
-            Camera pActiveCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera pActiveCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null != pActiveCamera)
             {
                 pActiveCamera.transform.position = pRole.GetTransform().position + 4f * pRole.GetTransform().forward;
@@ -401,7 +401,7 @@ namespace ZaldaDor.DanceMode
 
         void OnCameraMoving(bool firstCall, float fTimeDelta, int userData)
         {  
-            Camera pActiveCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera pActiveCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null != pActiveCamera)
             {
                 pActiveCamera.transform.position = m_cameraPos + m_forward * fTimeDelta * 5.2f + Vector3.up * fTimeDelta * 1.1f;

@@ -517,7 +517,7 @@ namespace ZaldaDor.DanceMode
             PushDrawCommandRing(GetImageRect(name), new Vector2(center.x, center.y), radiusScale * radius, pixScale * Vector2.one, 1.0f, 2, 180.0f, 360.0f);
         }
 
-        public void PushDrawCommand(string itemName, Vector2 center, Vector2 v2Scale, float rotateAngle, float alpha, int nLayer)
+        public void PushDrawCommand(string itemName, Vector2 center, Vector2 v2Scale, float rotateAngle, float alpha, int nLayer = 0)
         {
             Rect drawRect = new Rect();
             if (!CUIAtlasHelp.GetImageRect(ref drawRect, "ui/beatkey/beatkey_items", itemName))

@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using ZaldaDor.Attributes;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Sound;
-using ZaldaDor.Framework.Typedef;
-using ZaldaDor.Framework.UI;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.Component;
-using ZaldaDor.Types;
 using UnityEngine;
 
 namespace ZaldaDor.Logic
@@ -432,7 +426,7 @@ namespace ZaldaDor.Logic
             {
                 return false;
             }
-            Camera camera = IHelp.GetUICamera();
+            UnityEngine.Camera camera = IHelp.GetUICamera();
             if (camera == null)
             {
                 return false;

@@ -53,7 +53,7 @@ public class MarryListCellItem : MonoBehaviour
 
         mLabelName1.text = mItem.userName1;
         mLabelName2.text = mItem.userName2;
-        if (mItem.sex1 == (int)SexType.Male)
+        if (mItem.sex1 == (int)enumRoleSex.RoleSex_Boy)
         {
             mLabelName1.color = NGUITools.ParseColor(ColorMap.GetColorValue("male"), 0);
         }
@@ -61,7 +61,7 @@ public class MarryListCellItem : MonoBehaviour
         {
             mLabelName1.color = NGUITools.ParseColor(ColorMap.GetColorValue("female"), 0);
         }
-        if (mItem.sex2 == (int)SexType.Male)
+        if (mItem.sex2 == (int)enumRoleSex.RoleSex_Boy)
         {
             mLabelName2.color = NGUITools.ParseColor(ColorMap.GetColorValue("male"), 0);
         }

@@ -710,7 +710,7 @@ namespace ZaldaDor.Logic
             }
         }
 
-        public static void PushEmotionData(ref EmotionData active, List<EmotionData> listVal, String textVal, bool bFaceType)
+        public static void PushEmotionData(ref EmotionData active, List<EmotionData> listVal, String textVal, bool bFaceType = false)
         {
             if (bFaceType)
             {

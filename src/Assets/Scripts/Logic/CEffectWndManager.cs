@@ -103,7 +103,7 @@ namespace ZaldaDor.Logic
 		{
 			get
 			{
-				Camera UICamera = IHelp.GetUICamera();
+				UnityEngine.Camera UICamera = IHelp.GetUICamera();
 				if(null == UICamera)
 				{
 					return null;

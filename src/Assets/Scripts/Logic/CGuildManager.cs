@@ -4,25 +4,6 @@ using ZaldaDor.Framework.Task;
 using ZaldaDor.Framework.Misc;
 namespace ZaldaDor.Logic
 {
-    public enum enumGuildDistrictID
-    {
-        enumGuildDistrictID_BEGIN = 0,
-        enumGuildDistrictID_East,
-        enumGuildDistrictID_South,
-        enumGuildDistrictID_West,
-        enumGuildDistrictID_North,
-        enumGuildDistrictID_Center,
-        enumGuildDistrictID_END,
-    };
-
-    public enum enumGuildIndentity
-    {
-        enumGuildIndentity_Normal = 0,
-        enumGuildIndentity_President = 1,
-        enumGuildIndentity_VicePresident = 2,
-        enumGuildIndentity_Member = 3,
-    };
-
     public static class GuildNormDef
     {
         public const int MIN_NAME_RUNE = 3;
@@ -35,12 +16,6 @@ namespace ZaldaDor.Logic
         public const int GUILD_JOIN_APPLY = 1;
     }
 
-    public enum enumGuildListState
-    {
-        GUILD_LIST_BASE_INFO,
-        GUILD_LIST_SEARCH_RESULT,
-        GUILD_LIST_MAX,
-    }
     /// <summary>
     /// 帮会权限控制器
     /// 1 2 3 权限依次递减，其中 1 为最高权限 3 最低权限

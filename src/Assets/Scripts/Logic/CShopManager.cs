@@ -277,7 +277,7 @@ namespace ZaldaDor.Logic
             int itemType = 0;
             int subItemType = 0;
             int slotID = 0;
-            CItemManager.GetSubModelInfo(configID, out itemType, out subItemType, out slotID);
+            CItemManager.GetSubModelInfo(configID, ref itemType, ref subItemType, ref slotID);
 
             int nCategory = (int)CItemManager.SubCategoryToEquipType(subItemType);
 
@@ -286,7 +286,7 @@ namespace ZaldaDor.Logic
 
         public bool SetShopItemStateByConfigID(int nCategory, int nConfigID, bool bOwned)
         {
-            bool isMale = (IHelp.GetMainRole().GetSex() == (int)enumSexType.SEX_MALE) ? true : false;
+            bool isMale = (IHelp.GetMainRole().GetSex() == (int)enumRoleSex.RoleSex_Boy) ? true : false;
 
             CShopItemGroup group = GetGroup(nCategory, isMale);
             if (null == group)
@@ -332,7 +332,7 @@ namespace ZaldaDor.Logic
 
         public bool SetShopItemStateByServerID(int nCategory, int nServerItemID, bool bOwned)
         {
-            bool isMale = (IHelp.GetMainRole().GetSex() == (int)enumSexType.SEX_MALE) ? true : false;
+            bool isMale = (IHelp.GetMainRole().GetSex() == (int)enumRoleSex.RoleSex_Boy) ? true : false;
 
             CShopItemGroup group = GetGroup(nCategory, isMale);
             if (null == group)
@@ -464,7 +464,7 @@ namespace ZaldaDor.Logic
 
             int subItemType = 0;
             int slotID = 0;
-            CItemManager.GetSubModelInfo(modelID, out itemType, out subItemType, out slotID);
+            CItemManager.GetSubModelInfo(modelID, ref itemType, ref subItemType, ref slotID);
 
             if (subItemType == (int)enumEquipSubCategoryType.ESCT_SkirtSuit || subItemType == (int)enumEquipSubCategoryType.ESCT_TrousersSuit)
             {
@@ -506,7 +506,7 @@ namespace ZaldaDor.Logic
                     }
                 }
 
-                shopModel.GetInstance().GetCurShopModel().WearSubModel(modelID, checkCanActive: true, bResetPhy: true);
+                shopModel.GetInstance().GetCurShopModel().WearSubModel(modelID, true, true);
             }
         }
         #endregion
@@ -548,7 +548,7 @@ namespace ZaldaDor.Logic
                     int itemType = 0;
                     int subItemType = 0;
                     int slotID = 0;
-                    CItemManager.GetSubModelInfo(suitCfg.GetItemID(i), out itemType, out subItemType, out slotID);
+                    CItemManager.GetSubModelInfo(suitCfg.GetItemID(i), ref itemType, ref subItemType, ref slotID);
                     if (type == subItemType)
                     {
                         return true;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZaldaDor.Network;
 using ZaldaDor.Framework.Misc;
 using UnityEngine;
 

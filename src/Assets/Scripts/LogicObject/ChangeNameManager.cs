@@ -292,7 +292,7 @@ namespace ZaldaDor.Logic
 
             if (ret_code == 0)
             {
-                Camera ui_camera = CRoot.GetInstance().GetCamera().GetUICamera();
+                UnityEngine.Camera ui_camera = CRoot.GetInstance().GetCamera().GetUICamera();
                 Transform tr = ui_camera == null ? null : ui_camera.transform.Find("Wnd_ChangeName");
                 if (tr != null)
                 {

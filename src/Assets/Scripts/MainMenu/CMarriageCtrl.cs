@@ -1,10 +1,8 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework.Scene;
-using ZaldaDor.Game.Action;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
-using ZaldaDor.Offline;
 
 public class CMarriageCtrl : MonoBehaviour
 {

@@ -6,10 +6,7 @@ using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Scene;
 using System.Collections;
 using System;
-using ZaldaDor.Game.Action;
 using ZaldaDor.Logic;
-using ZaldaDor.Game.Skill;
-using ZaldaDor.Network;
 using ZaldaDor.DanceMode;
 using ZaldaDor.Framework.Movie;
 

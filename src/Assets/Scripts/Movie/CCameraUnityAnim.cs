@@ -126,7 +126,7 @@ namespace ZaldaDor.Framework.Movie
         // only play AnimName
         public override void OnAnimBegin()
         {
-            Camera cameraActive = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera cameraActive = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null == cameraActive || null == m_AnimClip)
             {
                 return;
@@ -224,7 +224,7 @@ namespace ZaldaDor.Framework.Movie
                 return;
             }
 
-            Camera cameraActive = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera cameraActive = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null == cameraActive)
             {
                 return;

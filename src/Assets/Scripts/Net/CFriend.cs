@@ -1,15 +1,10 @@
-using ZaldaDor.Attributes;
 using ZaldaDor.Framework.Misc;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ZaldaDor;
-using ZaldaDor.Framework.UI;
-using ZaldaDor.Framework.Typedef;
 using ZaldaDor.Logic;
-using ZaldaDor.Types;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Sound;
 
 namespace ZaldaDor.Logic
 {
@@ -360,7 +355,7 @@ namespace ZaldaDor.Logic
             }
 
             SetChanged(true);
-			Camera c = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera c = CRoot.GetInstance().GetCamera().GetUICamera();
 			c.gameObject.BroadcastMessage("OnFriendListInitialized", SendMessageOptions.DontRequireReceiver);
 		
 		}

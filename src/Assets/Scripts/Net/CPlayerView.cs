@@ -1,14 +1,9 @@
-using ZaldaDor.Attributes;
 using ZaldaDor.Framework.Misc;
 using System.Collections.Generic;
 using UnityEngine;
 using ZaldaDor;
-using ZaldaDor.Framework.UI;
-using ZaldaDor.Framework.Typedef;
 using ZaldaDor.Logic;
-using ZaldaDor.Types;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Sound;
 
 namespace ZaldaDor.Logic
 {

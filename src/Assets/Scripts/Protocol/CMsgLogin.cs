@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using ZaldaDor.Utility;
 
 namespace ZaldaDor.Net.Protocol
 {

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using ZaldaDor.Utility;
 
 namespace ZaldaDor.Net.Protocol
 {
@@ -106,19 +105,5 @@ namespace ZaldaDor.Net.Protocol
         }
 
         #endregion
-    }
-
-    public class INetMsgBaseC2S
-    {
-        public virtual enumC2S GetC2SMsgID()
-        {
-            return enumC2S.CLIENT_LOGIN;
-        }
-
-        public virtual void Serial(ref BetterList<byte> buffer)
-        {
-            short msgIDNum = (short)GetC2SMsgID();
-            Help.Push(ref buffer, msgIDNum);
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ZaldaDor.Utility;
 
 namespace ZaldaDor.Net.Protocol
 {

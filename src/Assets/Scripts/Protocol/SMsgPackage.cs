@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 
-using ZaldaDor.Utility;
 
 namespace ZaldaDor.Net.Protocol
 {

@@ -1,4 +1,3 @@
-using ZaldaDor.Utility;
 
 namespace ZaldaDor.Net.Protocol
 {

@@ -149,7 +149,7 @@ public class ScenePersonalMainRole : MonoBehaviour {
             bool bValidForCheck = showModel.IsValid();
             if (bValidForCheck)
             {
-                showModel.SetName(showModel.GetSex() == EDBC.Sex.Boy ? "coupleNan" : "coupleNv");
+                showModel.SetName(showModel.GetSex() == (int)enumRoleSex.RoleSex_Boy ? "coupleNan" : "coupleNv");
                 showModel.GetTransform().parent = transform;
                 showModel.GetTransform().localPosition = Vector3.zero;
                 showModel.GetTransform().localRotation = Quaternion.identity;

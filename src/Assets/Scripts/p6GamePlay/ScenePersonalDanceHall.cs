@@ -1,5 +1,4 @@
 using ZaldaDor;
-using ZaldaDor.Framework.Mgr;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
 using UnityEngine;

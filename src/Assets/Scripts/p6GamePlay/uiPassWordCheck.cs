@@ -1,4 +1,5 @@
 using ZaldaDor.Logic;
+using ZaldaDor;
 using UnityEngine;
 
 public class uiPassWordCheck : MonoBehaviour

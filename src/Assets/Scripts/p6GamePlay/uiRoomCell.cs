@@ -1,8 +1,6 @@
 using ZaldaDor.DanceMode;
-using ZaldaDor.Framework.Object;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Mgr;
 using UnityEngine;
 
 public class uiRoomCell : MonoBehaviour

@@ -1,6 +1,5 @@
 namespace ZaldaDor 
 {
-    public delegate void OnEventCall(bool firstCall,float fTimeDelta,int userData);
 
     public class CEventManager : ILogicBase
     {

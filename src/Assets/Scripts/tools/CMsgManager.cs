@@ -22,7 +22,7 @@ namespace ZaldaDor
             return s_Instance;
         }
 
-		public void PushHintUseTextHelp(string str, bool bInsertHead)
+		public void PushHintUseTextHelp(string str, bool bInsertHead = true)
 		{
 			string strFinal = ZaldaDor.Framework.Misc.CTextHelp.GetInstance().GetText(str);
 			PushHint(strFinal, bInsertHead);

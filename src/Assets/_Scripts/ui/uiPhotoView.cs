@@ -1,9 +1,7 @@
 using UnityEngine;
-using ZaldaDor.Framework.UI;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
 using ZaldaDor;
-using ZaldaDor.CacheData;
 
 public class uiPhotoView : MonoBehaviour {
 	

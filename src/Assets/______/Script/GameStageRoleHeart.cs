@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Event;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.DanceMode;
 using ZaldaDor.Logic;

@@ -2,15 +2,11 @@ using UnityEngine;
 using System.Collections;
 using ZaldaDor;
 using ZaldaDor.Net;
-using ZaldaDor.Net.Service;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.Service;
-using ZaldaDor.Logic.Timer;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Event;
 
 public class CLoadingMarryRoom : MonoBehaviour
 {

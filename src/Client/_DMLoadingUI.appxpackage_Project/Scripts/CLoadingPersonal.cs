@@ -2,20 +2,13 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ZaldaDor;
-using ZaldaDor.Logic.Shop;
 using ZaldaDor.Net;
-using ZaldaDor.Net.Service;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.Guest;
-using ZaldaDor.Logic.Service;
-using ZaldaDor.Logic.Timer;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Version;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Event;
-using ZaldaDor.Framework.Language;
 using ZaldaDor.DanceMode;
 
 // 个人主页(欢迎界面)的一些初始事宜

@@ -3,13 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using ZaldaDor;
 using ZaldaDor.Net;
-using ZaldaDor.Net.Service;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Version;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Package;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Music;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Misc;
 

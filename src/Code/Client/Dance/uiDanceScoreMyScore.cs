@@ -202,7 +202,7 @@ public class uiDanceScoreMyScore : MonoBehaviour {
             bool bWin = my != null && my.winCount > 3 ? true : false;
             ZaldaDor.Framework.Scene.ISceneRole role = null;
             int move_to_index = 0;
-            while ((role = IHelp.GetSceneManager().GetRoleObj(move_to_index++)) != null)
+            while ((role = IHelp.GetSceneManager().GetRoleObj(move_to_index++) as ZaldaDor.Framework.Scene.ISceneRole) != null)
             {
                 if (iTeam == role.GetNetProperty().GetInt("TeamId", 0))
                 {

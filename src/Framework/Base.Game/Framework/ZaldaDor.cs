@@ -14,6 +14,7 @@ namespace ZaldaDor
         UNIT_TYPE_VECTOR = 8,		/*客户端 UnityEngime.Vector3 向量结构:存放与UnityEngime.Vector3 宿主机器一致的字节顺序的数据*/
         UNIT_TYPE_QUATERNION = 9,	/*客户端 UnityEngime.Vector4 四元数结构:存放与UnityEngime.Vector4 宿主机器一致的字节顺序的数据*/
         UNIT_TYPE_MAX = 200,
+        UNIT_TYPE_INVALID = UNIT_TYPE_MAX,
     };
 
     public delegate void OnEventCall(bool firstCall, float fTimeDelta, int userData);

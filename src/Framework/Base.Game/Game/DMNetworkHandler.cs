@@ -178,6 +178,23 @@ namespace ZaldaDor.Framework.Scene
         CategorySuitDefault = 80,
         CategorySuitDress = 81,
         Category_Max = 99,
+        // names of other versions (item ids 102.., 107.., 113.., 115.. give the CATEGORY_* ones)
+        CATEGORY_FACE = CategoryHair,
+        CATEGORY_JACKET = CategoryCoat,
+        CATEGORY_UPPERS = CategoryUnderwear,
+        CATEGORY_SHOES = CategoryShoes,
+        Category_Head = CategorySocks,              // its caller names it pItem14
+        Category_Max2 = CategoryLegs + 1,           // one past the last single part
+        enumModelCategory_Back = CategoryBack,
+        enumMC_HairIndex = CategoryHair,
+        enumMC_HeadFacial = CategoryFace,
+        enumMC_Underwear = CategoryUnderwear,       // 21300000
+        enumMC_Pants = CategoryLegs,
+        enumMC_Socks = CategorySocks,
+        enumMC_Shoes = CategoryShoes,
+        enumMC_MiscEquip = CategoryBack,            // wings: own skeleton, flying idle
+        enumMC_LightIndex = CategoryUnknow,         // no such part in this numbering
+        enumMC_MoonIndex = CategoryUnknow,          // no such part in this numbering
     }
 
     public enum enumMorphPlayMode
@@ -190,6 +207,7 @@ namespace ZaldaDor.Framework.Scene
     public enum enumSceneObjType
     {
         SCENE_OBJ_BASE = 0,                 // 场景节点类型
+        SCENE_OBJ = SCENE_OBJ_BASE,
         SCENE_OBJ_ROLE = 1,                 // 普通角色
         SCENE_OBJ_MAIN_ROLE = 2,            // 主角色物
         SCENE_OBJ_SCENE = 3,                // 场景

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using ZaldaDor.Framework.Resource;
 using UnityEngine;
 using ZaldaDor.Net;
-using DataCenter;
 
 namespace ZaldaDor.Framework.Scene
 {
@@ -628,7 +627,7 @@ namespace ZaldaDor.Framework.Scene
             return m_DicPropData[nPropIdx].GetShort();
         }
 
-        public int GetInt(string propname, int nDefault)
+        public int GetInt(string propname, int nDefault = 0)
         {
             int nPropIdx = 0;
             if (!CPropDictionary.FindIndex(propname, ref nPropIdx))

@@ -5,7 +5,6 @@ using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Framework.Net;
 
 namespace ZaldaDor.Framework.Movie
 {

@@ -1,5 +1,4 @@
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Net;
 using ZaldaDor.Logic;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Entity;
 using ZaldaDor.Framework;
 
 

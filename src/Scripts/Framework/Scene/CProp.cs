@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZaldaDor.Framework.MiniClient;
 namespace ZaldaDor.Framework.Scene
 {
     public class CScenePropModel : ISceneBaseObj

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.MiniClient;
 using ZaldaDor.Logic;
 namespace ZaldaDor.Framework.Scene
 {

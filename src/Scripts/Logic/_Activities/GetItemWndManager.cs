@@ -78,7 +78,7 @@ namespace ZaldaDor.Logic
             if (m_itemGroupList.Count == 0)
                 this.IsEnd = true;
 
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
 
             if (uiCamera == null)
                 return false;

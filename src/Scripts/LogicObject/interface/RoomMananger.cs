@@ -290,11 +290,11 @@ namespace ZaldaDor.Logic
                 {
                     if (j < msg.arrRoomInfo[i]._nFemaleNum)
                     {
-                        room._memberInfo[j] = (int)em_Sex.Female;
+                        room._memberInfo[j] = (int)enumRoleSex.RoleSex_Girl;
                     }
                     else
                     {
-                        room._memberInfo[j] = (int)em_Sex.Male;
+                        room._memberInfo[j] = (int)enumRoleSex.RoleSex_Boy;
                     }
                 }
 

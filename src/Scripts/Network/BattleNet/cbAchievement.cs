@@ -1,11 +1,8 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.Login;
-using ZaldaDor.Plugin;
 using ZaldaDor.Framework.Plugin;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Misc.CSV;
 
 namespace ZaldaDor.Net
 {

@@ -1,4 +1,3 @@
-using ZaldaDor.Framework.Plugin.CYunvaSDK;
 using UnityEngine;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;

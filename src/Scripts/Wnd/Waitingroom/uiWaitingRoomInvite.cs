@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Event;
 using ZaldaDor;
 
 public class uiWaitingRoomInvite : MonoBehaviour 

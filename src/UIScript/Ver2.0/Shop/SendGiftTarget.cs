@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.ObjPool;
 
 namespace ZaldaDor.Logic
 {
@@ -30,7 +29,7 @@ namespace ZaldaDor.Logic
 
 		public GameObject InitUI()
 		{
-			Camera uiCrm = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera uiCrm = CRoot.GetInstance().GetCamera().GetUICamera();
 			if(null == uiCrm)
 			{
 				return null;
@@ -64,7 +63,7 @@ namespace ZaldaDor.Logic
 
 		public GameObject GetUI()
 		{
-			Camera uiCrm = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera uiCrm = CRoot.GetInstance().GetCamera().GetUICamera();
 			if(null == uiCrm)
 			{
 				return null;

@@ -5,7 +5,6 @@ using UnityEngine;
 
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.MyResource;
 using ZaldaDor.Framework.Misc;
 
 namespace ZaldaDor.Logic

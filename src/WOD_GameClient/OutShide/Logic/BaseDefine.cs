@@ -25,7 +25,9 @@ namespace ZaldaDor.Logic
         GOLD = 0,
         DIAMOND,
         ENERGY,
-        COUNT
+        COUNT,
+        GCash = GOLD,
+        DCash = DIAMOND,
     }
 
     public delegate void TimerCallbackProc();
@@ -50,7 +52,8 @@ namespace ZaldaDor.Logic
         PHOTO_SIZE_MAXIMUM = 0,
         PHOTO_SIZE_NORMAL,
         PHOTO_SIZE_MINIMUM,
-        PHOTO_SIZE_TYPE_MAX
+        PHOTO_SIZE_TYPE_MAX,
+        PHOTO_SIZE_MAX = PHOTO_SIZE_TYPE_MAX,
     }
 
     public delegate void privateMsgArriva(CChatInfo info, long conversationKey);

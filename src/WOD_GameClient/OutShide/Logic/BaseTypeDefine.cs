@@ -9,7 +9,9 @@ namespace ZaldaDor.Logic
         Props,
 
         //数量
-        Count
+        Count,
+        eCLOTH_PACKAGE = Clothing,
+        ePROP_PACKAGE = Props,
     }
 
     //标签分类

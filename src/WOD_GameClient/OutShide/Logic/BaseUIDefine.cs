@@ -153,6 +153,7 @@ namespace ZaldaDor.Logic
         enumOnlineState_WaitDance,
         enumOnlineState_DanceReady,
         enumOnlineState_InDance,
+        Offline = enumOnlineState_Offline,
     }
     #endregion
 
@@ -221,6 +222,10 @@ namespace ZaldaDor.Logic
         enumGuildRight_Dissolve,
 
         enumGuildRight_Count,
+        enumGuildRight_BEGIN = enumGuildRight_Invalid,
+        enumGuildRight_END = enumGuildRight_Count,
+        enumGuildRight_Notce = enumGuildRight_Quit,     // a member's rights end here (invite, quit)
+        enumGuildRight_Reject = enumGuildRight_Notice,  // a vice president's end here (+ expel, notice)
     }
 
     //公会列表界面
@@ -229,7 +234,8 @@ namespace ZaldaDor.Logic
         GUILD_LIST_BASE_INFO = 0,
         GUILD_LIST_MY_GUILD,
         GUILD_LIST_SEARCH_RESULT,
-        GUILD_LIST_MAX
+        GUILD_LIST_MAX,
+        GUILD_LIST_PULLLIST = GUILD_LIST_BASE_INFO,
     }
 
     //公会记录类型
@@ -456,6 +462,7 @@ namespace ZaldaDor.Logic
         enumTaskType_Main,
         enumTaskType_Daily,
         enumTaskType_Weekly,
+        enumTaskType_Guild,
     }
     #endregion
 
@@ -509,6 +516,7 @@ namespace ZaldaDor.Logic
         enumCardParam_Guide = 22,
         //会员等级
         enumCardParam_MemberLevel = 23,
+        enumCardParam_IsPraise = enumCardParam_EnablePraise,
     }
     #endregion
 
@@ -565,6 +573,7 @@ namespace ZaldaDor.Logic
         enumChatMessageState_HistoryReady, //服务器不发送数据，客户端发出请求后，从本地数据库内取出数据
         enumChatMessageState_Read, //客户端已经读取过，不作任何处理
         enumChatMessageState_Count,
+        enumChatMessageState_Changed = enumChatMessageState_Ready,   // ready, its user info filled in
     }
 
     //聊天消息类型
@@ -628,7 +637,8 @@ namespace ZaldaDor.Logic
         PlayerMsgType_Valid_Time,
         //改名
         PlayerMsgType_Rename,
-        PlayerMsgType_Count
+        PlayerMsgType_Count,
+        PlayerMsgType_UnKnown = PlayerMsgType_Count,
     }
 
     //系统提示框 ID
@@ -706,7 +716,8 @@ namespace ZaldaDor.Logic
         EquipDress,
         //脸部装饰
         EquipFace,
-        Equip_Max
+        Equip_Max,
+        EquipCount = Equip_Max,
     }
 
     //道具分类
@@ -722,7 +733,8 @@ namespace ZaldaDor.Logic
         enumPropType_BAG,
         enumPropType_PIECE,
         enumPropType_DRAWING,
-        enumPropType_Max
+        enumPropType_Max,
+        enumPropType_MaxCount = enumPropType_Max,
     }
 
     //购买结果
@@ -841,6 +853,7 @@ namespace ZaldaDor.Logic
     {
         //等待中
         Waiting = 0,
+        Free = Waiting,
         //比赛中 不能够加入了..
         Dancing = 1,
         //人员已满..
@@ -865,7 +878,11 @@ namespace ZaldaDor.Logic
         //密码
         ChangePassword = 6,
 
-        Count
+        Count,
+        ChangeSceneId = ChangeScene,
+        ChangeMusicId = ChangeDanceMusic,
+        ChangeGameMode = ChangePlayMode,
+        ChangeEnd = Count,
     }
 
     #endregion

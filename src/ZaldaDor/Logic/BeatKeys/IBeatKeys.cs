@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using ZaldaDor.Framework;
-using ZaldaDor.Framework.Actor;
-using ZaldaDor.Framework.FX;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Movie;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Sound;
 using ZaldaDor.Logic;
 
 namespace ZaldaDor.DanceMode

@@ -15,7 +15,6 @@ namespace ZaldaDor.Logic
     {
         #region 全局通用
 
-        public delegate void privateMsgArriva(CChatInfo info, long conversationKey);
         public privateMsgArriva m_privateMsgArriva = null;
 
         public static string s_ChatTimeFormat = "yyyy-MM-dd HH:mm:ss";
@@ -80,7 +79,7 @@ namespace ZaldaDor.Logic
         //强制切换频道，通知界面切换到目标频道
         public bool SwitchChannelForced(enumChatChannel destChannel)
         {
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
             {
                 return false;
@@ -96,7 +95,7 @@ namespace ZaldaDor.Logic
         }
 
         //频道是否开放（由服务器配置决定）
-        public static bool IsChannelEnabled(enumChatChannel destChannel, bool showTipsWhenDisabled)
+        public static bool IsChannelEnabled(enumChatChannel destChannel, bool showTipsWhenDisabled = true)
         {
             bool enabled = true;
             switch (destChannel)
@@ -113,7 +112,7 @@ namespace ZaldaDor.Logic
         }
 
         //消息类型是否开放（由服务器配置决定）
-        public static bool IsChatMessageEnabled(enumChatMessageType destType, bool showTipsWhenDisabled)
+        public static bool IsChatMessageEnabled(enumChatMessageType destType, bool showTipsWhenDisabled = true)
         {
             bool enabled = true;
             switch (destType)

@@ -1,10 +1,8 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.NetWork;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Audio;
 
 public class ScenePersonalWndLottery : MonoBehaviour
 {

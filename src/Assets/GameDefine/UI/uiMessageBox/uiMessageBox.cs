@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Config;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
 

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Tween;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Window;
 
 public class ScenePersonalSendEquip : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Window;
 using ZaldaDor.Framework.Resource;
 
 public class ScenePersonalSendEquipCell : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Window;
 
 public class ScenePersonalSendItem : MonoBehaviour
 {

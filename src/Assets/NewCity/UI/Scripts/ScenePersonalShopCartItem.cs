@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Tween;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
 

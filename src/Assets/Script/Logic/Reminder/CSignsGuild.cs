@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZaldaDor;
 using ZaldaDor.Logic;
+using ZaldaDor.Framework.Misc;
 using UnityEngine;
 
 public class CSignsGuild : CSignsBase

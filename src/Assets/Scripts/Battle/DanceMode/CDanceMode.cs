@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ZaldaDor.Scene;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Text;
 using ZaldaDor.Framework.Movie;
-using ZaldaDor.Framework.UI;
 
 namespace ZaldaDor.DanceMode
 {

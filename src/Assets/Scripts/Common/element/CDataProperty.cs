@@ -72,7 +72,7 @@ namespace ZaldaDor
 			return m_mapData[ key ];
 		}
 
-		public int GetInt( string key , int nDefault )
+		public int GetInt( string key , int nDefault = 0 )
 		{
 			IDataUnit data = GetItem( key );
 			if( null == data || data.GetUnitType() != (int)emUnitType.UNIT_TYPE_DWORD ) return nDefault;

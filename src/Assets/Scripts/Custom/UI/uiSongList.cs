@@ -4,9 +4,6 @@ using ZaldaDor;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
 using ZaldaDor.DanceMode;
-using ZaldaDor.RootMotionScene;
-using ZaldaDor.Framework.Event;
-using ZaldaDor.Framework.Data;
 
 public class uiSongList : MonoBehaviour 
 {

@@ -230,7 +230,7 @@ public abstract class IResourceManager
     public abstract enumResState GetResState(string sourcePath);
 
     // 创建资源(包括同步方式和异步方式)
-    public Object CreateResource(string sourcePath, bool bAsync)
+    public Object CreateResource(string sourcePath, bool bAsync = false)
     {
         return CreateResource(sourcePath, bAsync, null, 0);
     }

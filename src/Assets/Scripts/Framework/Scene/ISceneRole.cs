@@ -884,14 +884,14 @@ namespace ZaldaDor.Framework.Scene{
                 bool bAsynLoad = true;
                 m_bSendLoadingRes = true;
                 IResourceManager.GetInstance().BeginHighMode();
-                if (nModelID == (int)enumRoleMode.Role_Boy)
+                if (nModelID == (int)enumRoleSex.RoleSex_Boy)
                 {
 					if (CAppOSHelp.IsHighQuality())
 						LoadFromPrefab("Model/boy/boy", bAsynLoad);
 					else
 						LoadFromPrefab("Model/boy/Low/boy", bAsynLoad);
                 }
-                else if (nModelID == (int)enumRoleMode.Role_Girl)
+                else if (nModelID == (int)enumRoleSex.RoleSex_Girl)
                 {
                     if (CAppOSHelp.IsHighQuality())
 						LoadFromPrefab("Model/girl/girl", bAsynLoad);
@@ -907,13 +907,13 @@ namespace ZaldaDor.Framework.Scene{
 				        LoadFromPrefab("Model/Npc/" + s + "/Low/" + s, bAsynLoad);
                 }
                 IResourceManager.GetInstance().EndHighMode();
-                if (nModelID == (int)enumRoleMode.Role_Boy || nModelID == (int)enumRoleMode.Role_Girl)
+                if (nModelID == (int)enumRoleSex.RoleSex_Boy || nModelID == (int)enumRoleSex.RoleSex_Girl)
                 {
                     if (null == m_RoleFace)
                     {
                         m_RoleFace = new CRoleModelFace();
                     }
-                    m_RoleFace.SetRoleInfo(this, (nModelID == (int)enumRoleMode.Role_Boy) ? true : false);
+                    m_RoleFace.SetRoleInfo(this, (nModelID == (int)enumRoleSex.RoleSex_Boy) ? true : false);
                     m_RoleFace.EnableAutoCloseEyes(true, true);
                 }
                 else if (null != m_RoleFace)
@@ -1024,7 +1024,7 @@ namespace ZaldaDor.Framework.Scene{
             {
                 return;
             }
-            Camera camera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera camera = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null == camera)
             {
                 return;

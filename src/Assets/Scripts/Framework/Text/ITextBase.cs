@@ -77,7 +77,7 @@ namespace ZaldaDor.Framework
             return true;
         }
 
-        protected void PushTask(string configPath, int userData)
+        protected void PushTask(string configPath, int userData = 0)
         {
             if (CResourceAdapter.GetInstance().IfUsePkgSystem())
             {

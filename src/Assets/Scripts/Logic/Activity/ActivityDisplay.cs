@@ -33,7 +33,7 @@ namespace ZaldaDor.Logic
 		/// </summary>
 		static void _OnLevelUp()
 		{
-			Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
 			
 			if (null == uiCamera)
 			{
@@ -59,7 +59,7 @@ namespace ZaldaDor.Logic
 		#region public method
 		public static void DestroyAll()
 		{
-			Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
 			
 			if (uiCamera != null)
 			{

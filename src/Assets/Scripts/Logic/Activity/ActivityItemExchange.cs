@@ -37,7 +37,7 @@ namespace ZaldaDor.Logic
             return enumActivity.Activity_ItemExchange;
         }
 
-        protected override bool Deserial(ZaldaDor.Logic.CDataArray msg)
+        protected override bool Deserial(ZaldaDor.CDataArray msg)
         {
             if (null == msg)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZaldaDor.Framework.UI;
 using ZaldaDor.Framework.Misc;
 
 namespace ZaldaDor.Logic

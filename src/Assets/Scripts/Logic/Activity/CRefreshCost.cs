@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.UI;
 
 namespace ZaldaDor.Logic
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
-using ZaldaDor.Logic.UI.MsgTip;
 using ZaldaDor;
 
 

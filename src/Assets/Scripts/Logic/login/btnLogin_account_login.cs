@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Net;
-using ZaldaDor.Framework.Localisation;
 using ZaldaDor.Net.Protocol;
 using ZaldaDor.Framework.Thread;
 

@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using ZaldaDor;
-using ZaldaDor.EngineExtend;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Scene.Effect;
 using ZaldaDor.Framework.Thread;
 using System.Collections.Generic;
-using ZaldaDor.Framework.Log;
 
 public class uiLogin3DAvatar : MonoBehaviour
 {   

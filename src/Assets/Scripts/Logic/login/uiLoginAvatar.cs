@@ -3,11 +3,9 @@ using ZaldaDor;
 using ZaldaDor.Net.Protocol;
 using ZaldaDor.Net;
 using ZaldaDor.Framework;
-using ZaldaDor.Framework.Localisation;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Plugin;
 using ZaldaDor.Logic;
-using ZaldaDor.EngineExtend;
 
 public class uiLoginAvatar : MonoBehaviour {
     //角色名字
@@ -133,7 +131,7 @@ public class uiLoginAvatar : MonoBehaviour {
     //选择性别-更新
     void ChooseSex(bool bMale)
     {
-        int nSex = bMale ? (int)junSceneEnum.RoleSex.em_Male : (int)junSceneEnum.RoleSex.em_FeMale;
+        int nSex = bMale ? (int)enumRoleSex.RoleSex_Boy : (int)enumRoleSex.RoleSex_Girl;
         if (m_activeSex == nSex)//选中同样按钮
         {
             return;
@@ -149,7 +147,7 @@ public class uiLoginAvatar : MonoBehaviour {
         bool bActive = true;
         if (m_activeSex < 0)//性别未选择
         {
-            bActive = !CRandomRoleName.GetInstance().IsEmptyNameLib((int)junSceneEnum.RoleSex.em_Male) || !CRandomRoleName.GetInstance().IsEmptyNameLib((int)junSceneEnum.RoleSex.em_FeMale);
+            bActive = !CRandomRoleName.GetInstance().IsEmptyNameLib((int)enumRoleSex.RoleSex_Boy) || !CRandomRoleName.GetInstance().IsEmptyNameLib((int)enumRoleSex.RoleSex_Girl);
         }
         else
         {
@@ -168,7 +166,7 @@ public class uiLoginAvatar : MonoBehaviour {
         CMsgCreateRole msg = new CMsgCreateRole();
 
         // 性别
-        msg.Sex = (short)(bIsMale ? (int)junSceneEnum.RoleSex.em_Male : (int)junSceneEnum.RoleSex.em_FeMale);
+        msg.Sex = (short)(bIsMale ? (int)enumRoleSex.RoleSex_Boy : (int)enumRoleSex.RoleSex_Girl);
         // 名称
         msg.Name = name;
 

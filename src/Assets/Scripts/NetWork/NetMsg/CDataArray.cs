@@ -180,7 +180,7 @@ namespace ZaldaDor
 			return ( (CDataShort) m_dataList[ nIndex ] ).Data;
 		}
 
-		public int GetInt( int nIndex , int defaultVal )
+		public int GetInt( int nIndex = 0 , int defaultVal = 0 )
 		{
 			if( 0 > nIndex || GetCount() <= nIndex || ( ( IDataUnit )m_dataList[ nIndex ] ).GetUnitType() != ( int )emUnitType.UNIT_TYPE_DWORD ) return defaultVal;
 			return ( (CDataInt) m_dataList[ nIndex ] ).Data;
@@ -192,7 +192,7 @@ namespace ZaldaDor
 			return ( (CDataFloat) m_dataList[ nIndex ] ).Data;
 		}
 
-		public long GetLong( int nIndex , long defaultVal )
+		public long GetLong( int nIndex , long defaultVal = 0 )
 		{
 			if( 0 > nIndex || GetCount() <= nIndex || ( ( IDataUnit )m_dataList[ nIndex ] ).GetUnitType() != ( int )emUnitType.UNIT_TYPE_LONG ) return defaultVal;
 			return ( (CDataLong) m_dataList[ nIndex ] ).Data;
@@ -204,7 +204,7 @@ namespace ZaldaDor
 			return ( (CDataString) m_dataList[ nIndex ] ).Data;
 		}
 		
-		public string GetWideStr( int nIndex , string defaultVal )
+		public string GetWideStr( int nIndex , string defaultVal = "" )
 		{
 			if( 0 > nIndex || GetCount() <= nIndex || ( ( IDataUnit )m_dataList[ nIndex ] ).GetUnitType() != ( int )emUnitType.UNIT_TYPE_WIDESTR ) return defaultVal;
 			return ( (CDataWideStr) m_dataList[ nIndex ] ).Data;

@@ -45,7 +45,7 @@ namespace ZaldaDor.Net
 		public static void OnMusicSectionResult(CDataArray msg)
 		{
 			int iIndex = 0;
-			ZaldaDor.DanceMode.CDanceModeManager modeIns = ZaldaDor.DanceMode.CDanceModeManager.GetDanceModeIns();
+			ZaldaDor.DanceMode.CDanceMode modeIns = ZaldaDor.DanceMode.CDanceModeManager.GetDanceModeIns();
 			int iConstSectionID = modeIns.GetServerSectionIndex();
 			int iSectionID = modeIns.GetSectionIndex();
 			iConstSectionID += 1;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Lemon.Asset;
 
 // 成员列表ListCell
 public class uiMemberListCell : MonoBehaviour {

@@ -2,7 +2,6 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
-using ZaldaDor.Lemon.Asset;
 
 public class uiMyGuild : MonoBehaviour {
 

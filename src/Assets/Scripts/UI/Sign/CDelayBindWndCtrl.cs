@@ -4,7 +4,6 @@ using System.Xml;
 using System.IO;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Define;
 
 namespace ZaldaDor.Logic
 {
@@ -104,7 +103,7 @@ namespace ZaldaDor.Logic
                 return;
             }
 
-            Camera camera = IHelp.GetUICamera();
+            UnityEngine.Camera camera = IHelp.GetUICamera();
             if (null == camera)
             {
                 return;
@@ -568,7 +567,7 @@ namespace ZaldaDor.Logic
 
             if( false == newPageDescrip.m_bPopWnd )
             {
-                Camera cam = IHelp.GetUICamera();
+                UnityEngine.Camera cam = IHelp.GetUICamera();
                 if (null != cam)
                 {
                     cam.gameObject.SendMessage("ShowReturnBtn", newPageDescrip.m_ifNeedReturnBtn, SendMessageOptions.DontRequireReceiver);
@@ -607,7 +606,7 @@ namespace ZaldaDor.Logic
             CMiscHelp.SetActive(waitingPageObj, false);
 	    
 	    //notify the ui page has changed
-            Camera uiCamera = IHelp.GetUICamera();
+            UnityEngine.Camera uiCamera = IHelp.GetUICamera();
             if( null != uiCamera )
             {
                 uiCamera.transform.SendMessage("OnUIPageChanged", SendMessageOptions.DontRequireReceiver);
@@ -752,7 +751,7 @@ namespace ZaldaDor.Logic
 
         public override GameObject InitUI()
         {
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
             {
                 return null;
@@ -789,7 +788,7 @@ namespace ZaldaDor.Logic
 
         public override GameObject GetUI()
         {
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
             {
                 return null;

@@ -4,7 +4,6 @@ using ZaldaDor;
 using ZaldaDor.Logic;
 using System.Collections.Generic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Networks;
 
 public class uiActivityComulRecharge :uiActivityPage
 {

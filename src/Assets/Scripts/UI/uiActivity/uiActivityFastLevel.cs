@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZaldaDor.Framework.GameLogic;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework;
 using ZaldaDor;

@@ -181,6 +181,7 @@ namespace ZaldaDor.Net
 		enumNetStateInvalid = -1,
 		enumNetStateWaittingLink,
 		enumNetStateLinked,
+		enumNetStateLink = enumNetStateLinked,
 		enumNetStateWaittingRegisterAcc,
 		enumNetStateRegisterAccSuccess,
 		enumNetStateWaittingAcc,

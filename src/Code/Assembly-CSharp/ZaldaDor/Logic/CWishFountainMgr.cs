@@ -1,11 +1,8 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Landavel.Core;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.UI;
-using ZaldaDor.Network;
 
 namespace ZaldaDor.Logic
 {

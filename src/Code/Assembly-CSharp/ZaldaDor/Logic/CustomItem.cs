@@ -1,6 +1,4 @@
-using Landavel.Core;
 using ZaldaDor.Framework.Scene;
-using ZaldaDor.UserData;
 
 namespace ZaldaDor.Logic
 {

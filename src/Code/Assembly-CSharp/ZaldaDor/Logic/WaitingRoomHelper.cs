@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Landavel.Core;
 using ZaldaDor;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Environment;
-using ZaldaDor.UserData;
-using ZaldaDor.Network;
 
 namespace ZaldaDor.Logic
 {
@@ -40,7 +36,7 @@ namespace ZaldaDor.Logic
         {
             IsUIVisibleChanged = true;
 
-            Camera ui_camera = IHelp.GetUICamera();
+            UnityEngine.Camera ui_camera = IHelp.GetUICamera();
             Transform wnd_home_virtual = (null != ui_camera ? ui_camera.transform.FindChild("Wnd_WaitingRoom") : null);
             GameObject go_wnd_waitingroom = (null != wnd_home_virtual ? wnd_home_virtual.gameObject : null);
             if (null != go_wnd_waitingroom)
@@ -61,7 +57,7 @@ namespace ZaldaDor.Logic
 
         public static void SetMarryRoomUIVisible(bool bShow)
         {
-            Camera ui_camera = IHelp.GetUICamera();
+            UnityEngine.Camera ui_camera = IHelp.GetUICamera();
             Transform wnd_home_virtual = (null != ui_camera ? ui_camera.transform.FindChild("Wnd_WaittingMarriage") : null);
             GameObject go_wnd_waitingroom = (null != wnd_home_virtual ? wnd_home_virtual.gameObject : null);
             if (null != go_wnd_waitingroom)
@@ -83,7 +79,7 @@ namespace ZaldaDor.Logic
 
         public static void SetVisibleInvatie()
         {
-            Camera ui_camera = IHelp.GetUICamera();
+            UnityEngine.Camera ui_camera = IHelp.GetUICamera();
             Transform wnd_home_virtual = (null != ui_camera ? ui_camera.transform.FindChild("Wnd_WaitingRoom") : null);
             if (wnd_home_virtual == null)
                 return;
@@ -96,7 +92,7 @@ namespace ZaldaDor.Logic
 
         public static void SetVisibleViewCard()
         {
-            Camera ui_camera = IHelp.GetUICamera();
+            UnityEngine.Camera ui_camera = IHelp.GetUICamera();
             Transform wnd_home_virtual = (null != ui_camera ? ui_camera.transform.FindChild("SubWnd_ViewCard") : null);
             if (wnd_home_virtual == null)
                 return;
@@ -106,7 +102,7 @@ namespace ZaldaDor.Logic
 
         public static void SetBackGroundShow(bool isShow)
         {
-            Camera ui_camera = IHelp.GetUICamera();
+            UnityEngine.Camera ui_camera = IHelp.GetUICamera();
             Transform wnd_home_virtual = (null != ui_camera ? ui_camera.transform.FindChild("Wnd_WaitingRoom") : null);
             if (wnd_home_virtual == null)
                 return;
@@ -402,7 +398,7 @@ namespace ZaldaDor.Logic
             s_IsNeedRefreshTeamID = false;
             s_IsShowCurrentUI = true;
 
-            ISceneNetProperty rndSceneProperty = IHelp.GetSceneManager().GetSceneNetProperty();
+            CProperty rndSceneProperty = IHelp.GetSceneManager().GetSceneNetProperty();
             rndSceneProperty.RegisterWatchKey("RoomName", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             rndSceneProperty.RegisterWatchKey("RoomPwd", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             rndSceneProperty.RegisterWatchKey("MusicId", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
@@ -417,7 +413,7 @@ namespace ZaldaDor.Logic
             rndSceneProperty.RegisterWatchKey("WatchNum", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             rndSceneProperty.RegisterWatchKey("WatchNumMax", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
 
-            ISceneNetProperty currentRoleNetAttri = IHelp.GetMainRole().GetNetProperty();
+            CProperty currentRoleNetAttri = IHelp.GetMainRole().GetNetProperty();
             currentRoleNetAttri.RegisterWatchKey("RoomId", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             currentRoleNetAttri.RegisterWatchKey("IsRoomHost", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             currentRoleNetAttri.RegisterWatchKey("ReadyState", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
@@ -426,7 +422,7 @@ namespace ZaldaDor.Logic
 
         public static void StopWatchPropertyChange()
         {
-            ISceneNetProperty rndSceneProperty = IHelp.GetSceneManager().GetSceneNetProperty();
+            CProperty rndSceneProperty = IHelp.GetSceneManager().GetSceneNetProperty();
             rndSceneProperty.UnRegisterWatchKey("RoomName", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             rndSceneProperty.UnRegisterWatchKey("RoomPwd", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             rndSceneProperty.UnRegisterWatchKey("MusicId", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
@@ -441,7 +437,7 @@ namespace ZaldaDor.Logic
             rndSceneProperty.UnRegisterWatchKey("WatchNum", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             rndSceneProperty.UnRegisterWatchKey("WatchNumMax", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
 
-            ISceneNetProperty currentRoleNetAttri = IHelp.GetMainRole().GetNetProperty();
+            CProperty currentRoleNetAttri = IHelp.GetMainRole().GetNetProperty();
             currentRoleNetAttri.UnRegisterWatchKey("RoomId", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             currentRoleNetAttri.UnRegisterWatchKey("IsRoomHost", new CProperty.OnPropValChangedEnd(OnPropertyChanged));
             currentRoleNetAttri.UnRegisterWatchKey("ReadyState", new CProperty.OnPropValChangedEnd(OnPropertyChanged));

@@ -42,6 +42,7 @@ namespace ZaldaDor.DanceMode
     /// </summary>
     public enum enumClassicalKeyValue
     {
+        INITVAL = 0,
         UP = 1,
         LEFT = 2,
         DOWN = 3,
@@ -54,10 +55,13 @@ namespace ZaldaDor.DanceMode
     public enum enumJudgeResult
     {
         KEY_INIT = 0,
+        KEY_UNKOWN = KEY_INIT,
         KEY_MISS,
         KEY_HIT,
         KEY_COOL,
         KEY_PERFECT,
+        USE_PROP_BACK = KEY_HIT,        // miss saved by prop 10001
+        USE_PROP_COOL = KEY_PERFECT,    // cool raised by prop 10002
 
         KEY_MAX
     }

@@ -37,6 +37,8 @@ namespace ZaldaDor.Framework.Movie
         Trigger_None = -1,          // 没有触发
         Trigger_Prepare,            // 准备状态
         Trigger_BeatKey,            // 出数字状态
+        Trigger_Normal = Trigger_BeatKey,
+        Trigger_Special = Trigger_BeatKey,
         Trigger_Final,              // 触发特写状态
         Trigger_End                 // 特写结束
     }

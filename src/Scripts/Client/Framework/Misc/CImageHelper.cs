@@ -734,7 +734,7 @@ namespace ZaldaDor.Framework.Misc
                 return false;
             }
 
-            Camera cam = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera cam = CRoot.GetInstance().GetCamera().GetUICamera();
             DMUIContainer uiRoot = (null != cam ? cam.GetComponent<DMUIContainer>() : null);
             if (null == uiRoot)
             {
@@ -787,7 +787,7 @@ namespace ZaldaDor.Framework.Misc
                 return false;
             }
 
-            Camera cam = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera cam = CRoot.GetInstance().GetCamera().GetUICamera();
             DMUIContainer uiRoot = (null != cam ? cam.GetComponent<DMUIContainer>() : null);
             if (null == uiRoot)
             {

@@ -8,6 +8,7 @@ using ZaldaDor.Framework.Version;
 using ZaldaDor.Framework.Thread;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.IO;
+using ZaldaDor;
 
 public class CResourceWWW : MonoBehaviour
 {

@@ -206,7 +206,7 @@ public class uiFragmentCompose : MonoBehaviour {
 				CPropItem item = CPropManager.GetInstance ().GetPropItem (group.GetItemByIndex (i));
 
 				// 设置UI组件的数值
-				GameObject uiChild = this.m_BlueprintList.GetChild (i);
+				GameObject uiChild = this.m_BlueprintList.GetChild (i).gameObject;
 				uiBlueprintCell uiCell = uiChild.GetComponent<uiBlueprintCell> ();
 				uiCell.SetData (item);
 			}
@@ -223,7 +223,7 @@ public class uiFragmentCompose : MonoBehaviour {
 				CPropItem item = CPropManager.GetInstance ().GetPropItem (group.GetItemByIndex (i));
 				
 				// 设置UI组件的数值
-				GameObject uiChild = this.m_BlueprintList.GetChild (i);
+				GameObject uiChild = this.m_BlueprintList.GetChild (i).gameObject;
 				uiBlueprintCell uiCell = uiChild.GetComponent<uiBlueprintCell> ();
 				uiCell.SetData (item);
 			}

@@ -303,7 +303,7 @@ namespace ZaldaDor.Framework.Scene
         /// <returns>
         ///   播放成功或失败
         /// </returns>
-        public bool PlayAnimClip(AnimationClip clip, string name, float fSpeed, float fPlayTime, float fDelay, bool bHighPriority, float fadeInTime)
+        public bool PlayAnimClip(AnimationClip clip, string name, float fSpeed, float fPlayTime, float fDelay, bool bHighPriority, float fadeInTime = 0.0f)
         {
             if (null == clip)
             {

@@ -86,7 +86,7 @@ namespace ZaldaDor
         }
 
         // 使用 text helper
-        public void PushUseTextHelp(enumMsgBoxType type, string itemText, OnMsgBoxClkCallBack callBack, CDataArray userData)
+        public void PushUseTextHelp(enumMsgBoxType type, string itemText, OnMsgBoxClkCallBack callBack, CDataArray userData = null)
         {
             string text = CTextHelp.GetInstance().GetText(itemText);
             Push(type, text, callBack, userData);
@@ -98,7 +98,7 @@ namespace ZaldaDor
         }
 
         // Push MsgBox
-        public void Push(enumMsgBoxType type, string text, OnMsgBoxClkCallBack callBack, CDataArray userData)
+        public void Push(enumMsgBoxType type, string text, OnMsgBoxClkCallBack callBack, CDataArray userData = null)
         {
             Push(type, text, callBack, userData, enumMsgBoxCustomKey.MsgBoxKey_Count, -1);
         }
@@ -161,7 +161,7 @@ namespace ZaldaDor
             }
 
             //UI Camera Error
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
             {
                 return false;
@@ -231,7 +231,7 @@ namespace ZaldaDor
         public void CloseMsgBox()
         {
             //UI Camera Error
-            Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+            UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null == uiCamera)
             {
                 return;
@@ -275,7 +275,7 @@ namespace ZaldaDor
             if (bDestroyUI)
             {
                 //销毁WndMsgBox
-                Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
+                UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
                 Transform uiInstance = null != uiCamera ? uiCamera.transform.Find("WndMsgBox") : null;
                 if (null != uiInstance)
                 {

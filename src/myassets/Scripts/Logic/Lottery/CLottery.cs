@@ -56,6 +56,7 @@ namespace ZaldaDor.Logic
             enumLotteryState_WheelAnimRunning,
             enumLotteryState_WheelAnimEnd,
             enumLotteryState_Max,
+            enumLotteryState_None = enumLotteryState_Initial,
         }
 
         public class stAwardGetInfo

@@ -1,9 +1,7 @@
 using UnityEngine;
-using ZaldaDor.EngineExtend;
 using ZaldaDor;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Net;
-using ZaldaDor.Framework.Translate;
 using ZaldaDor.Framework.Plugin;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;

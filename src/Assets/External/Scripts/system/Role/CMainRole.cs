@@ -4,7 +4,6 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Logic.Base;
 
 
 

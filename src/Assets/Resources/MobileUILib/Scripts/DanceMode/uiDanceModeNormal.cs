@@ -4,12 +4,8 @@ using ZaldaDor.Framework;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Logic.GameLevel;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Framework.Net;
 using ZaldaDor.Framework.Task;
-using ZaldaDor.Framework.Effect;
-using ZaldaDor.Framework.Audio;
 
 public class uiDanceModeNormal : MonoBehaviour {
     public GameObject m_Stage0;

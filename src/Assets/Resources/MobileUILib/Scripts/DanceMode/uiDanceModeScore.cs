@@ -2,7 +2,6 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Framework.Net;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
 

@@ -2,9 +2,7 @@ using UnityEngine;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework;
-using ZaldaDor.Logic.GameLevel;
 using ZaldaDor.DanceMode;
-using ZaldaDor.Framework.Net;
 using ZaldaDor.Framework.Task;
 
 public class uiGiftEnough : MonoBehaviour {

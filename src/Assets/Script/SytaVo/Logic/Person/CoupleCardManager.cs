@@ -1,4 +1,5 @@
 using ZaldaDor.Framework.Misc;
+using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Net;
 using UnityEngine;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ZaldaDor.Framework;
-using ZaldaDor.Framework.SceneEvent;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Scene;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Log;
-using ZaldaDor.Framework.Sound;
 
 namespace ZaldaDor.DanceMode
 {
@@ -477,7 +474,7 @@ namespace ZaldaDor.DanceMode
 
             piRole.Update(0.0005f);
 
-            Camera activeCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera activeCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null != activeCamera)
             {
                 activeCamera.transform.position = piRole.GetTransform().position +
@@ -499,7 +496,7 @@ namespace ZaldaDor.DanceMode
 
         private void OnCameraMoving(bool firstCall, float fTimeDelta, int userData)
         {
-            Camera activeCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
+            UnityEngine.Camera activeCamera = CRoot.GetInstance().GetCamera().GetActiveCamera();
             if (null != activeCamera)
             {
                 activeCamera.transform.position = m_cameraPos +

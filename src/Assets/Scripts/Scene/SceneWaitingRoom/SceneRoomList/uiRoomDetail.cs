@@ -62,7 +62,7 @@ public class uiRoomDetail : MonoBehaviour
         SetRoomNumber(detail.nRoomId);
         SetRoomState(detail.nRoomState);
 
-        WaitingRoomHelper.SetMusicInfo(m_uiMusicName, detail.nRandomRange, detail.nMusicId, detail.nMusicLevel, (DanceMode.ENUM_KEY_MODE)detail.nKeyMode);
+        WaitingRoomHelper.SetMusicInfo(m_uiMusicName, detail.nRandomRange, detail.nMusicId, detail.nMusicLevel, (ZaldaDor.DanceMode.ENUM_KEY_MODE)detail.nKeyMode);
 
         SetMembersInfo(detail.arrInfo);
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ProtoBuf;
 using ZaldaDor;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;

@@ -24,7 +24,8 @@ namespace ZaldaDor.Net.Protocol
 		CLIENT_ENTRY_MARRYROOM,
 		CLIENT_Check_Name = 21,
 		CLIENT_LOGIN_GUEST,
-		CLIENT_MSG_MAX
+		CLIENT_MSG_MAX,
+		CLIENT_LOGIN_DRAROLIX = CLIENT_LOGIN_DSKY,	// the platform login (13)
 	}
 	public enum enumS2C : short
 	{

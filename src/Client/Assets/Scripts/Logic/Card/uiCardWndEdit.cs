@@ -2,7 +2,6 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Logic.Chat;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.IO;
 using ZaldaDor.Framework.Plugin;

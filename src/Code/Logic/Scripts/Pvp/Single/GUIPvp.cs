@@ -4,7 +4,6 @@ using ZaldaDor.Logic;
 using ZaldaDor.Framework;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor;
-using ZaldaDor.Framework.ConstFilePath;
 
 public class ScenePersonalWndPVE : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZaldaDor.Framework;
-using ZaldaDor.Framework.Message;
 
 namespace ZaldaDor.Logic
 {

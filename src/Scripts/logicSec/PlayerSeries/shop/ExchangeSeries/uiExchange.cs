@@ -3,16 +3,8 @@ using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Audio;
-using ZaldaDor.Framework.Module;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Command;
-using ZaldaDor.Framework.NetWork;
-using ZaldaDor.Framework.GameWorld;
-using ZaldaDor.Framework.World3D;
-using ZaldaDor.Framework.Effector;
 using ZaldaDor.Net;
-using ZaldaDor.Data;
 
 public class uiExchange : MonoBehaviour
 {

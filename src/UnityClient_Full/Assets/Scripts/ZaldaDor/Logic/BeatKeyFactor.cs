@@ -9,6 +9,7 @@ namespace ZaldaDor.Logic
 {
     public abstract class IBeatKeyFactor
     {
+        public enum eFactorType { FactorType_BeatKeyResult = enumBeatKeyFactorType.TYPE_RESULT }
         public abstract bool Pass();
         //目前是否已经达到了
         public abstract bool IsAlreadyPass();

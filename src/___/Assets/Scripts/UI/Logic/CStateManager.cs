@@ -34,7 +34,7 @@ namespace ZaldaDor.Logic
             return state;
         }
 
-        public bool ChangeMainRoleState(int state, int op, ChangeStateCallback callback, ZaldaDor.CDataArray data)
+        public bool ChangeMainRoleState(int state, int op, ChangeStateCallback callback = null, ZaldaDor.CDataArray data = null)
         {
             // busy state. not accept the client require
             if (m_bWaitResult)
@@ -46,7 +46,7 @@ namespace ZaldaDor.Logic
             m_callback = callback;
             m_bWaitResult = true;
 
-            ZaldaDor.CTimerManager.GetInstance().CreateTimer(OVERTIME, ChangeOverTimeCallback, 1);
+            ZaldaDor.Logic.CTimerManager.GetInstance().CreateTimer(OVERTIME, ChangeOverTimeCallback, 1);
 
             ZaldaDor.CDataArray dataArr = new ZaldaDor.CDataArray();
             dataArr.Push((int)ZaldaDor.Net.opID.ChangeStateReqID);

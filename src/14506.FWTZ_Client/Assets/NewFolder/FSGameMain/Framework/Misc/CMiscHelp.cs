@@ -177,7 +177,7 @@ namespace ZaldaDor.Framework.Misc
 		/// <summary>
 		/// Get float value of from Xml File
 		/// </summary>
-		public static float GetXmlElemFloat(XmlElement elemNode, string key, float fDefault)
+		public static float GetXmlElemFloat(XmlElement elemNode, string key, float fDefault = 0.0f)
 		{
 			if (null == elemNode || null == key)
 			{
@@ -197,7 +197,7 @@ namespace ZaldaDor.Framework.Misc
 		/// <summary>
 		/// Get int value of from Xml File
 		/// </summary>
-		public static int GetXmlElemInt(XmlElement elemNode, string key, int nDefault)
+		public static int GetXmlElemInt(XmlElement elemNode, string key, int nDefault = 0)
 		{
 			if (null == elemNode)
 			{
@@ -217,7 +217,7 @@ namespace ZaldaDor.Framework.Misc
 		/// <summary>
 		/// Get long value of from Xml File
 		/// </summary>
-		public static long GetXmlElemLong(XmlElement elemNode, string key, long lDefault)
+		public static long GetXmlElemLong(XmlElement elemNode, string key, long lDefault = 0)
 		{
 			if (null == elemNode)
 			{
@@ -891,7 +891,7 @@ namespace ZaldaDor.Framework.Misc
 			Transform parValue = trans;
 			while (null != parValue)
 			{
-				Camera cam = parValue.GetComponent<Camera>();
+				UnityEngine.Camera cam = parValue.GetComponent<UnityEngine.Camera>();
 				if (null != cam)
 				{
 					break;
@@ -907,7 +907,7 @@ namespace ZaldaDor.Framework.Misc
 		/// <summary>
 		/// Set active or not
 		/// </summary>
-		public static void SetActive(GameObject obj, bool bActive)
+		public static void SetActive(GameObject obj, bool bActive = true)
 		{
 			if (null != obj)
 			{
@@ -931,7 +931,7 @@ namespace ZaldaDor.Framework.Misc
 		/// </summary>
 		public static Transform FindTransFromUICamera(string name)
 		{
-			Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
 			if (null == uiCam)
 			{
 				return null;
@@ -1003,7 +1003,7 @@ namespace ZaldaDor.Framework.Misc
 		/// </summary>
 		public static string FindTransNameFromUICamera(Transform trans)
 		{
-			Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
+			UnityEngine.Camera uiCam = CRoot.GetInstance().GetCamera().GetUICamera();
 			if (null == uiCam)
 			{
 				return null;
@@ -1499,7 +1499,7 @@ namespace ZaldaDor.Framework.Misc
 		/// <summary>
 		/// Init location - Please reset position if in sub page, you know ?
 		/// </summary>
-		public static void InitAvatarLocation(ISceneRole destRole)
+		public static void InitAvatarLocation(ISceneRole destRole = null)
 		{
 			if (null == destRole)
 			{
@@ -1520,7 +1520,7 @@ namespace ZaldaDor.Framework.Misc
 		{
 			shopModel.GetInstance().SetAvatarEnable(bShow);
 			
-			Camera uiCamera = IHelp.GetUICamera();
+			UnityEngine.Camera uiCamera = IHelp.GetUICamera();
 			Transform uiCenter = null != uiCamera ? uiCamera.transform.FindChild("AvatarCenter") : null;
 			if (null != uiCenter)
 			{
@@ -1567,7 +1567,7 @@ namespace ZaldaDor.Framework.Misc
 		/// <summary>
 		/// Show hint
 		/// </summary>
-		public static void ShowMessageHint(string hintTextID, bool bShowAtOnce)
+		public static void ShowMessageHint(string hintTextID, bool bShowAtOnce = true)
 		{
 			if (string.IsNullOrEmpty(hintTextID))
 			{

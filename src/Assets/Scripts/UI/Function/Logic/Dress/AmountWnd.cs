@@ -1,6 +1,5 @@
 using ZaldaDor;
 using UnityEngine;
-using ZaldaDor.Config;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;

@@ -1,5 +1,4 @@
 using ZaldaDor;
-using ZaldaDor.Config;
 using ZaldaDor.Framework.Resource;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Logic;

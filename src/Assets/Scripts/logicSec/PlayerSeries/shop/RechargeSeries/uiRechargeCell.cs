@@ -4,14 +4,7 @@ using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Net;
 using ZaldaDor.Framework.Misc;
-using ZaldaDor.Framework.Audio;
-using ZaldaDor.Framework.Module;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Framework.Command;
-using ZaldaDor.Framework.NetWork;
-using ZaldaDor.Framework.GameWorld;
-using ZaldaDor.Framework.World3D;
-using ZaldaDor.Framework.Effector;
 
 public class uiRechargeCell : MonoBehaviour
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CoreDataTable;
 using UnityEngine;
-using CoreCommonlyDefine;
 
 //关联对象触发，一般是界面打开时的触发
 public class UserGuideCheckStep : MonoBehaviour

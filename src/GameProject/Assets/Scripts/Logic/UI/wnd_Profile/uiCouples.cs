@@ -3,7 +3,6 @@ using System.Collections;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor;
 using System;
-using DMSOA;
 using ZaldaDor.Framework;
 using ZaldaDor.Logic;
 

@@ -163,7 +163,7 @@ public class CLoadingWatch : MonoBehaviour
 				for (int i = 0; i < m_NotFullDownWidgets.Length; ++i)
 					CMiscHelp.SetActive(this.m_NotFullDownWidgets[i], idx == i ? true : false);
 			}
-			m_LBTips.text = CLoadingTipsHelp.GetInstance().GetTip();
+			m_LBTips.text = CLoadingTipManager.GetInstance().GetTip();
 		}
 	}
 
@@ -196,7 +196,7 @@ public class CLoadingWatch : MonoBehaviour
 			else
 			{
 				this.m_bFullDownloadMode = false;
-				m_LBTips.text = CLoadingTipsHelp.GetInstance().GetTip();
+				m_LBTips.text = CLoadingTipManager.GetInstance().GetTip();
 			}
 		}
 

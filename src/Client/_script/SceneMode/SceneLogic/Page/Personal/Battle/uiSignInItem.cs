@@ -126,8 +126,8 @@ public class uiSignInItem : MonoBehaviour
         Texture2D texture = (Texture2D)obj;
         ///设置物品的图标
         m_icon.mainTexture = texture;
-        Vector3 angle = new Vector3(0, 0, 0);
-        m_icon.transform.localEulerAngles = angle;
+        Vector3 euler = new Vector3(0, 0, 0);
+        m_icon.transform.localEulerAngles = euler;
         m_icon.gameObject.SetActive(true);
 
         return true;

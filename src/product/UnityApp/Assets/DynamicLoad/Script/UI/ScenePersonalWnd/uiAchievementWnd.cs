@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Network.Message;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
 

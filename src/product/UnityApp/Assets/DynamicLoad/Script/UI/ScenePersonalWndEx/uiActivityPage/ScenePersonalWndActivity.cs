@@ -3,8 +3,6 @@ using System;
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Framework.Timer;
-using ZaldaDor.Network.Message;
 using ZaldaDor.Framework.Misc;
 #endregion
 

@@ -2,7 +2,6 @@
 using UnityEngine;
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Network.Message;
 using ZaldaDor.Framework.Resource;
 #endregion
 

@@ -1,7 +1,6 @@
 #region 引用命名空间
 using ZaldaDor;
 using ZaldaDor.Logic;
-using ZaldaDor.Network.Message;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
 #endregion

@@ -4,7 +4,6 @@ using ZaldaDor;
 using ZaldaDor.Logic;
 using ZaldaDor.Framework.Misc;
 using ZaldaDor.Framework.Resource;
-using ZaldaDor.Network.Message;
 #endregion
 
 

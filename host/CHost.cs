@@ -1,0 +1,112 @@
+// The start of ZaldaDor: a small console program doing the Unity player's part. It sets the engine
+// stand-in going, builds the "start" scene, runs frames, builds each scene the code loads (CSceneTable),
+// prints the log, and delivers typed lines to named GameObjects as NGUI delivers a touch.
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using UnityEngine;
+
+namespace ZaldaDor.Host
+{
+    public class CHost
+    {
+        public const float FRAME_TIME = 1.0f / 30.0f;
+
+        private ConcurrentQueue<string> m_InputLines = new ConcurrentQueue<string>();
+        private int m_nFrame = 0;
+
+        public CHost()
+        {
+            UnityPlayer.OnLoadLevel = CSceneTable.Build;
+        }
+
+        // 从 start 场景开始
+        public void Start()
+        {
+            Application.LoadLevel("start");
+            UnityPlayer.Frame(0.0f);
+        }
+
+        public int GetFrameCount()
+        {
+            return m_nFrame;
+        }
+
+        public void RunFrames(int nCount)
+        {
+            for (int i = 0; i < nCount; ++i)
+            {
+                string line;
+                while (m_InputLines.TryDequeue(out line))
+                {
+                    Deliver(line);
+                }
+                UnityPlayer.Frame(FRAME_TIME);
+                ++m_nFrame;
+            }
+        }
+
+        public void PushLine(string line)
+        {
+            m_InputLines.Enqueue(line);
+        }
+
+        // 一行: "对象名 方法 [参数]"，如 NGUI 把点击送到按钮的处理函数
+        public bool Deliver(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                return false;
+            }
+            string[] parts = line.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            GameObject target = GameObject.Find(parts[0]);
+            if (null == target || parts.Length < 2)
+            {
+                Debug.LogWarning("host: no GameObject '" + parts[0] + "' or no method in: " + line);
+                return false;
+            }
+            Debug.Log("host: " + line);
+            if (parts.Length > 2)
+            {
+                target.SendMessage(parts[1], parts[2], SendMessageOptions.RequireReceiver);
+            }
+            else
+            {
+                target.SendMessage(parts[1], SendMessageOptions.RequireReceiver);
+            }
+            return true;
+        }
+
+        public static int Main(string[] args)
+        {
+            int nFrameLimit = -1;
+            for (int i = 0; i < args.Length; ++i)
+            {
+                if (args[i] == "--frames" && i + 1 < args.Length)
+                {
+                    nFrameLimit = int.Parse(args[++i]);
+                }
+            }
+            CHost host = new CHost();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while (null != (line = Console.ReadLine()))
+                {
+                    host.PushLine(line);
+                }
+            });
+            reader.IsBackground = true;
+            reader.Start();
+
+            host.Start();
+            while (nFrameLimit < 0 || host.GetFrameCount() < nFrameLimit)
+            {
+                host.RunFrames(1);
+                Thread.Sleep((int)(FRAME_TIME * 1000));
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for UnityEngine's Resources and TextAsset: Load reads a file under UnityPlayer.ResourcesRoot by
+// its path without extension (any extension; names compared ignoring case) and gives it as a TextAsset.
+// A path with no file gives null, as in Unity; there are no prefabs or art files, so those loads give null.
+using System;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public byte[] bytes { get; }
+        internal TextAsset(byte[] bytes) { this.bytes = bytes; }
+        public string text => new StreamReader(new MemoryStream(bytes), Encoding.UTF8, true).ReadToEnd();
+    }
+
+    public static class Resources
+    {
+        static string s_found;
+
+        // UnityPlayer.ResourcesRoot, else the first src/Assets/Resources above the program's folder.
+        internal static string Root
+        {
+            get
+            {
+                if (UnityPlayer.ResourcesRoot != null) return UnityPlayer.ResourcesRoot;
+                for (string d = AppContext.BaseDirectory; s_found == null && d != null; d = Path.GetDirectoryName(d))
+                    if (Directory.Exists(Path.Combine(d, "src", "Assets", "Resources"))) s_found = Path.Combine(d, "src", "Assets", "Resources");
+                return s_found ?? Path.Combine(AppContext.BaseDirectory, "Resources");
+            }
+        }
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string dir = Root;
+            string[] parts = path.Replace('\\', '/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < parts.Length - 1 && dir != null; i++) dir = Match(Directory.Exists(dir) ? Directory.GetDirectories(dir) : new string[0], parts[i], false);
+            if (dir == null || parts.Length == 0 || !Directory.Exists(dir)) return null;
+            string file = Match(Directory.GetFiles(dir), parts[parts.Length - 1], true);
+            if (file == null) return null;
+            var asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        static string Match(string[] entries, string name, bool stripExtension)
+        {
+            Array.Sort(entries, StringComparer.Ordinal);
+            foreach (string e in entries)
+            {
+                if (e.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                string n = stripExtension ? Path.GetFileNameWithoutExtension(e) : Path.GetFileName(e);
+                if (string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) return e;
+            }
+            return null;
+        }
+
+        // The asset is freed: the loaded object counts as destroyed; a later Load reads the file again.
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            if ((object)assetToUnload != null) assetToUnload.m_destroyed = true;
+        }
+
+        // Nothing is held besides what the scripts reference, so this is done at once.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            GC.Collect();
+            return new AsyncOperation { isDone = true, progress = 1f };
+        }
+    }
+}
