@@ -13,6 +13,7 @@ namespace UnityEngine
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
         internal bool m_keepOnLoad;
+        internal bool m_asset;      // part of a prefab: kept out of the scene, its scripts asleep
         public int layer;
         public Transform transform { get; }
 
@@ -23,7 +24,8 @@ namespace UnityEngine
             transform = new Transform();
             transform.m_gameObject = this;
             m_components.Add(transform);
-            UnityPlayer.s_objects.Add(this);
+            m_asset = UnityPlayer.s_buildingPrefab;
+            if (!m_asset) UnityPlayer.s_objects.Add(this);
         }
 
         public GameObject gameObject => this;
@@ -62,7 +64,7 @@ namespace UnityEngine
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = Attach(type);
-            if (c is MonoBehaviour mb && activeInHierarchy) UnityPlayer.Awaken(mb);
+            if (c is MonoBehaviour mb && activeInHierarchy && !m_asset) UnityPlayer.Awaken(mb);
             return c;
         }
 
@@ -71,7 +73,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             m_components.Add(c);
-            if (c is MonoBehaviour mb) UnityPlayer.s_scripts.Add(mb);
+            if (c is MonoBehaviour mb && !m_asset) UnityPlayer.s_scripts.Add(mb);
             return c;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Resources and TextAsset: Load reads a file under UnityPlayer.ResourcesRoot by
 // its path without extension (any extension; names compared ignoring case) and gives it as a TextAsset.
-// A path with no file gives null, as in Unity; there are no prefabs or art files, so those loads give null.
+// A path with no file gives the prefab the host builds for it (UnityPlayer.OnLoadPrefab), else null, as
+// in Unity for a missing asset; there are no art files.
 using System;
 using System.IO;
 using System.Text;
@@ -37,9 +38,12 @@ namespace UnityEngine
             string dir = Root;
             string[] parts = path.Replace('\\', '/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < parts.Length - 1 && dir != null; i++) dir = Match(Directory.Exists(dir) ? Directory.GetDirectories(dir) : new string[0], parts[i], false);
-            if (dir == null || parts.Length == 0 || !Directory.Exists(dir)) return null;
-            string file = Match(Directory.GetFiles(dir), parts[parts.Length - 1], true);
-            if (file == null) return null;
+            string file = dir == null || parts.Length == 0 || !Directory.Exists(dir) ? null : Match(Directory.GetFiles(dir), parts[parts.Length - 1], true);
+            if (file == null)
+            {
+                GameObject prefab = UnityPlayer.LoadPrefab(path);
+                return systemTypeInstance.IsInstanceOfType(prefab) ? prefab : null;
+            }
             var asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
             return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
         }

@@ -16,6 +16,23 @@ namespace UnityEngine
         public static string PersistentDataPath;                  // Application.persistentDataPath; if null a folder under the temp dir
         public static Action<string> OnLoadLevel;                 // builds a scene's root objects, after the old scene's are destroyed
         public static Action<string> LogSink = Console.WriteLine; // where Debug.Log* lines go
+        public static Func<string, GameObject> OnLoadPrefab;      // builds the prefab at a Resources path that has no file (null: none)
+
+        internal static bool s_buildingPrefab;
+        static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+
+        // A prefab is built once by the host, out of the scene, and then only cloned by Instantiate.
+        internal static GameObject LoadPrefab(string path)
+        {
+            GameObject prefab;
+            if (s_prefabs.TryGetValue(path, out prefab)) return prefab;
+            if (OnLoadPrefab == null) return null;
+            s_buildingPrefab = true;
+            try { prefab = OnLoadPrefab(path); }
+            finally { s_buildingPrefab = false; }
+            s_prefabs[path] = prefab;
+            return prefab;
+        }
 
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> s_scripts = new List<MonoBehaviour>();

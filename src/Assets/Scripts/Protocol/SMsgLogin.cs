@@ -237,7 +237,7 @@ namespace ZaldaDor.Net.Protocol
 
         public override void Deserial(byte[] buffer, int nStart, int len)
         {
-            int nPropBufLen = len;
+            int nPropBufLen = len - nStart;
             if (0 < nPropBufLen)
             {
                 m_PropBuf = new byte[nPropBufLen];
@@ -277,7 +277,7 @@ namespace ZaldaDor.Net.Protocol
             Help.Pop(buffer, ref nStart, ref nType);
             Help.Pop(buffer, ref nStart, ref nModelId);
 
-            int nPropBufLen = len - (nStart - _oldNstart);
+            int nPropBufLen = len - nStart;
             if (0 < nPropBufLen)
             {
                 m_PropBuf = new byte[nPropBufLen];
@@ -331,7 +331,7 @@ namespace ZaldaDor.Net.Protocol
             int _oldNstart = nStart;
             Help.Pop(buffer, ref nStart, ref ObjectId);
 
-            int nPropBufLen = len - (nStart - _oldNstart);
+            int nPropBufLen = len - nStart;
             if (0 < nPropBufLen)
             {
                 m_PropBuf = new byte[nPropBufLen];

@@ -23,7 +23,7 @@ namespace ZaldaDor.Net.Protocol
 
             Help.Pop(buffer, ref nStart, ref m_nItemServerID);
 
-            int nPropBufLen = len - (nStart - _oldNstart);
+            int nPropBufLen = len - nStart;
             if (0 < nPropBufLen)
             {
                 m_PropBuf = new byte[nPropBufLen];
