@@ -18,6 +18,7 @@ namespace ZaldaDor.Host
         public CHost()
         {
             UnityPlayer.OnLoadLevel = CSceneTable.Build;
+            UnityPlayer.OnLoadPrefab = CSceneTable.BuildPrefab;
         }
 
         // 从 start 场景开始

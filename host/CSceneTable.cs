@@ -1,18 +1,26 @@
 // The scenes of ZaldaDor, as the host builds them: no scene files exist, so each scene's root objects
 // and the scripts on them are read off the code (the names it passes to GameObject.Find and the
-// components it then asks for).
+// components it then asks for). The prefabs that the code loads by path are built the same way.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace ZaldaDor.Host
 {
-    public static class CSceneTable
+    public static partial class CSceneTable
     {
-        private static Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>()
+        private static Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
+        private static Dictionary<string, Func<GameObject>> s_Prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+
+        static CSceneTable()
         {
-            { "start", BuildStart },
-        };
+            s_Scenes["start"] = BuildStart;
+            AddLoginScenes();
+            AddLobbyScenes();
+        }
+
+        static partial void AddLoginScenes();
+        static partial void AddLobbyScenes();
 
         public static void Build(string sceneName)
         {
@@ -22,6 +30,12 @@ namespace ZaldaDor.Host
             {
                 build();
             }
+        }
+
+        public static GameObject BuildPrefab(string path)
+        {
+            Func<GameObject> build;
+            return s_Prefabs.TryGetValue(path, out build) ? build() : null;
         }
 
         // 启动场景: 版本检查、自动更新、公告与服务器列表

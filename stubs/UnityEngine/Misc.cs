@@ -1,5 +1,4 @@
-// Stand-in for small UnityEngine pieces the scripts name: the field and component attributes,
-// AndroidJavaClass (nothing is on the other side: calls do nothing and give default values), Handheld,
+// Stand-in for small UnityEngine pieces the scripts name: the field and component attributes, Handheld,
 // and the immediate-mode GUI bits (no pointer, nothing is pressed; no clipboard text to paste).
 using System;
 
@@ -14,13 +13,6 @@ namespace UnityEngine
     {
         internal readonly Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-    }
-
-    public class AndroidJavaClass
-    {
-        public AndroidJavaClass(string className) { }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => default(T);
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
