@@ -1,6 +1,8 @@
 // The start of ZaldaDor: a small console program doing the Unity player's part. It sets the engine
 // stand-in going, builds the "start" scene, runs frames, builds each scene the code loads (CSceneTable),
-// prints the log, and delivers typed lines to named GameObjects as NGUI delivers a touch.
+// prints the log, and delivers typed lines to named GameObjects as NGUI delivers a touch (or typed text,
+// "OBJECT OnInput TEXT", to an input field). `--frames N` stops after N frames; `--data DIR` is the
+// player's persistent data folder (the account file, downloads, the log file).
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -14,6 +16,9 @@ namespace ZaldaDor.Host
 
         private ConcurrentQueue<string> m_InputLines = new ConcurrentQueue<string>();
         private int m_nFrame = 0;
+        private UnityEngine.Object m_ShownMsgBox = null;
+        private UnityEngine.Object m_ShownHint = null;
+        private string m_ShownHintText = null;
 
         public CHost()
         {
@@ -44,6 +49,27 @@ namespace ZaldaDor.Host
                 }
                 UnityPlayer.Frame(FRAME_TIME);
                 ++m_nFrame;
+                PrintScreen();
+            }
+        }
+
+        // 没有画面: 新出现的消息框与提示条, 把它们的文字打印出来
+        private void PrintScreen()
+        {
+            GameObject box = GameObject.Find("WndMsgBox");
+            uiMessageBox msgBox = null != box ? box.GetComponent<uiMessageBox>() : null;
+            if (null != msgBox && msgBox != m_ShownMsgBox)
+            {
+                m_ShownMsgBox = msgBox;
+                Debug.Log("screen: message box [" + msgBox.m_LabelTitle.text + "] " + msgBox.m_LabelText.text + " (BtnMsgOK OnClick / BtnMsgCancel OnClick)");
+            }
+            GameObject hint = GameObject.Find("WndMsgHint");
+            uiMessageHint msgHint = null != hint ? hint.GetComponent<uiMessageHint>() : null;
+            if (null != msgHint && (msgHint != m_ShownHint || msgHint.m_labelText.text != m_ShownHintText) && !string.IsNullOrEmpty(msgHint.m_labelText.text))
+            {
+                m_ShownHint = msgHint;
+                m_ShownHintText = msgHint.m_labelText.text;
+                Debug.Log("screen: hint " + msgHint.m_labelText.text);
             }
         }
 
@@ -68,7 +94,13 @@ namespace ZaldaDor.Host
                 return false;
             }
             Debug.Log("host: " + line);
-            if (parts.Length > 2)
+            UIInput input = target.GetComponent<UIInput>();
+            if ("OnInput" == parts[1] && null != input)
+            {
+                // NGUI 的 UICamera 把键入的文字交给选中的输入框
+                input.text = parts.Length > 2 ? parts[2] : string.Empty;
+            }
+            else if (parts.Length > 2)
             {
                 target.SendMessage(parts[1], parts[2], SendMessageOptions.RequireReceiver);
             }
@@ -87,6 +119,10 @@ namespace ZaldaDor.Host
                 if (args[i] == "--frames" && i + 1 < args.Length)
                 {
                     nFrameLimit = int.Parse(args[++i]);
+                }
+                else if (args[i] == "--data" && i + 1 < args.Length)
+                {
+                    UnityPlayer.PersistentDataPath = args[++i];
                 }
             }
             CHost host = new CHost();
