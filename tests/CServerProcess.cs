@@ -11,7 +11,11 @@ namespace ZaldaDor.Tests
         private Process m_Process;
         private ManualResetEventSlim m_Ready = new ManualResetEventSlim(false);
 
-        public CServerProcess(params string[] args)
+        public CServerProcess() : this(new string[0])
+        {
+        }
+
+        protected CServerProcess(string[] args)
         {
             string dir = AppContext.BaseDirectory;
             string config = dir.Contains("/Release/") ? "Release" : "Debug";
@@ -24,6 +28,8 @@ namespace ZaldaDor.Tests
             info.ArgumentList.Add(dll);
             info.ArgumentList.Add("--data");
             info.ArgumentList.Add(Path.Combine(Path.GetTempPath(), "zaldador-server-" + Guid.NewGuid().ToString("N")));
+            info.ArgumentList.Add("--parent");
+            info.ArgumentList.Add(Environment.ProcessId.ToString());
             foreach (string arg in args)
             {
                 info.ArgumentList.Add(arg);

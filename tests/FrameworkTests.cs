@@ -122,28 +122,23 @@ namespace ZaldaDor.Tests
         public void VersionDatabaseMergesServerVersionsAndListsWhatToLoad()
         {
             CVersionDB db = CVersionDB.GetInstance();
-            int start = db.GetLocalDBVersion();
-            CVersionManager mgr = CVersionManager.GetInstance();
-
-            string path = mgr.PopTaskPath();
-            Assert.Equal((start + 1) + "/version.db", path);
-            Assert.Equal(string.Empty, mgr.PopTaskPath());
-            WriteServerDB("DBTemp" + (start + 1) + ".db", start + 1, ("sound/00002", start + 1, 10), ("ui/logo", start + 1, 4));
-            mgr.PushTaskResult("DBTemp" + (start + 1) + ".db");
-            Assert.False(mgr.IfDone());
-            Assert.Equal(start + 1, db.GetLocalDBVersion());
-            Assert.False(CIOVar.IsFileExist("DBTemp" + (start + 1) + ".db"));
+            int ver = db.GetLocalDBVersion() + 1;
+            string file = "DBTemp" + ver + ".db";
+            WriteServerDB(file, ver, ("sound/00002", ver, 10), ("ui/logo", ver, 4));
+            Assert.True(db.MergeDB(file, ver));
+            Assert.Equal(ver, db.GetLocalDBVersion());
 
             Assert.Contains(db.GetNeedLoadResourceArray(), r => r.m_strFilePath == "sound/00002" && r.m_nFileSize == 10);
-            db.SetResInfo("sound/00002", start + 1);
+            db.SetResInfo("sound/00002", ver);
             Assert.DoesNotContain(db.GetNeedLoadResourceArray(), r => r.m_strFilePath == "sound/00002");
-            Assert.Equal(start + 1, db.GetResInfo("sound/00002").m_nLocalVersion);
-            Assert.Contains(db.GetDoneResourceArray(), r => r.m_nRemoteVersion == start + 1);
+            Assert.Equal(ver, db.GetResInfo("sound/00002").m_nLocalVersion);
+            Assert.Contains(db.GetDoneResourceArray(), r => r.m_nLocalVersion == ver && r.m_nRemoteVersion == ver);
+            Assert.Contains(db.GetNeedLoadResourceArray(), r => r.m_strFilePath == "ui/logo");
 
-            // 没有更新的版本库: 更新结束
-            Assert.Equal((start + 2) + "/version.db", mgr.PopTaskPath());
-            mgr.PushTaskResult(string.Empty);
-            Assert.True(mgr.IfDone());
+            // 损坏的版本库: 合并失败, 本地版本不变
+            File.WriteAllText(CIOVar.GetFullPath("DBTemp" + (ver + 1) + ".db"), "not a database");
+            Assert.False(db.MergeDB("DBTemp" + (ver + 1) + ".db", ver + 1));
+            Assert.Equal(ver, db.GetLocalDBVersion());
         }
     }
 }

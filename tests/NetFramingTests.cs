@@ -64,6 +64,8 @@ namespace ZaldaDor.Tests
 
             // 两帧连在一起, 一字节一字节地收到
             CNetService service = CRoot.GetInstance().GetNetService();
+            CRoot.GetInstance().GetNetControl().Close();
+            service.OnUpdate();     // 断开: 先处理连接状态的变化, 清掉未分发的报文
             CListener listener = new CListener();
             service.RegisterListener(listener);
             CNetReceiver receiver = new CNetReceiver();

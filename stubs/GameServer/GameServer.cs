@@ -8,6 +8,7 @@
 namespace ZaldaDor.GameServer
 {
     using System;
+using System.Diagnostics;
     using System.Collections.Generic;
     using System.IO;
     using System.Net;
@@ -90,8 +91,9 @@ namespace ZaldaDor.GameServer
                     case "--key": key = val; break;
                     case "--activation": s_Activation = val; break;
                     case "--notice": CWebServer.s_Notice = val; break;
+                    case "--parent": WatchParent(int.Parse(val)); break;
                     default:
-                        Console.Error.WriteLine("usage: GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT]");
+                        Console.Error.WriteLine("usage: GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT] [--parent PID]");
                         Environment.Exit(2);
                         break;
                 }
@@ -115,6 +117,13 @@ namespace ZaldaDor.GameServer
                 CGameSession session = new CGameSession(listener.AcceptSocket());
                 new Thread(session.Run) { IsBackground = true }.Start();
             }
+        }
+
+        // 随启动它的进程 (测试) 一起退出
+        private static void WatchParent(int pid)
+        {
+            Process parent = Process.GetProcessById(pid);
+            new Thread(() => { parent.WaitForExit(); Environment.Exit(0); }) { IsBackground = true }.Start();
         }
 
         public static void Log(string line)

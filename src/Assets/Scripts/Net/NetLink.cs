@@ -131,7 +131,7 @@ namespace ZaldaDor.Net
             {
                 m_beforeClose = true;
 
-                if (m_TcpClient.GetStream() != null)
+                if (m_TcpClient.Connected && m_TcpClient.GetStream() != null)
                 {
                     m_TcpClient.GetStream().Dispose();
                 }

@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+using ZaldaDor.Host;
+using ZaldaDor.Framework.Version;
+using ZaldaDor.Net;
+
+namespace ZaldaDor.Tests
+{
+    // 从启动场景到大厅的路 (任务 1, 2, 3, 5), 用输入行驱动客户端, 对着本机的游戏服务器替身
+    public class WayTests : IClassFixture<CServerProcess>
+    {
+        private CHost m_Host;
+
+        public WayTests()
+        {
+            CTestEnv.Init();
+            m_Host = new CHost();
+        }
+
+        private void RunUntil(Func<bool> done, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+                m_Host.RunFrames(1);
+                Thread.Sleep(2);
+            }
+        }
+
+        private void Type(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Assert.True(m_Host.Deliver(line), line);
+                m_Host.RunFrames(20);
+            }
+        }
+
+        // 像游戏自己回到启动场景那样: 断开连接, 清掉缓存的服务器表
+        private void BootToLogin()
+        {
+            CRoot.GetInstance().GetNetControl().Close();
+            CNetMainLogic.ClearAllCachedServerTable();
+            m_Host.Start();
+            RunUntil(() => null != GameObject.Find("WndMsgBox") || "Login" == Application.loadedLevelName, "the announcement");
+            if (null != GameObject.Find("WndMsgBox"))
+            {
+                Type("BtnMsgOK OnClick");
+            }
+            RunUntil(() => "Login" == Application.loadedLevelName, "Login");
+        }
+
+        private static string NewAccount()
+        {
+            return "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        [Fact]
+        public void BootChecksVersionsReadsTheProxyShowsTheAnnouncementAndLoadsLogin()
+        {
+            CRoot.GetInstance().GetNetControl().Close();
+            m_Host.Start();
+            RunUntil(() => null != GameObject.Find("WndMsgBox"), "the announcement");
+            uiMessageBox box = GameObject.Find("WndMsgBox").GetComponent<uiMessageBox>();
+            Assert.Contains("Welcome to ZaldaDor", box.m_LabelText.text);
+            Assert.Equal("start", Application.loadedLevelName);
+            Assert.Equal(2001, CNetServerConfig.GetInstance().GetConfigInt("logicServerPort", 0));
+            // 资源版本库: 服务器的版本 1 已合并, 版本 2 不存在, 更新结束
+            Assert.True(CVersionManager.GetInstance().IfDone());
+            Assert.True(1 <= CVersionDB.GetInstance().GetLocalDBVersion());
+            Type("BtnMsgOK OnClick");
+            RunUntil(() => "Login" == Application.loadedLevelName, "Login");
+        }
+
+        [Fact]
+        public void AccountIsRegisteredKeptInItsFileAndAWrongPasswordIsRefused()
+        {
+            BootToLogin();
+            string acc = NewAccount();
+            Type("BtnLoginManager OnClick", "BtnGoRegister OnClick", "InputRegAccount OnInput " + acc, "InputRegSecret OnInput pw1", "BtnRegisterAcc OnClick");
+            RunUntil(() => "loading" == Application.loadedLevelName || "createRole" == Application.loadedLevelName, "role creation");
+            string savedAcc = string.Empty, savedSecret = string.Empty;
+            new ZaldaDor.CAccManager().GetCurAcc(ref savedAcc, ref savedSecret);
+            Assert.Equal(acc, savedAcc);
+            Assert.Equal("pw1", savedSecret);
+
+            BootToLogin();
+            Type("BtnLoginManager OnClick", "InputAccount OnInput " + acc, "InputSecret OnInput wrong", "BtnLoginAcc OnClick");
+            RunUntil(() => null != GameObject.Find("WndMsgHint"), "the refusal");
+            Assert.Equal("Login", Application.loadedLevelName);
+            Assert.True(CTestEnv.LogContains("Server Error Code : 1003"));
+        }
+    }
+}
