@@ -121,7 +121,24 @@ namespace ZaldaDor.Tests
         [Fact]
         public void VersionDatabaseMergesServerVersionsAndListsWhatToLoad()
         {
+            // 用自己的用户目录, 不动启动时下载的版本库
+            string root = UnityEngine.UnityPlayer.PersistentDataPath;
             CVersionDB db = CVersionDB.GetInstance();
+            db.StopDB();
+            UnityEngine.UnityPlayer.PersistentDataPath = Path.Combine(root, "versiondb-test");
+            try
+            {
+                CheckVersionDatabase(db);
+            }
+            finally
+            {
+                db.StopDB();
+                UnityEngine.UnityPlayer.PersistentDataPath = root;
+            }
+        }
+
+        private static void CheckVersionDatabase(CVersionDB db)
+        {
             int ver = db.GetLocalDBVersion() + 1;
             string file = "DBTemp" + ver + ".db";
             WriteServerDB(file, ver, ("sound/00002", ver, 10), ("ui/logo", ver, 4));

@@ -130,6 +130,11 @@ namespace ZaldaDor.Tests
             BetterList<byte> wrong = KeyedFrame(key, payload, 0x12345678);
             Help.FormatReceiveNetStream(ref back, wrong, 0, wrong.size);
             Assert.NotEqual(payload.ToArray(), back.ToArray());
+
+            // 下一帧带来正确的密钥
+            BetterList<byte> good = KeyedFrame(key, payload, LABOR);
+            Help.FormatReceiveNetStream(ref back, good, 0, good.size);
+            Assert.Equal(payload.ToArray(), back.ToArray());
         }
     }
 }

@@ -59,6 +59,39 @@ namespace ZaldaDor.Tests
             return "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
+        // 注册新账号 (注册页), 直到进入创建角色
+        private string RegisterNewAccount()
+        {
+            string acc = NewAccount();
+            Type("BtnLoginManager OnClick", "BtnGoRegister OnClick", "InputRegAccount OnInput " + acc, "InputRegSecret OnInput pw1", "BtnRegisterAcc OnClick");
+            RunUntil(() => "createRole" == Application.loadedLevelName, "role creation");
+            return acc;
+        }
+
+        private static int ScenesLoaded()
+        {
+            int count = 0;
+            foreach (string line in CTestEnv.s_Log)
+            {
+                count += line.StartsWith("host: scene ") ? 1 : 0;
+            }
+            return count;
+        }
+
+        // 自某时起依次加载的场景
+        private static string ScenesSince(int count)
+        {
+            string scenes = string.Empty;
+            foreach (string line in CTestEnv.s_Log)
+            {
+                if (line.StartsWith("host: scene ") && 0 > --count)
+                {
+                    scenes += line.Substring("host: scene ".Length) + " ";
+                }
+            }
+            return scenes.Trim();
+        }
+
         [Fact]
         public void BootChecksVersionsReadsTheProxyShowsTheAnnouncementAndLoadsLogin()
         {
@@ -93,6 +126,45 @@ namespace ZaldaDor.Tests
             RunUntil(() => null != GameObject.Find("WndMsgHint"), "the refusal");
             Assert.Equal("Login", Application.loadedLevelName);
             Assert.True(CTestEnv.LogContains("Server Error Code : 1003"));
+        }
+    
+
+        [Fact]
+        public void NewAccountCreatesARoleWithACheckedRandomNameAndEntersTheGame()
+        {
+            BootToLogin();
+            RegisterNewAccount();
+            Type("BtnSubmit OnClick");
+            RunUntil(() => null != GameObject.Find("WndMsgBox"), "the sex refusal");
+            Type("BtnMsgOK OnClick", "BtnFemale OnClick");
+            UILabel label = GameObject.Find("InputName/Label").GetComponent<UILabel>();
+            string empty = label.text;
+            Type("BtnRandomName OnClick");
+            RunUntil(() => label.text != empty, "a checked random name");
+            string name = label.text;
+            int before = ScenesLoaded();
+            Type("BtnSubmit OnClick");
+            RunUntil(() => enumNetState.enumNetStateLogonLobby == CRoot.GetInstance().GetNetControl().GetNetState(), "the lobby login");
+            Assert.Equal(name, IHelp.GetMainRole().GetNetProperty().GetWideStr("Name", string.Empty));
+            Assert.Equal(1, IHelp.GetMainRole().GetNetProperty().GetInt("Sex", -1));
+            RunUntil(() => "loading" == Application.loadedLevelName, "loading");
+            Assert.Equal("loading", ScenesSince(before));
+        }
+
+        [Fact]
+        public void ReturningAccountGoesThroughLoadingIntoTheLobbyWithoutRoleCreation()
+        {
+            BootToLogin();
+            RegisterNewAccount();
+            Type("BtnMale OnClick", "InputName OnInput Bob" + Guid.NewGuid().ToString("N").Substring(0, 4), "BtnSubmit OnClick");
+            RunUntil(() => "loading" == Application.loadedLevelName, "loading");
+
+            BootToLogin();
+            int before = ScenesLoaded();
+            Type("BtnLoginStart OnClick");
+            RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
+            Assert.Equal("loading Personal", ScenesSince(before));
+            Assert.NotNull(GameObject.Find("UI Root (2D)/Camera").GetComponent<ScenePersonalMainPage>());
         }
     }
 }

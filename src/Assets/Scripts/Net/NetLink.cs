@@ -127,16 +127,17 @@ namespace ZaldaDor.Net
 
         public override void Close()
         {
-            if (m_TcpClient != null)
+            TcpClient client = m_TcpClient;    // 读回调线程可能同时关闭
+            if (client != null)
             {
                 m_beforeClose = true;
 
-                if (m_TcpClient.Connected && m_TcpClient.GetStream() != null)
+                if (client.Connected && client.GetStream() != null)
                 {
-                    m_TcpClient.GetStream().Dispose();
+                    client.GetStream().Dispose();
                 }
 
-                m_TcpClient.Close();
+                client.Close();
 
                 m_TcpClient = null;
 
