@@ -19,10 +19,14 @@ namespace ZaldaDor.Host
             s_Scenes["start"] = BuildStart;
             AddLoginScenes();
             AddLobbyScenes();
+            AddIntroScenes();
+            AddRoomScenes();
         }
 
         static partial void AddLoginScenes();
         static partial void AddLobbyScenes();
+        static partial void AddIntroScenes();
+        static partial void AddRoomScenes();
 
         public static void Build(string sceneName)
         {
