@@ -147,8 +147,10 @@ namespace ZaldaDor.Tests
             RunUntil(() => enumNetState.enumNetStateLogonLobby == CRoot.GetInstance().GetNetControl().GetNetState(), "the lobby login");
             Assert.Equal(name, IHelp.GetMainRole().GetNetProperty().GetWideStr("Name", string.Empty));
             Assert.Equal(1, IHelp.GetMainRole().GetNetProperty().GetInt("Sex", -1));
-            RunUntil(() => "loading" == Application.loadedLevelName, "loading");
-            Assert.Equal("loading", ScenesSince(before));
+            RunUntil(() => "Introduction" == Application.loadedLevelName, "the tutorial");
+            Type("BtnPause OnClick", "BtnEnd OnClick");
+            RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
+            Assert.Equal("loading Introduction loading Personal", ScenesSince(before));
         }
 
         [Fact]
