@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Resources and TextAsset: Load reads a file under UnityPlayer.ResourcesRoot by
 // its path without extension (any extension; names compared ignoring case) and gives it as a TextAsset.
-// A path with no file gives the prefab the host builds for it (UnityPlayer.OnLoadPrefab), else null, as
-// in Unity for a missing asset; there are no art files.
+// A path with no file gives the prefab the host builds for it (UnityPlayer.OnLoadPrefab); a load typed as
+// art (texture, material, clip) gives a blank placeholder, since no art is shipped; else null, as Unity gives
+// for a missing asset.
 using System;
 using System.IO;
 using System.Text;
@@ -42,7 +43,11 @@ namespace UnityEngine
             if (file == null)
             {
                 GameObject prefab = UnityPlayer.LoadPrefab(path);
-                return systemTypeInstance.IsInstanceOfType(prefab) ? prefab : null;
+                if (systemTypeInstance.IsInstanceOfType(prefab)) return prefab;
+                // art (a texture, material, clip...) is not shipped: a load typed as art gives a blank placeholder
+                bool art = typeof(Object).IsAssignableFrom(systemTypeInstance) && systemTypeInstance != typeof(Object) && systemTypeInstance != typeof(TextAsset)
+                    && systemTypeInstance != typeof(GameObject) && !typeof(Component).IsAssignableFrom(systemTypeInstance);
+                return art ? (Object)Activator.CreateInstance(systemTypeInstance, true) : null;
             }
             var asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
             return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
