@@ -21,12 +21,56 @@ namespace ZaldaDor.Host
             AddLobbyScenes();
             AddIntroScenes();
             AddRoomScenes();
+            AddLobbyPages();
+            AddDownloadPrefabs();
+            AddRoomPrefabs();
+            AddDancePrefabs();
+            AddAvatarPrefabs();
+            AddPvePrefabs();
+            AddChatPrefabs();
+            AddFriendPrefabs();
+            AddGuildPrefabs();
+            AddMarriagePrefabs();
+            AddShopPrefabs();
+            AddCurrencyPrefabs();
+            AddActivityPrefabs();
+            AddAchievementPrefabs();
+            AddSettingsPrefabs();
         }
 
         static partial void AddLoginScenes();
         static partial void AddLobbyScenes();
         static partial void AddIntroScenes();
         static partial void AddRoomScenes();
+        // each job's file (CSceneTable<Job>.cs) adds its prefabs, and what it adds to a scene (AddToScene)
+        static partial void AddLobbyPages();
+        static partial void AddDownloadPrefabs();
+        static partial void AddRoomPrefabs();
+        static partial void AddDancePrefabs();
+        static partial void AddAvatarPrefabs();
+        static partial void AddPvePrefabs();
+        static partial void AddChatPrefabs();
+        static partial void AddFriendPrefabs();
+        static partial void AddGuildPrefabs();
+        static partial void AddMarriagePrefabs();
+        static partial void AddShopPrefabs();
+        static partial void AddCurrencyPrefabs();
+        static partial void AddActivityPrefabs();
+        static partial void AddAchievementPrefabs();
+        static partial void AddSettingsPrefabs();
+
+        private static Dictionary<string, List<Action>> s_SceneExtras = new Dictionary<string, List<Action>>();
+
+        // more root objects for a scene, built after the scene's own
+        private static void AddToScene(string sceneName, Action build)
+        {
+            List<Action> list;
+            if (!s_SceneExtras.TryGetValue(sceneName, out list))
+            {
+                s_SceneExtras[sceneName] = list = new List<Action>();
+            }
+            list.Add(build);
+        }
 
         public static void Build(string sceneName)
         {
@@ -35,6 +79,11 @@ namespace ZaldaDor.Host
             if (s_Scenes.TryGetValue(sceneName, out build))
             {
                 build();
+            }
+            List<Action> extras;
+            if (s_SceneExtras.TryGetValue(sceneName, out extras))
+            {
+                extras.ForEach(extra => extra());
             }
         }
 

@@ -10,88 +10,8 @@ using ZaldaDor.Net;
 namespace ZaldaDor.Tests
 {
     // 从启动场景到大厅的路 (任务 1, 2, 3, 5), 用输入行驱动客户端, 对着本机的游戏服务器替身
-    public class WayTests : IClassFixture<CServerProcess>
+    public class WayTests : CHostDriver, IClassFixture<CServerProcess>
     {
-        private CHost m_Host;
-
-        public WayTests()
-        {
-            CTestEnv.Init();
-            m_Host = new CHost();
-        }
-
-        private void RunUntil(Func<bool> done, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
-                m_Host.RunFrames(1);
-                Thread.Sleep(2);
-            }
-        }
-
-        private void Type(params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                Assert.True(m_Host.Deliver(line), line);
-                m_Host.RunFrames(20);
-            }
-        }
-
-        // 像游戏自己回到启动场景那样: 断开连接, 清掉缓存的服务器表
-        private void BootToLogin()
-        {
-            CRoot.GetInstance().GetNetControl().Close();
-            CNetMainLogic.ClearAllCachedServerTable();
-            m_Host.Start();
-            RunUntil(() => null != GameObject.Find("WndMsgBox") || "Login" == Application.loadedLevelName, "the announcement");
-            if (null != GameObject.Find("WndMsgBox"))
-            {
-                Type("BtnMsgOK OnClick");
-            }
-            RunUntil(() => "Login" == Application.loadedLevelName, "Login");
-        }
-
-        private static string NewAccount()
-        {
-            return "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
-        // 注册新账号 (注册页), 直到进入创建角色
-        private string RegisterNewAccount()
-        {
-            string acc = NewAccount();
-            Type("BtnLoginManager OnClick", "BtnGoRegister OnClick", "InputRegAccount OnInput " + acc, "InputRegSecret OnInput pw1", "BtnRegisterAcc OnClick");
-            RunUntil(() => "createRole" == Application.loadedLevelName, "role creation");
-            return acc;
-        }
-
-        private static int ScenesLoaded()
-        {
-            int count = 0;
-            foreach (string line in CTestEnv.s_Log)
-            {
-                count += line.StartsWith("host: scene ") ? 1 : 0;
-            }
-            return count;
-        }
-
-        // 自某时起依次加载的场景
-        private static string ScenesSince(int count)
-        {
-            string scenes = string.Empty;
-            foreach (string line in CTestEnv.s_Log)
-            {
-                if (line.StartsWith("host: scene ") && 0 > --count)
-                {
-                    scenes += line.Substring("host: scene ".Length) + " ";
-                }
-            }
-            return scenes.Trim();
-        }
-
         [Fact]
         public void BootChecksVersionsReadsTheProxyShowsTheAnnouncementAndLoadsLogin()
         {

@@ -30,13 +30,26 @@ using System.Diagnostics;
         public bool Activated;
     }
 
-    public class CRole
+    // Each job's file adds the fields it keeps (partial): they are saved with the rest in state.json.
+    public partial class CRole
     {
         public long UserId;
         public Dictionary<string, string> Props = new Dictionary<string, string>();
+
+        public int GetInt(string name)
+        {
+            string val;
+            return Props.TryGetValue(name, out val) ? int.Parse(val) : 0;
+        }
+
+        public string GetName()
+        {
+            string val;
+            return Props.TryGetValue("Name", out val) ? val : string.Empty;
+        }
     }
 
-    public class CState
+    public partial class CState
     {
         public List<CAccount> Accounts = new List<CAccount>();
         public List<CRole> Roles = new List<CRole>();
@@ -54,6 +67,7 @@ using System.Diagnostics;
         public static string s_Activation;        // when set, accounts need this code once (SMsgActivationCode)
         public static readonly object s_Lock = new object();
         public static CState s_State = new CState();
+        public static readonly List<CGameSession> s_Sessions = new List<CGameSession>();     // links in the lobby or a room
         static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
         // The property table (SMsgPropertyTable): a property's index is its place here.
@@ -67,6 +81,7 @@ using System.Diagnostics;
             {
                 AddProp(name, emUnitType.UNIT_TYPE_DWORD);
             }
+            AddProp("Amount", emUnitType.UNIT_TYPE_DWORD);     // an item's count (CPropManager)
             AddProp("HeadPhoto", emUnitType.UNIT_TYPE_LONG);
             AddProp("IsRecharge", emUnitType.UNIT_TYPE_FLOAT);
         }
@@ -108,6 +123,7 @@ using System.Diagnostics;
                 s_State = JsonSerializer.Deserialize<CState>(File.ReadAllText(Path.Combine(s_DataDir, "state.json")), s_Json);
             }
 
+            CCustomHandlers.Init();
             CWebServer.Start(s_HttpPort);
             TcpListener listener = new TcpListener(IPAddress.Loopback, s_Port);
             listener.Start();
@@ -150,6 +166,12 @@ using System.Diagnostics;
             return s_State.Roles.Find(r => r.UserId == userId);
         }
 
+        // The link of a role that is online, or null.
+        public static CGameSession FindSession(long userId)
+        {
+            return s_Sessions.FindLast(s => s.m_UserId == userId && null != s.m_Role);
+        }
+
         public static bool IsNameTaken(string name)
         {
             return s_State.Roles.Exists(r => r.Props.TryGetValue("Name", out string n) && n == name);
@@ -177,13 +199,14 @@ using System.Diagnostics;
     }
 
     // One client link: the bytes of the frame being received, and who logged in on it.
-    public class CGameSession
+    public partial class CGameSession
     {
         private Socket m_Socket;
         private BetterList<byte> m_Frame = new BetterList<byte>();
         public CAccount m_Acc;          // account checked on this link
         public CAccount m_PendingAcc;   // account waiting for its activation code
         public long m_UserId;           // after CMsgLogin
+        public CRole m_Role;            // after the lobby login
 
         public CGameSession(Socket socket)
         {
@@ -223,6 +246,13 @@ using System.Diagnostics;
                 CGameServer.Log("link " + m_UserId + ": " + e.Message);
             }
             m_Socket.Close();
+            lock (CGameServer.s_Lock)
+            {
+                if (CGameServer.s_Sessions.Remove(this))
+                {
+                    CCustomHandlers.OnLeave(this);
+                }
+            }
         }
 
         public static BetterList<byte> Begin(enumS2C id)
@@ -236,7 +266,33 @@ using System.Diagnostics;
         {
             BetterList<byte> frame = new BetterList<byte>();
             Help.FormatSendNetStream(ref frame, b, 0, b.size);
-            m_Socket.Send(frame.buffer, 0, frame.size, SocketFlags.None);
+            try
+            {
+                m_Socket.Send(frame.buffer, 0, frame.size, SocketFlags.None);
+            }
+            catch (SocketException e)
+            {
+                CGameServer.Log("link " + m_UserId + ": " + e.Message);
+            }
+        }
+
+        // Sets the role's properties and sends them to its own client (SMsgChangeProperty).
+        public void SetProps(Dictionary<string, string> props)
+        {
+            foreach (KeyValuePair<string, string> kv in props)
+            {
+                m_Role.Props[kv.Key] = kv.Value;
+            }
+            CGameServer.Save();
+            BetterList<byte> b = Begin(enumS2C.SERVER_OBJECT_PROPERTY);
+            Help.Push(ref b, m_Role.UserId);
+            CGameServer.PushProps(ref b, props);
+            Send(b);
+        }
+
+        public void SetProp(string name, object value)
+        {
+            SetProps(new Dictionary<string, string> { { name, Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) } });
         }
 
         public void SendByte(enumS2C id, byte val)
@@ -334,7 +390,15 @@ using System.Diagnostics;
                     }
                     break;
                 default:
-                    CGameServer.Log("message " + id + ": not answered");
+                    CCustomHandlers.C2SHandler c2s;
+                    if (CCustomHandlers.s_C2S.TryGetValue(id, out c2s))
+                    {
+                        c2s(this, m, i);
+                    }
+                    else
+                    {
+                        CGameServer.Log("message " + id + ": not answered");
+                    }
                     break;
             }
         }
@@ -481,6 +545,11 @@ using System.Diagnostics;
             }
             m_Acc = a;
             m_UserId = uid;
+            m_Role = CGameServer.FindRole(uid);
+            if (!CGameServer.s_Sessions.Contains(this))
+            {
+                CGameServer.s_Sessions.Add(this);
+            }
             BetterList<byte> b = Begin(enumS2C.SERVER_ITEM_RELINK);
             Help.Push(ref b, 0);    // 0: lobby, 1: in a game
             Send(b);
@@ -490,6 +559,11 @@ using System.Diagnostics;
         // the lobby login, and a welcome line (system info, text "sysinfo_welcome").
         private void EnterLobby(CRole role)
         {
+            m_Role = role;
+            if (!CGameServer.s_Sessions.Contains(this))
+            {
+                CGameServer.s_Sessions.Add(this);
+            }
             BetterList<byte> b = Begin(enumS2C.SERVER_PROPERTY_TABLE);
             Help.Push(ref b, (short)CGameServer.s_PropNames.Count);
             for (int i = 0; i < CGameServer.s_PropNames.Count; ++i)
@@ -519,6 +593,7 @@ using System.Diagnostics;
             Help.Push(ref b, (byte)emUnitType.UNIT_TYPE_WIDESTR);
             new CDataWideStr { Data = role.Props["Name"] }.ToStream(ref b);
             Send(b);
+            CCustomHandlers.OnEnterLobby(this);
         }
     }
 }

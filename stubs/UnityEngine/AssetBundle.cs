@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's AssetBundle: no Unity bundle can be read here, so a bundle made from memory
-// holds its bytes as its main asset (a TextAsset) and is done at once.
+// holds its bytes as its main asset (a TextAsset, or an AudioClip for a sound file) and is done at once.
 namespace UnityEngine
 {
     public class AssetBundle : Object
@@ -9,7 +9,7 @@ namespace UnityEngine
         public static AssetBundleCreateRequest CreateFromMemory(byte[] bytes)
         {
             AssetBundle bundle = new AssetBundle();
-            bundle.mainAsset = new TextAsset(bytes);
+            bundle.mainAsset = (Object)AudioClip.FromWav(bytes) ?? new TextAsset(bytes);
             return new AssetBundleCreateRequest { assetBundle = bundle, isDone = true, progress = 1f };
         }
 

@@ -2,6 +2,7 @@
 // art is a blank placeholder, so each asset only holds its values; nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -115,5 +116,20 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; internal set; }
+
+        // A sound file (RIFF WAVE; silence stands in for the art) as a clip of the length its header gives:
+        // the data chunk's size over the format's bytes a second. Any other bytes: null.
+        internal static AudioClip FromWav(byte[] b)
+        {
+            if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE") return null;
+            int byteRate = 0;
+            for (int i = 12; i + 8 <= b.Length; i += 8 + BitConverter.ToInt32(b, i + 4) + (BitConverter.ToInt32(b, i + 4) & 1))
+            {
+                string chunk = Encoding.ASCII.GetString(b, i, 4);
+                if (chunk == "fmt ") byteRate = BitConverter.ToInt32(b, i + 16);
+                if (chunk == "data" && byteRate > 0) return new AudioClip { length = (float)BitConverter.ToInt32(b, i + 4) / byteRate };
+            }
+            return null;
+        }
     }
 }

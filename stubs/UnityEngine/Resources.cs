@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Resources and TextAsset: Load reads a file under UnityPlayer.ResourcesRoot by
-// its path without extension (any extension; names compared ignoring case) and gives it as a TextAsset.
+// its path without extension (any extension; names compared ignoring case) and gives it as a TextAsset (a sound
+// file as an AudioClip).
 // A path with no file gives the prefab the host builds for it (UnityPlayer.OnLoadPrefab); a load typed as
 // art (texture, material, clip) gives a blank placeholder, since no art is shipped; else null, as Unity gives
 // for a missing asset.
@@ -49,7 +50,9 @@ namespace UnityEngine
                     && systemTypeInstance != typeof(GameObject) && !typeof(Component).IsAssignableFrom(systemTypeInstance);
                 return art ? (Object)Activator.CreateInstance(systemTypeInstance, true) : null;
             }
-            var asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            byte[] bytes = File.ReadAllBytes(file);
+            Object asset = (Object)AudioClip.FromWav(bytes) ?? new TextAsset(bytes);
+            asset.name = Path.GetFileNameWithoutExtension(file);
             return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
         }
 

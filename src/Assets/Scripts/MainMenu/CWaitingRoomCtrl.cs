@@ -146,6 +146,12 @@ public class CWaitingRoomCtrl : MonoBehaviour
             StartCoroutine("LoadResource", task);
         }
 
+        enumPersonPage coroutinePage = CDelayBindWndCtrl.GetInstance().PopCoroutinePage();
+        if (enumPersonPage.PersonPage_MaxVal != coroutinePage)
+        {
+            StartCoroutine("LoadPage", coroutinePage);
+        }
+
         CRoot.GetInstance().OnTick(Time.deltaTime);
 
         if (!m_isNeedFreshModel)
@@ -526,6 +532,13 @@ public class CWaitingRoomCtrl : MonoBehaviour
             pkg.Push(step);
             pkg.Flush();
         }
+    }
+
+    // 页面未创建时 ChangePage 等一帧再创建 (CDelayBindWndCtrl 的协程分支)
+    IEnumerator LoadPage(enumPersonPage page)
+    {
+        yield return 1;
+        CDelayBindWndCtrl.GetInstance().OnPageCoroutineEnd(page);
     }
 
     IEnumerator LoadResource(string resName)

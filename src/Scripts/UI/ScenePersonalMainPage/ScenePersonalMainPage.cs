@@ -21,6 +21,13 @@ public class ScenePersonalMainPage : MonoBehaviour
         IResourceManager.GetInstance().DoResourceCoroutine(resName);
     }
 
+    // 页面未创建时 ChangePage 等一帧再创建 (CDelayBindWndCtrl 的协程分支)
+    IEnumerator LoadPage(enumPersonPage page)
+    {
+        yield return 1;
+        CDelayBindWndCtrl.GetInstance().OnPageCoroutineEnd(page);
+    }
+
     void Awake()
     {
         Resources.UnloadUnusedAssets();
@@ -60,6 +67,12 @@ public class ScenePersonalMainPage : MonoBehaviour
         {
             StartCoroutine("LoadResource", strNewPath);
             return;
+        }
+
+        enumPersonPage coroutinePage = CDelayBindWndCtrl.GetInstance().PopCoroutinePage();
+        if (enumPersonPage.PersonPage_MaxVal != coroutinePage)
+        {
+            StartCoroutine("LoadPage", coroutinePage);
         }
 
         CEffectWndManager.GetInstance().OnUpdate();
