@@ -5,6 +5,7 @@
 // It keeps just enough state: accounts with passwords, roles and their properties (in memory, and in
 // --data DIR/state.json when given). Help keeps its buffers and key in statics: one process, one lock.
 //   GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT]
+//              [--res-version PATH=VER]
 namespace ZaldaDor.GameServer
 {
     using System;
@@ -106,9 +107,10 @@ using System.Diagnostics;
                     case "--key": key = val; break;
                     case "--activation": s_Activation = val; break;
                     case "--notice": CWebServer.s_Notice = val; break;
+                    case "--res-version": CWebServer.SetResVersion(val); break;
                     case "--parent": WatchParent(int.Parse(val)); break;
                     default:
-                        Console.Error.WriteLine("usage: GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT] [--parent PID]");
+                        Console.Error.WriteLine("usage: GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT] [--res-version PATH=VER] [--parent PID]");
                         Environment.Exit(2);
                         break;
                 }

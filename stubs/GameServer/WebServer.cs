@@ -1,11 +1,13 @@
 // Plain stand-in for ZaldaDor's web servers: over HTTP on 127.0.0.1 it serves what the boot and the
 // lobby read (URL proxy, app version, announcement, server list and state, activity pictures), the
-// resource server (version database {ver}/version.db and the files under files/res, all at version 1)
+// resource server (the files under files/res at version 1, or at the version --res-version PATH=VER gives;
+// {ver}/version.db lists the files at version ver, up to the newest; a file is at {ver}/PATH)
 // and the photos (GET {name}.jpg, POST multipart field "file"; kept in memory and in --data DIR/photos).
 namespace ZaldaDor.GameServer
 {
     using System;
     using System.Collections.Concurrent;
+    using System.Collections.Generic;
     using System.IO;
     using System.Net;
     using System.Security.Cryptography;
@@ -20,11 +22,30 @@ namespace ZaldaDor.GameServer
         static readonly string s_Files = Path.Combine(AppContext.BaseDirectory, "files");
         static readonly ConcurrentDictionary<string, byte[]> s_Photos = new ConcurrentDictionary<string, byte[]>();
         static string s_PhotoDir;
-        static byte[] s_VersionDB;
+        static readonly Dictionary<string, int> s_ResVersions = new Dictionary<string, int>();
+        static readonly Dictionary<int, byte[]> s_VersionDBs = new Dictionary<int, byte[]>();
+        public static int s_DBVersion = 1;     // the newest version of the resource server
+
+        // --res-version PATH=VER: a resource at a newer version (as if changed VER - 1 times)
+        public static void SetResVersion(string arg)
+        {
+            string[] kv = arg.Split('=');
+            s_ResVersions[kv[0].ToLowerInvariant()] = int.Parse(kv[1]);
+            s_DBVersion = Math.Max(s_DBVersion, int.Parse(kv[1]));
+        }
+
+        static int ResVersion(string path)
+        {
+            int ver;
+            return s_ResVersions.TryGetValue(path, out ver) ? ver : 1;
+        }
 
         public static void Start(int port)
         {
-            s_VersionDB = BuildVersionDB(Path.Combine(s_Files, "res"));
+            for (int ver = 1; ver <= s_DBVersion; ++ver)
+            {
+                s_VersionDBs[ver] = BuildVersionDB(Path.Combine(s_Files, "res"), ver);
+            }
             if (null != CGameServer.s_DataDir)
             {
                 s_PhotoDir = Path.Combine(CGameServer.s_DataDir, "photos");
@@ -47,21 +68,27 @@ namespace ZaldaDor.GameServer
             }) { IsBackground = true }.Start();
         }
 
-        // The version database CVersionDB merges: every file under dir, at remote version 1.
-        static byte[] BuildVersionDB(string dir)
+        // The version database CVersionDB merges for version ver: the files under dir that are at version ver.
+        static byte[] BuildVersionDB(string dir, int ver)
         {
             string tmp = Path.Combine(Path.GetTempPath(), "gameserver-" + Environment.ProcessId + ".db");
             using (SqliteConnection conn = new SqliteConnection("Data Source=" + tmp + ";Pooling=False"))
             {
                 conn.Open();
                 SqliteCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "CREATE TABLE resinfo (filepath TEXT PRIMARY KEY, localversion INTEGER NOT NULL DEFAULT 0, remoteversion INTEGER NOT NULL DEFAULT 0, filesize INTEGER NOT NULL DEFAULT 0); PRAGMA user_version = 1";
+                cmd.CommandText = "CREATE TABLE resinfo (filepath TEXT PRIMARY KEY, localversion INTEGER NOT NULL DEFAULT 0, remoteversion INTEGER NOT NULL DEFAULT 0, filesize INTEGER NOT NULL DEFAULT 0); PRAGMA user_version = " + ver;
                 cmd.ExecuteNonQuery();
                 foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories) : new string[0])
                 {
-                    cmd.CommandText = "INSERT INTO resinfo (filepath, remoteversion, filesize) VALUES ($p, 1, $s)";
+                    string path = Path.GetRelativePath(dir, f).Replace('\\', '/').ToLowerInvariant();
+                    if (ver != ResVersion(path))
+                    {
+                        continue;
+                    }
+                    cmd.CommandText = "INSERT INTO resinfo (filepath, remoteversion, filesize) VALUES ($p, $v, $s)";
                     cmd.Parameters.Clear();
-                    cmd.Parameters.AddWithValue("$p", Path.GetRelativePath(dir, f).Replace('\\', '/').ToLowerInvariant());
+                    cmd.Parameters.AddWithValue("$p", path);
+                    cmd.Parameters.AddWithValue("$v", ver);
                     cmd.Parameters.AddWithValue("$s", new FileInfo(f).Length);
                     cmd.ExecuteNonQuery();
                 }
@@ -126,8 +153,16 @@ namespace ZaldaDor.GameServer
             }
             else if ((m = Regex.Match(path, "^/res/(\\d+)/(.+)$")).Success)
             {
-                bool bOne = "1" == m.Groups[1].Value;
-                body = !bOne ? null : ("version.db" == m.Groups[2].Value ? s_VersionDB : FileUnder(Path.Combine(s_Files, "res"), m.Groups[2].Value));
+                int ver;
+                int.TryParse(m.Groups[1].Value, out ver);
+                if ("version.db" == m.Groups[2].Value)
+                {
+                    s_VersionDBs.TryGetValue(ver, out body);
+                }
+                else if (ver == ResVersion(m.Groups[2].Value))
+                {
+                    body = FileUnder(Path.Combine(s_Files, "res"), m.Groups[2].Value);
+                }
             }
             else if ("/photo/upload" == path && "POST" == c.Request.HttpMethod)
             {
