@@ -13,7 +13,8 @@ namespace ZaldaDor.Tests
         private ConcurrentQueue<string> m_Log = new ConcurrentQueue<string>();
         private int m_nMark = 0;
 
-        public CHostProcess()
+        // data: the player's data folder (a new one when null)
+        public CHostProcess(string data = null)
         {
             string dir = AppContext.BaseDirectory;
             string config = dir.Contains("/Release/") ? "Release" : "Debug";
@@ -24,7 +25,7 @@ namespace ZaldaDor.Tests
             ProcessStartInfo info = new ProcessStartInfo("dotnet");
             info.ArgumentList.Add(Path.Combine(dir, "host", "bin", config, "net10.0", "ZaldaDor.Host.dll"));
             info.ArgumentList.Add("--data");
-            info.ArgumentList.Add(Path.Combine(Path.GetTempPath(), "zaldador-player-" + Guid.NewGuid().ToString("N")));
+            info.ArgumentList.Add(data ?? Path.Combine(Path.GetTempPath(), "zaldador-player-" + Guid.NewGuid().ToString("N")));
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
