@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Data.Sqlite;
 using UnityEngine;
@@ -73,6 +74,11 @@ namespace ZaldaDor.Tests
         [Fact]
         public void FullDownloadFromTheLobbyFetchesEveryFileAndIsAwardedOnce()
         {
+            // 像新装的游戏第一次启动: 新的用户目录, 版本检查与本地版本库从头来 (别的测试类可能已在本进程里启动过)
+            UnityPlayer.PersistentDataPath = Path.Combine(Path.GetTempPath(), "zaldador-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(UnityPlayer.PersistentDataPath);
+            typeof(CVersionManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(CVersionDB).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             NewRoleInLobby(NewName("Fd"));
             int ver = CVersionDB.GetInstance().GetLocalDBVersion();
             Assert.Equal(2, ver);
