@@ -527,7 +527,9 @@ using System.Diagnostics;
             role.Props["Sex"] = role.Props["Model"] = sex.ToString();
             role.Props["Level"] = "1";
             role.Props["Tili"] = role.Props["MaxTili"] = "100";
-            foreach (string key in new[] { "Vip", "GCash", "DCash", "Fashion", "mbship_lv", "Title", "HeadPhoto", "IsRecharge" })
+            role.Props["GCash"] = "1000";      // a new role's purse, to shop with
+            role.Props["DCash"] = "100";
+            foreach (string key in new[] { "Vip", "Fashion", "mbship_lv", "Title", "HeadPhoto", "IsRecharge" })
             {
                 role.Props[key] = "0";
             }

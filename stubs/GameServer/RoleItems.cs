@@ -1,12 +1,17 @@
 // Plain stand-in for ZaldaDor's game server: the items a role holds (its package), as the jobs that give,
-// take and show items share them. An item pushed to the client is a row of 1041 (cbPackage.OnFreshPackage):
-// config id, item id, count, quality, then its properties by the property table ("Amount").
+// take and show items share them. A new item goes to the client as a row of 1041 (cbPackage.OnFreshPackage):
+// config id, item id, count (clothes: their fashion value), quality, then its properties by the property
+// table (ValidTime: days left, 999 for ever, -1 run out; EquipState; BuyDay). A change of an item the client
+// holds goes by its own update path, SERVER_ITEM_PROPERTY (CPropManager.FreshPropItem, CItemManager.ChangeItemProperty),
+// as the client's pool keeps the first row of an item id.
 namespace ZaldaDor.GameServer
 {
+    using System;
     using System.Collections.Generic;
     using ZaldaDor;
     using ZaldaDor.Logic;
     using ZaldaDor.Net;
+    using ZaldaDor.Net.Protocol;
 
     public class CRoleItem
     {
@@ -14,8 +19,26 @@ namespace ZaldaDor.GameServer
         public int ItemId;
         public int Count;
         public int Quality;
-        public int Valid;       // days it is valid for, 0 for ever
+        public int Valid;       // days it is valid for, 0 (or 999 and more) for ever
+        public long Until;      // when it runs out (UTC ticks), 0 for ever
         public bool Equip;
+
+        public bool IsForEver()
+        {
+            return 0 == Until;
+        }
+
+        // days left, 999 for ever, -1 when run out (CMyPackageManager.SetValidationDesc)
+        public int DaysLeft()
+        {
+            TimeSpan left = new TimeSpan(Until - DateTime.UtcNow.Ticks);
+            return IsForEver() ? 999 : (left.Ticks <= 0 ? -1 : (int)left.TotalDays);
+        }
+
+        public void AddDays(int days)
+        {
+            Until = (0 >= days || 999 <= days) ? 0 : Math.Max(Until, DateTime.UtcNow.Ticks) + TimeSpan.FromDays(days).Ticks;
+        }
     }
 
     public partial class CRole
@@ -26,6 +49,11 @@ namespace ZaldaDor.GameServer
         public CRoleItem FindItem(int configId)
         {
             return Items.Find(x => x.ConfigId == configId);
+        }
+
+        public CRoleItem FindItemById(int itemId)
+        {
+            return Items.Find(x => x.ItemId == itemId);
         }
 
         public int CountItem(int configId)
@@ -39,19 +67,28 @@ namespace ZaldaDor.GameServer
     public partial class CGameSession
     {
         // An item into the package: a prop of the same config is stacked, clothes are one item each;
-        // the client gets the item (1041) and the notice of what it got (1006).
+        // the client gets the item (1041, or its new count) and the notice of what it got (1006).
         public CRoleItem GiveItem(int configId, int count, int valid)
         {
             CRoleItem item = CShopManager.IsClothing(configId) ? null : m_Role.FindItem(configId);
-            if (null == item)
+            bool bNew = null == item;
+            if (bNew)
             {
-                item = new CRoleItem { ConfigId = configId, ItemId = m_Role.NextItemId++, Valid = valid };
+                item = new CRoleItem { ConfigId = configId, ItemId = m_Role.NextItemId++, Valid = valid, Quality = CCustomHandlers.GetGoodsLevel(configId) };
+                item.AddDays(valid);
                 m_Role.Items.Add(item);
             }
             item.Count += count;
             CGameServer.Save();
             CGameServer.Log("role " + m_Role.UserId + " gets item " + configId + " x" + count);
-            PushItems(new List<CRoleItem> { item });
+            if (bNew)
+            {
+                PushItems(new List<CRoleItem> { item });
+            }
+            else
+            {
+                UpdateItem(item);
+            }
             CDataArray notice = CCustomHandlers.NewAnswer(CustomServer.CustomServer_GET_ITEM_NOTICE);
             notice.Push(1);
             notice.Push(configId);
@@ -82,11 +119,25 @@ namespace ZaldaDor.GameServer
                 }
                 else if (0 < n)
                 {
-                    PushItems(new List<CRoleItem> { item });
+                    UpdateItem(item);
                 }
             }
             CGameServer.Save();
             return true;
+        }
+
+        // an item's properties as the client reads them
+        static Dictionary<string, string> ItemProps(CRoleItem item)
+        {
+            Dictionary<string, string> props = new Dictionary<string, string>();
+            props["ValidTime"] = item.DaysLeft().ToString();
+            props["EquipState"] = item.Equip ? "1" : "0";
+            props["BuyDay"] = item.Valid.ToString();
+            if (!CShopManager.IsClothing(item.ConfigId))
+            {
+                props["Amount"] = item.Count.ToString();
+            }
+            return props;
         }
 
         public void PushItems(List<CRoleItem> items)
@@ -95,15 +146,30 @@ namespace ZaldaDor.GameServer
             a.Push(items.Count);
             foreach (CRoleItem item in items)
             {
+                bool bClothing = CShopManager.IsClothing(item.ConfigId);
                 a.Push(item.ConfigId);
                 a.Push(item.ItemId);
-                a.Push(item.Count);
+                a.Push(bClothing ? CCustomHandlers.GetGoodsFashion(item.ConfigId) : item.Count);
                 a.Push(item.Quality);
-                a.Push(1);
-                a.Push(CGameServer.s_PropNames.IndexOf("Amount"));
-                a.Push(item.Count);
+                Dictionary<string, string> props = ItemProps(item);
+                props.Remove("Amount");     // the count above is the prop's Amount (cbPackage)
+                a.Push(props.Count);
+                foreach (KeyValuePair<string, string> kv in props)
+                {
+                    a.Push(CGameServer.s_PropNames.IndexOf(kv.Key));
+                    a.Push(int.Parse(kv.Value));
+                }
             }
             SendCustom(a);
+        }
+
+        // An item the client holds has changed (count, worn, validity): SERVER_ITEM_PROPERTY.
+        public void UpdateItem(CRoleItem item)
+        {
+            BetterList<byte> b = Begin(enumS2C.SERVER_ITEM_PROPERTY);
+            Help.Push(ref b, item.ItemId);
+            CGameServer.PushProps(ref b, ItemProps(item));
+            Send(b);
         }
     }
 }

@@ -60,7 +60,7 @@ public class CShopCartManager
 
     public int GetTotalDiamond()
     {
-        return 0;
+        return m_TotalDiamond;
     }
 	
 	public int GetCount()

@@ -35,7 +35,7 @@ public class ScenePersonalWndMyPackage : MonoBehaviour {
         m_btnList.SetChangedHandle(m_PkgList.ChangeListType);
         m_pageArea.SetChangedHandler(OnPageChanged);
     }
-    void Destroy()
+    void OnDestroy()
     {
         s_instance = null;
     }

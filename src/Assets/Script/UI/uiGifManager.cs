@@ -426,6 +426,14 @@ public class uiGiftManager : MonoBehaviour
         if (0 == Amount)
         {
             CMsgManager.GetInstance().PushHint(CTextHelp.GetInstance().GetText("not_enough_gift_to_send"), false);
+
+            //没有礼物: 钱够则买下并赠送, 不够则去充值
+            string cashKey = CGiftManager.GetCurrencyType(giftIndex) == enumCurrencyType.GOLD ? "GCash" : "DCash";
+            bool bEnough = IHelp.GetMainRole().GetNetProperty().GetInt(cashKey, 0) >= CGiftManager.GetGiftPrice(giftIndex);
+            GameObject wnd = bEnough ? m_WndBuyAndSend : m_WndNotEnough;
+            m_bgSprite.SetActive(true);
+            wnd.SetActive(true);
+            wnd.SendMessage("OnInit", SendMessageOptions.DontRequireReceiver);
             return;
         }
 

@@ -68,6 +68,7 @@ namespace ZaldaDor.Net
                 //道具
                 else
                 {
+                    itemProp.Add("Amount", itemCount_A);
                     CPropManager.GetInstance().AddPropItem(CPropItem.Create(itemConfigId, itemID, itemQuality, itemProp, PackageItemType.Props));
                 }
             }

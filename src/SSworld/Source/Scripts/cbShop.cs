@@ -76,7 +76,7 @@ namespace ZaldaDor.Net
         {
             int offset = 0;
             bool IsExceptClothing = true;
-            int num = (msg.GetCount() - 2)/2;
+            int num = (msg.GetCount() - 2)/3;
             int isSuccess = msg.GetInt(++offset, -1);
             if (isSuccess == 1)
             {
@@ -113,7 +113,7 @@ namespace ZaldaDor.Net
             UnityEngine.Camera cameraUI = CRoot.GetInstance().GetCamera().GetUICamera();
             if (null != cameraUI)
             {
-                cameraUI.transform.SendMessage("OnClkToShopMainPage", SendMessageOptions.DontRequireReceiver);
+                cameraUI.transform.BroadcastMessage("OnClkToShopMainPage", SendMessageOptions.DontRequireReceiver);
             }
         }
         public static void OnQuickBuyResult(CDataArray msg)

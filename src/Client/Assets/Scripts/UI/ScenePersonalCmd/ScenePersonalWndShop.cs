@@ -442,10 +442,25 @@ public class ScenePersonalWndShop : MonoBehaviour
     }
     void OnShowShopCartWnd()
     {
-        Camera vUICamera = IHelp.GetUICamera();
-        if (null != vUICamera)
+        if (null != m_IconShopCart)
+        {//显示购物车按钮
+            m_IconShopCart.SetActive(true);
+        }
+
+        if (null != m_IconShop)
+        {//隐藏商城按钮
+            m_IconShop.SetActive(false);
+        }
+
+        m_bInShopWnd = false;
+        for (int i = 0; i < m_ShopOwned.Length; ++i)
         {
-            vUICamera.transform.SendMessage("OnClkToMyPackage", SendMessageOptions.DontRequireReceiver);
+            m_ShopOwned[i].SetActive(false);
+        }
+
+        for (int i = 0; i < m_ShopCartOwned.Length; ++i)
+        {
+            m_ShopCartOwned[i].SetActive(true);
         }
     }
 

@@ -400,6 +400,12 @@ public class ScenePersonalShopItem : MonoBehaviour {
                 }
                 else
                 {
+                    if (!ZaldaDor.Logic.CShopCartManager.GetInstance().Exist(data.itemServerID))
+                    {
+                        ZaldaDor.Logic.CShopCartManager.GetInstance().Push(new ZaldaDor.Logic.CShopItemData { itemServerID = data.itemServerID, modelID = data.modelID,
+                            itemPrice = data.itemPrice, itemDiamond = data.itemDiamond, itemLife = data.itemLife, itemFashion = data.itemFashion, itemTag = data.itemTag });
+                    }
+                    pWndShop.PlayShopCartAnim(data.itemServerID, new Vector2(transform.position.x, transform.position.y));
                     pWndShop.OpenBalanceWnd(destData, ScenePersonalWndShopCart.OnBuyDressResult);
                 }
             }

@@ -51,6 +51,7 @@ namespace ZaldaDor.Logic
             renewBox.transform.localRotation = UnityEngine.Quaternion.identity;
             renewBox.transform.localScale = UnityEngine.Vector3.one;
             renewBox.name = RENEW_BOX_OBJ_NAME;
+            m_renewBoxObj = renewBox;
             
             // 获取行为控制脚本
             boxTrans = renewBox.transform;
