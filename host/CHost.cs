@@ -19,6 +19,7 @@ namespace ZaldaDor.Host
         private UnityEngine.Object m_ShownMsgBox = null;
         private UnityEngine.Object m_ShownHint = null;
         private string m_ShownHintText = null;
+        private UnityEngine.Object m_ShownGift = null;
 
         public CHost()
         {
@@ -70,6 +71,13 @@ namespace ZaldaDor.Host
                 m_ShownHint = msgHint;
                 m_ShownHintText = msgHint.m_labelText.text;
                 Debug.Log("screen: hint " + msgHint.m_labelText.text);
+            }
+            GameObject giftFx = GameObject.Find("Charm props");
+            uiGiftCheck gift = null != giftFx ? giftFx.GetComponent<uiGiftCheck>() : null;
+            if (null != gift && gift != m_ShownGift)
+            {
+                m_ShownGift = gift;
+                Debug.Log("screen: gift " + gift.m_ShowLabel.text);
             }
         }
 

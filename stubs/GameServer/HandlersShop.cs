@@ -401,6 +401,7 @@ namespace ZaldaDor.GameServer
             a.Push(null != item ? g.Diamond : 0);
             a.Push((float)RENEW_DISCOUNT);
             session.SendCustom(a);
+            CGameServer.Log("renewal of item " + msg.GetInt(2, 0) + ": " + (null != item ? g.Diamond * RENEW_DISCOUNT / 10 + " diamonds" : "none"));
         }
 
         // 950 [config, item] -> the item's days go on by the goods' days, for its discounted price; 1170 [1 or 0]

@@ -1,0 +1,142 @@
+using System;
+using UnityEngine;
+using Xunit;
+using ZaldaDor.Logic;
+
+namespace ZaldaDor.Tests
+{
+    // 商城、背包与道具、送礼 (任务 22, 23, 24): 新角色 (女, 1000 金 100 钻) 用 README 的输入行
+    public class ShopTests : CHostDriver, IClassFixture<CServerProcess>
+    {
+        private static int Prop(string name)
+        {
+            return IHelp.GetMainRole().GetNetProperty().GetInt(name, 0);
+        }
+
+        private static string Text(string path)
+        {
+            GameObject obj = GameObject.Find(path);
+            return null == obj ? null : obj.GetComponent<UILabel>().text;
+        }
+
+        // 商城第 row 行第 n 件: 点它 (试穿), 再点它的购物车按钮 (购物车 + 结账框)
+        private void PickGoods(int row, int n)
+        {
+            string item = "item" + row + "/Obj" + n;
+            RunUntil(() => null != GameObject.Find("ShopList/Controler/" + item + "/UIRoot"), "the goods " + item);
+            Type("ShopList/Controler/" + item + " OnItemClickedProc", item + "/ActiveRoot/BtnShopCart OnClick");
+        }
+
+        private void OpenShop()
+        {
+            NewRoleInLobby(NewName("Ann"));
+            Type("Camera OnClkToShop");
+        }
+
+        [Fact]
+        public void BoughtClothesAreTriedOnPaidWornAndShownInThePackage()
+        {
+            OpenShop();
+            PickGoods(0, 0);    // Long curls, 300 gold, for ever
+            Assert.Equal(101, IHelp.GetMainRole().GetModelItem((int)ZaldaDor.Framework.Scene.enumModelCategory.CategoryHair).GetSubModelItemIndex());
+            Type("BtnBalanceOK OnClick");
+            RunUntil(() => 700 == Prop("GCash"), "the payment");
+            RunUntil(() => 20200101 == Prop("Equip_2") && 20 == Prop("Fashion"), "the curls worn");
+            Type("Camera OnClkToMyPackage");
+            RunUntil(() => "Long curls" == Text("PkgList/Controler/item0/Obj0/UIRoot/Name"), "the curls in the package");
+            Assert.Equal("For ever", Text("PkgList/Controler/item0/Obj0/UIRoot/DayLeft"));
+            Assert.Equal(1, CItemManager.GetInstance().GetItemByID(20200101).equipState);
+        }
+
+        [Fact]
+        public void CartBuysItsGoodsForItsTotalAndTooLittleMoneyBuysNothing()
+        {
+            OpenShop();
+            PickGoods(1, 1);    // Crystal heels, 5000 gold
+            Type("BtnBalanceOK OnClick");
+            RunUntil(() => CTestEnv.LogContains("screen: hint Not bought: too little money"), "the refusal");
+            Assert.Equal(1000, Prop("GCash"));
+            Assert.Null(CItemManager.GetInstance().GetItemByID(21500102));
+
+            CShopCartManager.GetInstance().Clear();
+            PickGoods(0, 0);    // Long curls, 300 gold
+            Type("BtnBalanceCancel OnClick");
+            PickGoods(0, 1);    // Silk blouse, 30 diamonds
+            Type("BtnBalanceCancel OnClick");
+            PickGoods(0, 2);    // Pleated skirt, 400 gold
+            Type("BtnBalanceCancel OnClick", "BtnCart OnClick");
+            Assert.Equal("700", Text("ShopCart/TotalPrice"));
+            Assert.Equal(30, CShopCartManager.GetInstance().GetTotalDiamond());
+            Type("BtnCartBuy OnClick");
+            Assert.True(CTestEnv.LogContains("Buy the cart for 700 gold and 30 diamonds?"));
+            Type("BtnMsgOK OnClick");
+            RunUntil(() => 300 == Prop("GCash") && 70 == Prop("DCash"), "the cart paid");
+            RunUntil(() => null != CItemManager.GetInstance().GetItemByID(21300101), "the cart's goods");
+            Assert.Equal(0, CShopCartManager.GetInstance().GetCount());
+
+            // 快速购买: 试穿的鞋子里尚未拥有的
+            PickGoods(1, 0);    // Ballet flats, 200 gold
+            Type("BtnBalanceCancel OnClick", "BtnQuickBuy OnClick");
+            RunUntil(() => 1 == shopQuickBuyManager.GetInstance().GetBuyItemCount(), "the quick buy list");
+            Type("BtnQuickBuyBuy OnClick", "BtnMsgOK OnClick");
+            RunUntil(() => 100 == Prop("GCash") && 21500101 == Prop("Equip_15"), "the quick buy");
+        }
+
+        [Fact]
+        public void PropIsBoughtByCountAndUsedAndALimitedItemIsRenewedForItsPrice()
+        {
+            OpenShop();
+            PickGoods(0, 1);    // Silk blouse, 30 diamonds, 7 days
+            Type("BtnBalanceOK OnClick");
+            RunUntil(() => 70 == Prop("DCash"), "the blouse");
+            Type("BtnPageProp OnClick");
+            PickGoods(1, 2);    // Energy drink, 100 gold
+            Type("BtnAmountAdd OnClick", "BtnAmountOK OnClick", "BtnBalanceOK OnClick");
+            RunUntil(() => 800 == Prop("GCash"), "two drinks paid");
+
+            Type("Camera OnClkToMyPackage");
+            RunUntil(() => "Silk blouse" == Text("PkgList/Controler/item0/Obj0/UIRoot/Name"), "the blouse in the package");
+            Assert.Equal("6 days", Text("PkgList/Controler/item0/Obj0/UIRoot/DayLeft"));
+            Type("PkgList/Controler/item0/Obj0 OnItemPress", "item0/Obj0/UIRoot/ActiveRoot/BtnRenew OnClick");
+            RunUntil(() => "24" == Text("Wnd_RenewBox/RenewPanel/RenewCost"), "the renewal price (8/10 of 30)");
+            Type("BtnRenewOK OnClick");
+            RunUntil(() => 46 == Prop("DCash") && 13 == CItemManager.GetInstance().GetItemByID(20700101).validation, "the renewal");
+
+            Type("BtnPageProp OnClick");
+            RunUntil(() => "x2" == Text("PkgList/Controler/item0/Obj0/UIRoot/Count"), "the drinks in the package");
+            Type("PkgList/Controler/item0/Obj0 OnItemPress", "item0/Obj0/UIRoot/ActiveRoot/BtnUse OnClick");
+            RunUntil(() => 120 == Prop("Tili") && 1 == CPropManager.GetInstance().GetPropAmount(50001), "a drink used");
+        }
+
+        [Fact]
+        public void GiftIsBoughtAndGivenToTheOtherPlayerAndAnItemIsSentToIt()
+        {
+            using (CHostProcess bob = new CHostProcess())
+            {
+                string bobName = NewName("Bob");
+                bob.NewRoleInLobby(bobName);
+                NewRoleInLobby(NewName("Ann"));
+                long bobId = IHelp.GetMainRole().GetUserId() - 1;      // Bob registered just before
+
+                // 好友、名片、邮件与菜单打开送礼页的方式
+                CGiftManager.GetInstance().SetTarget(bobName, bobId);
+                CGiftManager.GetInstance().InitUI();
+                Type("BtnRose OnClick");
+                Assert.True(GameObject.Find("Wnd_Gift/WndBuyAndSend").activeSelf);
+                Type("BtnBuyAndSend OnClick");
+                RunUntil(() => 980 == Prop("GCash"), "the rose bought");
+                RunUntil(() => CTestEnv.LogContains("screen: gift you gave " + bobName + " Rose x1"), "the giver's show");
+                Assert.Contains("gave you Rose x1", bob.WaitFor("screen: gift "));
+
+                // 赠送商城的道具: 好友列表里选中的对象 (ScenePersonalSendEquipCell), 确认后以邮件寄出
+                Type("Camera OnClkToShop", "BtnPageProp OnClick");
+                RunUntil(() => null != GameObject.Find("ShopList/Controler/item0/Obj1/UIRoot"), "the props");
+                Type("ShopList/Controler/item0/Obj1 OnItemClickedProc", "item0/Obj1/ActiveRoot/BtnSendGift OnClick");
+                shopSendGiftTarget.GetInstance().TargetUserName = bobName;
+                shopSendGiftTarget.GetInstance().TargetUserId = bobId;
+                Type("btnOK OnClick", "BtnMsgOK OnClick");
+                RunUntil(() => 960 == Prop("GCash"), "the rose sent");
+            }
+        }
+    }
+}
