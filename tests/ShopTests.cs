@@ -139,4 +139,56 @@ namespace ZaldaDor.Tests
             }
         }
     }
+
+    // 服务器替身从一份存档开始: 一个角色, 一件已过期的上衣, 团购手套已有两人参加
+    public class CShopStateServer : CServerProcess
+    {
+        public const string ACC = "expiry", SECRET = "pw1";
+
+        public CShopStateServer() : base(new[] { "--data", WriteState() })
+        {
+        }
+
+        private static string WriteState()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zaldador-server-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dir);
+            long past = DateTime.UtcNow.AddDays(-1).Ticks;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "state.json"), @"{
+  ""Accounts"": [ { ""Name"": """ + ACC + @""", ""Secret"": """ + SECRET + @""", ""UserId"": 20001, ""Activated"": true } ],
+  ""Roles"": [ { ""UserId"": 20001, ""NextItemId"": 2,
+    ""Props"": { ""Name"": ""Eve"", ""Sex"": ""1"", ""Model"": ""1"", ""Level"": ""1"", ""Tili"": ""100"", ""MaxTili"": ""100"", ""GCash"": ""1000"", ""DCash"": ""100"",
+      ""Vip"": ""0"", ""Fashion"": ""0"", ""mbship_lv"": ""0"", ""Title"": ""0"", ""HeadPhoto"": ""0"", ""IsRecharge"": ""0"" },
+    ""Items"": [ { ""ConfigId"": 20700101, ""ItemId"": 1, ""Count"": 1, ""Valid"": 7, ""Until"": " + past + @" } ] } ],
+  ""GroupJoined"": { ""20800101"": 2 }
+}");
+            return dir;
+        }
+    }
+
+    public class ShopStateTests : CHostDriver, IClassFixture<CShopStateServer>
+    {
+        [Fact]
+        public void RunOutItemIsNotWornAndAGroupBuyCostsLessAsBuyersJoin()
+        {
+            BootToLogin();
+            Type("BtnLoginManager OnClick", "InputAccount OnInput " + CShopStateServer.ACC, "InputSecret OnInput " + CShopStateServer.SECRET, "BtnLoginAcc OnClick");
+            RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
+            m_Host.RunFrames(30);
+            Type("Camera OnClkToMyPackage");
+            RunUntil(() => "Run out" == GameObject.Find("PkgList/Controler/item0/Obj0/UIRoot/DayLeft")?.GetComponent<UILabel>().text, "the run-out blouse");
+            Type("PkgList/Controler/item0/Obj0 OnItemPress");
+            Assert.Null(GameObject.Find("item0/Obj0/UIRoot/ActiveRoot/BtnRenew"));
+            m_Host.RunFrames(30);
+            Assert.Equal(0, IHelp.GetMainRole().GetNetProperty().GetInt("Equip_7", 0));
+
+            // 团购: 已有两人参加, 价格为 9/10 (discount 2-90)
+            Type("Camera OnClkToShop", "BtnPageActivity OnClick");
+            RunUntil(() => null != GameObject.Find("ShopList/Controler/item0/Obj0/UIRoot"), "the activity goods");
+            Type("ShopList/Controler/item0/Obj0 OnItemClickedProc", "item0/Obj0/ActiveRoot/BtnShopCart OnClick");
+            RunUntil(() => "540 gold (was 600)" == GameObject.Find("GroupBuying/Price")?.GetComponent<UILabel>().text, "the group price");
+            Type("BtnGroupBuyOK OnClick");
+            RunUntil(() => 460 == IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0), "the group buy");
+        }
+    }
 }
