@@ -27,6 +27,22 @@ namespace ZaldaDor.Tests
             Type("ShopList/Controler/" + item + " OnItemClickedProc", item + "/ActiveRoot/BtnShopCart OnClick");
         }
 
+        // 背包里名为 name 的物品 ("itemR/ObjN"); 同一进程里先前角色的道具也还在客户端的道具池里
+        private static string FindPkgItem(string name)
+        {
+            for (int row = 0; row < 4; ++row)
+            {
+                for (int n = 0; n < 3; ++n)
+                {
+                    if (name == Text("PkgList/Controler/item" + row + "/Obj" + n + "/UIRoot/Name"))
+                    {
+                        return "item" + row + "/Obj" + n;
+                    }
+                }
+            }
+            return null;
+        }
+
         private void OpenShop()
         {
             NewRoleInLobby(NewName("Ann"));
@@ -103,8 +119,10 @@ namespace ZaldaDor.Tests
             RunUntil(() => 46 == Prop("DCash") && 13 == CItemManager.GetInstance().GetItemByID(20700101).validation, "the renewal");
 
             Type("BtnPageProp OnClick");
-            RunUntil(() => "x2" == Text("PkgList/Controler/item0/Obj0/UIRoot/Count"), "the drinks in the package");
-            Type("PkgList/Controler/item0/Obj0 OnItemPress", "item0/Obj0/UIRoot/ActiveRoot/BtnUse OnClick");
+            string drink = null;
+            RunUntil(() => null != (drink = FindPkgItem("Energy drink")), "the drinks in the package");
+            Assert.Equal("x2", Text("PkgList/Controler/" + drink + "/UIRoot/Count"));
+            Type("PkgList/Controler/" + drink + " OnItemPress", drink + "/UIRoot/ActiveRoot/BtnUse OnClick");
             RunUntil(() => 120 == Prop("Tili") && 1 == CPropManager.GetInstance().GetPropAmount(50001), "a drink used");
         }
 
@@ -156,7 +174,8 @@ namespace ZaldaDor.Tests
             long past = DateTime.UtcNow.AddDays(-1).Ticks;
             System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "state.json"), @"{
   ""Accounts"": [ { ""Name"": """ + ACC + @""", ""Secret"": """ + SECRET + @""", ""UserId"": 20001, ""Activated"": true } ],
-  ""Roles"": [ { ""UserId"": 20001, ""NextItemId"": 2,
+  ""NextItemId"": 2,
+  ""Roles"": [ { ""UserId"": 20001,
     ""Props"": { ""Name"": ""Eve"", ""Sex"": ""1"", ""Model"": ""1"", ""Level"": ""1"", ""Tili"": ""100"", ""MaxTili"": ""100"", ""GCash"": ""1000"", ""DCash"": ""100"",
       ""Vip"": ""0"", ""Fashion"": ""0"", ""mbship_lv"": ""0"", ""Title"": ""0"", ""HeadPhoto"": ""0"", ""IsRecharge"": ""0"" },
     ""Items"": [ { ""ConfigId"": 20700101, ""ItemId"": 1, ""Count"": 1, ""Valid"": 7, ""Until"": " + past + @" } ] } ],

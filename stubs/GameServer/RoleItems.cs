@@ -41,10 +41,14 @@ namespace ZaldaDor.GameServer
         }
     }
 
+    public partial class CState
+    {
+        public int NextItemId = 1;      // item ids are unique on the server, as the client's pool keeps them
+    }
+
     public partial class CRole
     {
         public List<CRoleItem> Items = new List<CRoleItem>();
-        public int NextItemId = 1;
 
         public CRoleItem FindItem(int configId)
         {
@@ -74,7 +78,7 @@ namespace ZaldaDor.GameServer
             bool bNew = null == item;
             if (bNew)
             {
-                item = new CRoleItem { ConfigId = configId, ItemId = m_Role.NextItemId++, Valid = valid, Quality = CCustomHandlers.GetGoodsLevel(configId) };
+                item = new CRoleItem { ConfigId = configId, ItemId = CGameServer.s_State.NextItemId++, Valid = valid, Quality = CCustomHandlers.GetGoodsLevel(configId) };
                 item.AddDays(valid);
                 m_Role.Items.Add(item);
             }
