@@ -25,7 +25,7 @@ namespace ZaldaDor.Host
             GameObject main = NewObj("MainCamera", null);
             main.AddComponent<UnityEngine.Camera>();
             main.AddComponent<logicRegisterMainCamera>();
-            NewWidget<AudioSource>("Audio", main);
+            NewWidget<AudioSource>("Audio", main).gameObject.AddComponent<logicRegisterSounder>();
             return NewUICamera(NewObj("UI Root (2D)", null));
         }
 
