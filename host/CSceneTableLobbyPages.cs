@@ -107,11 +107,11 @@ namespace ZaldaDor.Host
                 { "BtnWorkShop", "OnClkToWorkShop" }, { "BtnCreateRoom", "OnClkToCreateRoom" }, { "BtnAchievement", "OnClkToAchievement" } };
             for (int i = 0; i < more.GetLength(0); ++i)
             {
-                NewCameraButton(more[i, 0], menu, more[i, 1]);
+                NewCameraButton(more[i, 0], menu, more[i, 1]).transform.localPosition = new Vector3(360f, 280f - 50f * i, 0f);
             }
 
-            // 新手引导: 主页面显示时检查第 1 步 (text/userguide)
-            root.AddComponent<UserGuideCheckStep>().ID = "1,1";
+            // 新手引导: 主页面建好时检查第 2 步与第 1 步 (text/userguide; 后查的先显示)
+            root.AddComponent<UserGuideCheckStep>().ID = "2,1;1,1";
             return root;
         }
 
@@ -187,7 +187,7 @@ namespace ZaldaDor.Host
             foreach (Transform t in GetComponentsInChildren<Transform>())
             {
                 uiMonoMenuItem item = t.GetComponent<uiMonoMenuItem>();
-                signs += "NewMessageSign" == t.name ? " " + Path(t.parent) : string.Empty;
+                signs += "NewMessageSign" == t.name ? " " + Path(Nearest(t)) : string.Empty;
                 menu += null != item ? " " + Path(t) + " (" + item.m_ItemDesc.text + ")" : string.Empty;
             }
             UserGuideManager guide = UserGuideManager.Instance;
@@ -215,6 +215,21 @@ namespace ZaldaDor.Host
                 m_Shown[index] = text;
                 Debug.Log("screen: " + text);
             }
+        }
+
+        // 红点挂在目标旁边 (同一父物体下): 离它最近的那个就是目标
+        private Transform Nearest(Transform sign)
+        {
+            Transform best = sign.parent;
+            for (int i = 0; i < sign.parent.childCount; ++i)
+            {
+                Transform t = sign.parent.GetChild(i);
+                if (t.name != sign.name && (best == sign.parent || Vector3.Distance(t.localPosition, sign.localPosition) < Vector3.Distance(best.localPosition, sign.localPosition)))
+                {
+                    best = t;
+                }
+            }
+            return best;
         }
 
         private string Path(Transform t)

@@ -79,9 +79,10 @@ public class UserGuideManager : MonoBehaviour
     //The role's "NewbieGuideStep": the number of steps and the bits of those done.
     public void SetStep(int stepCount, int doneMask)
     {
+        bool bShownDone = null != m_CurData && IsStepDone(m_CurStep);     // its last sub-step, shown as done
         m_StepCount = stepCount;
         m_DoneMask = doneMask;
-        if (null != m_CurData && IsStepDone(m_CurStep))
+        if (null != m_CurData && !bShownDone && IsStepDone(m_CurStep))
         {
             ReSetIndex();
             HideBG();
