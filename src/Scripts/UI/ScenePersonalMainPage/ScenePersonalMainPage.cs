@@ -56,6 +56,10 @@ public class ScenePersonalMainPage : MonoBehaviour
         enumPersonPage resetPage = CRoot.GetInstance().GetOpenPage();
         CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);
         CDelayBindWndCtrl.GetInstance().ChangePage(resetPage, resetPage == enumPersonPage.PersonPage_Main ? true: false);
+        if (resetPage == enumPersonPage.PersonPage_Main)
+        {
+            CSignsManager.GetInstance().SetCurrentPageType(resetPage);  // the two-argument ChangePage leaves the reminders' page as it was (the waiting room's)
+        }
 
     }
     

@@ -1,8 +1,9 @@
 // Reminder (red dot) types. The server's notify message (cbReminder) carries a main type and a
 // sub type; CSignsManager turns the server's "other" ones into client ones. The literals in the
 // callers give: 4 friends (also shown in the waiting room and PVE), 6 package (21 new item),
-// 7 sign-in (25), 8 lottery. Sub types are one numbering for all pages: 1..3 friends, 14..39
-// activities; the ones below are chosen not to meet those.
+// 7 sign-in (25), 8 lottery; the main page's own observers (CSignsAchievement, CSignsLogIn) take the page
+// ids (25 achievement, 15 sign-in). Sub types are one numbering for all pages: 1..3 friends, 4 and 5 the
+// system and player mails (CSignsMail), 14..39 activities; the others are chosen not to meet those.
 
 public enum SignsServerMainType
 {
@@ -15,20 +16,20 @@ public enum SignsMainType
     MAIN_TYPE_PACKAGE = 6,
     MAIN_TYPE_VIP = 9,
     MAIN_TYPE_WISH = 10,
-    MAIN_TYPE_ACHIEVEMENT = 11,
+    MAIN_TYPE_ACHIEVEMENT = (int)ZaldaDor.Logic.enumPersonPage.PersonPage_Achievement,
     MAIN_TYPE_MEMBER = 12,
     MAIN_TYPE_ONLINE = 13,
     MAIN_TYPE_DAY_RECHARGE = 14,
-    MAIN_TYPE_RECHARGE = 15,
+    MAIN_TYPE_RECHARGE = (int)ZaldaDor.Logic.enumPersonPage.PersonPage_Recharge,   // not 15, the sign-in's
 }
 
 public enum SignsSubType
 {
     SUB_TYPE_OTHER = 0,
     SUB_TYPE_FRIEND_REQUEST = 1,
-    SUB_TYPE_PLAYER_MAIL = 41,
-    SUB_TYPE_SYSTEM_MAIL,
-    SUB_TYPE_VIP,
+    SUB_TYPE_SYSTEM_MAIL = 4,
+    SUB_TYPE_PLAYER_MAIL = 5,
+    SUB_TYPE_VIP = 43,
     SUB_TYPE_VIP_GIFT,
     SUB_TYPE_LOTTERY,
     SUB_TYPE_ACHIVEMENT,
