@@ -149,7 +149,7 @@ namespace ZaldaDor.Host
             {
                 menu.m_MenuBG[i] = NewObj("BG" + i, root).transform;
                 UIPanel panel = NewWidget<UIPanel>("List" + i, root);
-                panel.clipRange = new Vector4(0f, 0f, 200f, 400f);
+                panel.clipRange = new Vector4(0f, 0f, 200f, 800f);
                 DMListView list = panel.gameObject.AddComponent<DMListView>();
                 list.m_Type = DMListView.Type.Vertical;
                 GameObject row = new GameObject("Row");     // 行的模板, 在页面之外 (DMListView 复制它)

@@ -34,8 +34,8 @@ public enum ItemMenuType
 {
     MENU_ITEM_TYPE_CARD_INFO = 1001,
     MENU_ITEM_TYPE_CHAT = 1002,
-    MENU_ITEM_TYPE_GIFT = 1003,
-    MENU_ITEM_TYPE_ATTENTION = 1004,
+    MENU_ITEM_TYPE_ATTENTION = 1003,        //uiMonoMenuItem greys 1003 for a friend or one already followed
+    MENU_ITEM_TYPE_GIFT = 1004,
     MENU_ITEM_TYPE_UNATTENTION = 1005,
     MENU_ITEM_TYPE_INTERACTION = 1006,      //opens the second list: CMenuManager keeps the menu up
     MENU_ITEM_TYPE_KICK_OUT = 1007,
