@@ -20,9 +20,9 @@ namespace ZaldaDor.Tests
         }
 
         [Fact]
-        public void MainPageShowsItsGuideAndMusicAndAReturningRoleGoesOnWithTheGuide()
+        public void MainPageShowsItsGuideAndMusicAReturningRoleGoesOnWithTheGuideAndThenSeesTheActivityBills()
         {
-            NewRoleInLobby(NewName("Pg"));
+            string acc = NewRoleInLobby(NewName("Pg"));
             Assert.Equal(enumPersonPage.PersonPage_Main, CDelayBindWndCtrl.GetInstance().GetActivePage());
             Assert.True(GameObject.Find("UI Root (2D)/Camera/Wnd_GameStart").activeInHierarchy);
             Assert.False(CDelayBindWndCtrl.GetInstance().IfInCoroutine);
@@ -49,6 +49,22 @@ namespace ZaldaDor.Tests
             LoginAgainToLobby();
             RunUntil(() => null != Guide(), "the guide");
             Assert.Equal("Tap Start to choose how to dance.", Guide());
+            Type("BG OnClick");
+            Assert.Equal("That is all. Have a good dance!", Guide());
+            RunUntil(() => 3 == IHelp.GetMainRole().GetNetProperty().GetInt("NewbieGuideStep", 0), "the second step saved");
+
+            // 引导做完: 下次启动 (活动海报一次启动只开一次) 登录, 大厅先开活动海报, 关掉回到主页面
+            using (CHostProcess again = new CHostProcess())
+            {
+                again.WaitFor("screen: message box");
+                again.Type("BtnMsgOK OnClick");
+                again.WaitFor("host: scene Login");
+                again.Type("BtnLoginManager OnClick", "InputAccount OnInput " + acc, "InputSecret OnInput pw1", "BtnLoginAcc OnClick");
+                again.WaitFor("Wnd_ActivityBill");
+                Assert.False(again.LogContains("screen: guide: This"));
+                again.Type("BtnBillClose OnClick");
+                again.WaitFor("Wnd_GameStart");
+            }
         }
 
         [Fact]

@@ -93,7 +93,7 @@ public class UserGuideManager : MonoBehaviour
     {
         for (int id = 1; id <= m_StepCount; id++)
         {
-            if (!IsStepDone(id))
+            if (!IsStepDone(id) && m_StepDataDic.ContainsKey(id))     //a step text/userguide lacks is never shown
             {
                 return false;
             }
