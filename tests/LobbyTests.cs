@@ -52,6 +52,7 @@ namespace ZaldaDor.Tests
             Type("BG OnClick");
             Assert.Equal("That is all. Have a good dance!", Guide());
             RunUntil(() => 3 == IHelp.GetMainRole().GetNetProperty().GetInt("NewbieGuideStep", 0), "the second step saved");
+            Type("BG OnClick");
 
             // 引导做完: 下次启动 (活动海报一次启动只开一次) 登录, 大厅先开活动海报, 关掉回到主页面
             using (CHostProcess again = new CHostProcess())
@@ -100,6 +101,7 @@ namespace ZaldaDor.Tests
                 player2.NewRoleInLobby(name2);
                 NewRoleInLobby(NewName("Me"));
                 long id2 = IHelp.GetMainRole().GetUserId() - 1;
+                CAvatarEquipManager.GetInstance().ClearAll();   // 之前的服务器替身上的同号角色不算
 
                 // 好友列表的行点开菜单时那样 (ScenePersonalWndFriends)
                 CMenuManager.GetInstance().OnShowMenu(MainMenuType.MAIN_MENU_TYPE_FRIEND, id2, name2);
@@ -113,6 +115,7 @@ namespace ZaldaDor.Tests
                 Type("MenuMask OnClick", "MenuMask OnClick");
                 Assert.Null(GameObject.Find("Wnd_Menu"));
                 Assert.Equal(enumPersonPage.PersonPage_Main, CDelayBindWndCtrl.GetInstance().GetActivePage());
+                CAvatarEquipManager.GetInstance().ClearAll();   // 下一个测试的服务器替身会把这个号给它的新角色
             }
         }
     }
