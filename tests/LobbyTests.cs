@@ -115,7 +115,6 @@ namespace ZaldaDor.Tests
                 Type("MenuMask OnClick", "MenuMask OnClick");
                 Assert.Null(GameObject.Find("Wnd_Menu"));
                 Assert.Equal(enumPersonPage.PersonPage_Main, CDelayBindWndCtrl.GetInstance().GetActivePage());
-                CAvatarEquipManager.GetInstance().ClearAll();   // 下一个测试的服务器替身会把这个号给它的新角色
             }
         }
     }
