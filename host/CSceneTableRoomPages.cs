@@ -10,6 +10,11 @@ namespace ZaldaDor.Host
         static partial void AddRoomPrefabs()
         {
             s_Prefabs["Prefab/Wnd_DanceHall"] = BuildDanceHall;
+            s_Prefabs["Prefab/WaitingRoom/SongRow"] = BuildSongRow;
+            s_Prefabs["Prefab/WaitingRoom/InviteItem"] = BuildInviteItem;
+            s_Prefabs["Prefab/WaitingRoom/MsgCell"] = BuildMsgCell;
+            s_Prefabs["Prefab/WaitingRoom/ChatCell"] = BuildChatCell;
+            AddToScene("waitingRoom", BuildWaitingRoomWindows);
         }
 
         // 有名字的子物体, 各带一个子物体 (如 "waiting"/"ingame"/"full")
@@ -133,6 +138,218 @@ namespace ZaldaDor.Host
             search.SetActive(false);
             create.SetActive(false);
             return wnd;
+        }
+
+        // 列表 (DMListView): 行的预制件 (templatePath) 由列表复制成 item0, item1 ...
+        private static DMListView NewListView(string name, GameObject parent, string templatePath)
+        {
+            GameObject obj = NewObj(name, parent);
+            DMListView list = obj.AddComponent<DMListView>();
+            obj.GetComponent<UIPanel>().clipRange = new Vector4(0f, -200f, 960f, 1000f);
+            list.m_child = ((GameObject)Resources.Load(templatePath)).transform;
+            return list;
+        }
+
+        // 带 "root/active" 与 "root/disactive" 的难度按钮
+        private static UIButton NewDifficulty(string name, GameObject parent, GameObject target)
+        {
+            GameObject btn = NewButton(name, parent, target, "OnSwitchDiffcult");
+            NewGroup("root", btn, "active", "disactive");
+            return btn.AddComponent<UIButton>();
+        }
+
+        // 歌单的一行: 4 首歌 (Song0 .. Song3), 点一首看它的详情
+        private static GameObject BuildSongRow()
+        {
+            GameObject row = new GameObject("SongRow");
+            uiSongRow songRow = row.AddComponent<uiSongRow>();
+            songRow.m_uiCells = new uiSongCell[4];
+            for (int i = 0; i < 4; ++i)
+            {
+                GameObject cellObj = NewButton("Song" + i, row, null, "OnSongDetail");
+                uiSongCell cell = cellObj.AddComponent<uiSongCell>();
+                cell.m_uiRoot = NewObj("Root", cellObj);
+                cell.m_uiImage = NewWidget<UITexture>("Image", cell.m_uiRoot);
+                cell.m_uiName = NewWidget<UILabel>("Name", cell.m_uiRoot);
+                cell.m_uiBPM = NewWidget<UILabel>("BPM", cell.m_uiRoot);
+                cell.m_uiSinger = NewWidget<UILabel>("Singer", cell.m_uiRoot);
+                cell.m_uiBackground = NewWidget<UISprite>("Background", cell.m_uiRoot);
+                songRow.m_uiCells[i] = cell;
+            }
+            row.AddComponent<DMListViewItem>();
+            return row;
+        }
+
+        // 可邀请的一个人: 点它 (OnClkSelect) 选中
+        private static GameObject BuildInviteItem()
+        {
+            GameObject item = new GameObject("InviteItem");
+            uiWaitingRoomInviteItem inviteItem = item.AddComponent<uiWaitingRoomInviteItem>();
+            inviteItem.m_name = NewWidget<UILabel>("Name", item);
+            inviteItem.m_level = NewWidget<UILabel>("Level", item);
+            inviteItem.m_vipLevel = NewWidget<UISprite>("Vip", item);
+            inviteItem.m_textureHead = NewWidget<UITexture>("Head", item);
+            inviteItem.m_SelectBG = NewObj("SelectBG", item);
+            inviteItem.m_UnSelectBG = NewObj("UnSelectBG", item);
+            item.AddComponent<DMListViewItem>();
+            return item;
+        }
+
+        // 快捷语的一条: 点它 (OnActive) 选它
+        private static GameObject BuildMsgCell()
+        {
+            GameObject msgCell = new GameObject("MsgCell");
+            msgCell.AddComponent<uiMessageCell>().m_MessageContent = NewWidget<UILabel>("Text", msgCell);
+            msgCell.AddComponent<DMListViewItem>();
+            return msgCell;
+        }
+
+        // 房间聊天的一条: 说话人与内容
+        private static GameObject BuildChatCell()
+        {
+            GameObject chatCell = new GameObject("ChatCell");
+            uiWaitingRoomChatCell cell = chatCell.AddComponent<uiWaitingRoomChatCell>();
+            cell.m_ChaterName = NewWidget<UILabel>("Name", chatCell);
+            cell.m_Bubble = NewWidget<UISprite>("Bubble", chatCell);
+            cell.m_ChatContent = NewWidget<UILabel>("Content", chatCell);
+            chatCell.AddComponent<DMListViewItem>();
+            return chatCell;
+        }
+
+        // 选歌窗口: 歌单分组 (BtnGroupAll, BtnGroupHot), 每行 4 首 (item0/Song0 是随机, item0/Song1 ...), 歌的详情 (SongDetail: 难度 BtnEasy/BtnNormal/BtnHard, 选定 BtnSongOK)
+        private static void BuildSongList(GameObject wnd)
+        {
+            uiSongList songs = wnd.AddComponent<uiSongList>();
+            songs.m_uiListPanel = NewObj("ListPanel", wnd);
+            songs.m_uiCatalogue = new Transform[] { NewButton("BtnGroupAll", songs.m_uiListPanel, wnd, "OnSelectMainType").transform, NewButton("BtnGroupHot", songs.m_uiListPanel, wnd, "OnSelectMainType").transform };
+            foreach (Transform group in songs.m_uiCatalogue)
+            {
+                NewGroup("root", group.gameObject, "1", "2");
+            }
+            songs.m_uiSongList = NewListView("SongList", songs.m_uiListPanel, "Prefab/WaitingRoom/SongRow");
+
+            GameObject detailObj = NewObj("SongDetail", wnd);
+            detailObj.SetActive(false);
+            GameObject root = NewObj("root", NewObj("uiRootMin", detailObj));
+            uiSongDetail detail = detailObj.AddComponent<uiSongDetail>();
+            detail.m_uiSongImage = NewWidget<UITexture>("Image", root);
+            detail.m_uiSongName = NewWidget<UILabel>("Name", root);
+            detail.m_uiSinger = NewWidget<UILabel>("Singer", root);
+            detail.m_uiBpm = NewWidget<UILabel>("Bpm", root);
+            detail.m_uiSongLv = NewGroup("SongLv", root, "lv1", "lv2", "lv3", "lv4", "lv5", "lv6", "lv7", "lv8", "lv9");
+            GameObject difficulty = NewObj("rootDifficulty", root);
+            detail.m_uiDifficulty = new UIButton[] { NewDifficulty("BtnEasy", difficulty, detailObj), NewDifficulty("BtnNormal", difficulty, detailObj), NewDifficulty("BtnHard", difficulty, detailObj) };
+            detail.m_uiMyScore = NewWidget<UILabel>("MyScore", root);
+            detail.m_uiRank = new Transform[3];
+            for (int i = 0; i < 3; ++i)
+            {
+                detail.m_uiRank[i] = NewObj("Rank" + i, root).transform;
+                NewWidget<UILabel>("score", detail.m_uiRank[i].gameObject);
+                NewWidget<UILabel>("name", detail.m_uiRank[i].gameObject);
+                NewWidget<UISprite>("vip", detail.m_uiRank[i].gameObject);
+            }
+            GameObject buttons = NewObj("rootButton", root);
+            NewButton("BtnSongOK", buttons, detailObj, "OnConfirm");
+            NewButton("BtnSongCancel", buttons, detailObj, "OnCancel");
+            songs.m_uiSongDetail = detail;
+        }
+
+        // 选模式: 泡泡 (paopaoBtn) 或经典 (jingdianBtn), 各模式 (btnModePaopaoNormal, btnModePaopaoHeart, btnModePaopaoCrown,
+        // btnModeClassicalNormal, btnModeCrownlNormal), 确定 (WndChooseMode/btnOK)
+        private static void BuildChooseMode(GameObject wnd)
+        {
+            uiChooseMode mode = wnd.AddComponent<uiChooseMode>();
+            mode.m_rootPaopaoMode = NewObj("PaopaoMode", wnd);
+            mode.m_paopaoActive = NewWidget<UISprite>("PaopaoActive", wnd);
+            mode.m_paopaoDisactive = NewWidget<UISprite>("PaopaoDisactive", wnd);
+            mode.m_rootClassicalMode = NewObj("ClassicalMode", wnd);
+            mode.m_classicalActive = NewWidget<UISprite>("ClassicalActive", wnd);
+            mode.m_classicalDisactive = NewWidget<UISprite>("ClassicalDisactive", wnd);
+            NewButton("paopaoBtn", wnd, wnd, "OnButtonClickProc");
+            NewButton("jingdianBtn", wnd, wnd, "OnButtonClickProc");
+            NewButton("btnOK", wnd, wnd, "OnButtonClickProc");
+            System.Func<string, GameObject, uiDanceModeCell> cell = (name, parent) =>
+            {
+                uiDanceModeCell c = NewButton(name, parent, wnd, "OnButtonClickProc").AddComponent<uiDanceModeCell>();
+                c.m_Selected = NewObj("Selected", c.gameObject);
+                c.m_Unselected = NewObj("Unselected", c.gameObject);
+                return c;
+            };
+            mode.m_cellPaopaoSection = cell("btnModePaopaoNormal", mode.m_rootPaopaoMode);
+            mode.m_cellPaopaoHeart = cell("btnModePaopaoHeart", mode.m_rootPaopaoMode);
+            mode.m_cellPaopaoScore = cell("btnModePaopaoCrown", mode.m_rootPaopaoMode);
+            mode.m_cellClassicalSection = cell("btnModeClassicalNormal", mode.m_rootClassicalMode);
+            mode.m_cellClassicalScore = cell("btnModeCrownlNormal", mode.m_rootClassicalMode);
+        }
+
+        // 邀请: 可邀请的人 (WndInvite/InviteList/item0 ...: OnClkSelect 选中), 发出邀请 (BtnDoInvite)
+        private static void BuildInvite(GameObject wnd)
+        {
+            uiWaitingRoomInvite invite = wnd.AddComponent<uiWaitingRoomInvite>();
+            invite.m_uiListFriends = NewListView("InviteList", wnd, "Prefab/WaitingRoom/InviteItem");
+            invite.m_SysActive = NewObj("SysActive", wnd);
+            invite.m_SysDisactive = NewObj("SysDisactive", wnd);
+            invite.m_FriActive = NewObj("FriActive", wnd);
+            invite.m_FriDisactive = NewObj("FriDisactive", wnd);
+            invite.m_RemainCount = NewWidget<UILabel>("RemainCount", wnd);
+            NewButton("lblSystem", wnd, wnd, "OnClkInviteLabel");
+            NewButton("lblFriend", wnd, wnd, "OnClkInviteLabel");
+            NewButton("BtnDoInvite", wnd, wnd, "OnClkInvite");
+        }
+
+        // 房间聊天: 快捷语 (Btn_ChooseMsg, 列表 QuickMsgList/item0 ... OnActive), 输入 (Input_Other), 发出 (Btn_Send)
+        private static void BuildRoomChat(GameObject root)
+        {
+            NewObj("message", root);
+            NewObj("contentList", root);
+            NewInput("Input_Other", NewObj("root", root));
+            uiWaitingRoomChat chat = root.AddComponent<uiWaitingRoomChat>();
+            chat.m_MessageList = NewListView("QuickMsgList", root, "Prefab/WaitingRoom/MsgCell");
+            chat.m_ContentList = NewListView("ChatList", root, "Prefab/WaitingRoom/ChatCell");
+            chat.m_ListEmoticon = NewObj("Emoticon", root);
+            chat.m_PageActiveFlag = new Transform[0];
+            chat.m_emotionPages = new GameObject[0];
+            NewButton("Btn_Chat", root, root, "OnClickCallback");
+            NewButton("Btn_ChooseMsg", root, root, "OnClickCallback");
+            NewButton("Btn_Send", root, root, "OnClickCallback");
+        }
+
+        // 等待房间的子窗口: 房间设置 (WndRoomSetting: InputRoomName, InputRoomPwd, btnOK), 选歌, 选场景 (WndChooseScene:
+        // btnLastScene, btnNextScene, btnOK), 选模式, 邀请, 房间聊天, 倒计时 ("countdown"), 离开房间 (BtnQuitRoom)
+        private static void BuildWaitingRoomWindows()
+        {
+            GameObject uiCamera = GameObject.Find("UI Root (2D)/Camera");
+            Transform wnd = uiCamera.transform.Find("Wnd_WaitingRoom");
+            uiWaitingRoom room = wnd.GetComponent<uiWaitingRoom>();
+
+            GameObject setting = room.m_WndRoomSetting;
+            uiRoomSetting roomSetting = setting.AddComponent<uiRoomSetting>();
+            roomSetting.m_NewName = NewInput("InputRoomName", setting);
+            roomSetting.m_NewPassword = NewInput("InputRoomPwd", setting);
+            NewButton("btnOK", setting, setting, "OnButtonClickedProc");
+            NewButton("btnClose", setting, setting, "OnButtonClickedProc");
+
+            BuildSongList(room.m_WndChooseMusic);
+
+            GameObject scene = room.m_WndChooseScene;
+            DMCDCirculateScrollView scroll = scene.AddComponent<DMCDCirculateScrollView>();
+            scroll.m_listView = new DMCDScrollViewItem[] { NewWidget<DMCDScrollViewItem>("Scene0", scene), NewWidget<DMCDScrollViewItem>("Scene1", scene), NewWidget<DMCDScrollViewItem>("Scene2", scene) };
+            scroll.m_ActiveReceiver = scene;
+            scroll.m_circulate = true;
+            uiChooseScene chooseScene = scene.AddComponent<uiChooseScene>();
+            chooseScene.m_SceneName = NewWidget<UILabel>("SceneName", scene);
+            chooseScene.m_BtnLastScene = NewButton("btnLastScene", scene, scene, "OnButtonClicked");
+            chooseScene.m_BtnNextScene = NewButton("btnNextScene", scene, scene, "OnButtonClicked");
+            NewButton("btnOK", scene, scene, "OnButtonClicked");
+
+            BuildChooseMode(room.m_WndChooseMode);
+            BuildInvite(room.m_WndInvite);
+            BuildRoomChat(room.m_QuickChatRoot);
+
+            GameObject countdown = NewObj("countdown", uiCamera);
+            countdown.AddComponent<uiCountDown>().m_SecondPicture = NewWidget<UISprite>("Second", countdown);
+            countdown.SetActive(false);
+            NewObj("BtnQuitRoom", room.m_uiMainWaitingRoom).AddComponent<uiDanceScoreReturn>();
         }
     }
 }

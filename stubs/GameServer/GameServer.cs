@@ -559,7 +559,7 @@ using System.Diagnostics;
 
         // The lobby: the property table, the scene's properties, the main role with its properties,
         // the lobby login, and a welcome line (system info, text "sysinfo_welcome").
-        private void EnterLobby(CRole role)
+        public void EnterLobby(CRole role)
         {
             m_Role = role;
             if (!CGameServer.s_Sessions.Contains(this))
