@@ -73,7 +73,8 @@ namespace ZaldaDor.Tests
                 m_Host.RunFrames(30);
                 Type("item0/Song2 OnClick", "BtnSongOK OnClick");
                 CProperty room = IHelp.GetSceneManager().GetSceneNetProperty();
-                RunUntil(() => 10002 == room.GetInt("MusicId", 0) && 1 == room.GetInt("StageModel", 0) && 2 == room.GetInt("PlayMode", 0), "the room's song, scene and mode");
+                RunUntil(() => 10002 == room.GetInt("MusicId", 0) && 0 == room.GetInt("RandomMusicId", -1) && 1 == room.GetInt("StageModel", 0) && 0 == room.GetInt("RandomStageModel", -1) && 2 == room.GetInt("PlayMode", 0), "the room's song, scene and mode");
+                m_Host.RunFrames(5);
                 Assert.Equal("Neon Stage", GameObject.Find("DanceSceneName").GetComponent<UILabel>().text);
                 Assert.Equal("Bubble keys, crown", GameObject.Find("DanceModeName").GetComponent<UILabel>().text);
                 Assert.Contains("City Lights", GameObject.Find("DanceMusicLevel").GetComponent<UILabel>().text);
