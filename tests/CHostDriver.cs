@@ -1,9 +1,11 @@
 using System;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 using ZaldaDor.Host;
 using ZaldaDor.Net;
+using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
@@ -38,11 +40,18 @@ namespace ZaldaDor.Tests
             }
         }
 
-        // 像游戏自己回到启动场景那样: 断开连接, 清掉缓存的服务器表
+        // 像游戏自己回到启动场景那样: 断开连接, 清掉缓存的服务器表; 大厅像新启动的程序一样从主页开始
         protected void BootToLogin()
         {
             CRoot.GetInstance().GetNetControl().Close();
             CNetMainLogic.ClearAllCachedServerTable();
+            CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);
+            CDelayBindWndCtrl.GetInstance().Clear();
+            // 道具按服务器的物品号保存, 而每个测试类有自己的服务器 (物品号从头算): 像新进程一样清空
+            foreach (Type type in new Type[] { typeof(CPropManager), typeof(CPropItemPool) })
+            {
+                type.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
             m_Host.Start();
             RunUntil(() => null != GameObject.Find("WndMsgBox") || "Login" == Application.loadedLevelName, "the announcement");
             if (null != GameObject.Find("WndMsgBox"))

@@ -79,6 +79,7 @@ namespace ZaldaDor.Tests
             Directory.CreateDirectory(UnityPlayer.PersistentDataPath);
             typeof(CVersionManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(CVersionDB).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(CVersionWWW).GetField("s_LoadingWWWState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Enum.ToObject(typeof(CVersionWWW).GetNestedType("enumVersionState", BindingFlags.NonPublic), 0));
             NewRoleInLobby(NewName("Fd"));
             int ver = CVersionDB.GetInstance().GetLocalDBVersion();
             Assert.Equal(2, ver);
