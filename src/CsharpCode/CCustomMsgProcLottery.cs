@@ -53,7 +53,7 @@ namespace ZaldaDor.Net
 			int lastAwardLevel = msg.GetInt(2, -1);
 			int currentAwardLevel = msg.GetInt(3, -1);
 			int itemId = msg.GetInt(4, -1);
-			CLottery.GetInstance().FreshLotteryResult(lastAwardLevel, currentAwardLevel, itemId);
+			CLottery.GetInstance().FreshLotteryResult(currentAwardLevel, itemId, CLottery.GetInstance().GetCurrentLotteryCount() + 1);
 		}
 
 		/// <summary>

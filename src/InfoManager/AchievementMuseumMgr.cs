@@ -65,10 +65,11 @@ namespace ZaldaDor.Logic
         // get accomplishment id. index is the index in current page
         public int GetAchID(int group, int index)
         {
-            if (m_pageSize * m_curGrowthPage + index >= GetCount(group))
+            int page = (2 == group) ? m_curSpecialPage : m_curGrowthPage;
+            if (m_pageSize * page + index >= GetCount(group))
                 return -1;
 
-            CAchItem item = CAchievementDataMgr.GetInstance().GetCompAchItem(m_userID, group, m_pageSize * m_curGrowthPage + index);
+            CAchItem item = CAchievementDataMgr.GetInstance().GetCompAchItem(m_userID, group, m_pageSize * page + index);
             if (item != null)
                 return item.AchID;
             return -1;

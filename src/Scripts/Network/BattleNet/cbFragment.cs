@@ -69,7 +69,7 @@ namespace ZaldaDor.Net
                 formulaInfo.AddFragment(formulaItem, formulaItemCount);
             }
 
-            CFragmentManager.GetInstance().AddFormula(groupSize, formulaInfo);
+            CFragmentManager.GetInstance().AddFormula(itemID, formulaInfo);
             CFragmentManager.GetInstance().IsDecomposeFormulaReceived = true;
         }
 

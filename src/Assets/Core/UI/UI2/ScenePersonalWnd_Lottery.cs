@@ -311,6 +311,13 @@ public class ScenePersonalWndLottery : MonoBehaviour
         }
     }
     /// <summary>
+    /// 领奖按钮被点击
+    /// </summary>
+    void OnClkAcceptAward()
+    {
+        CLottery.GetInstance().AcceptAward();
+    }
+    /// <summary>
     /// 结束轮盘特效按钮被点击
     /// </summary>
     void OnCloseFx()
