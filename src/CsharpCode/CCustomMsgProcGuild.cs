@@ -124,6 +124,10 @@ namespace ZaldaDor.Net
 			
 			CGuildManager.GetInstance().IsSelfGuildBaseChanged = true;
 			CGuildManager.GetInstance().IsOtherGuildInfoChanged = !CGuildManager.GetInstance().IsAlreayInGuild();
+			if (CGuildManager.GetInstance().GetSelfGuild() == CGuildManager.GetInstance().GetGuildByID(guildInfoData.GuildID))
+			{
+				CGuildManager.GetInstance().RequestGuildMemberInfo();	// the own guild's page waits for its members too
+			}
 		}
 		
 		/// <summary>
@@ -180,6 +184,14 @@ namespace ZaldaDor.Net
 		/// </summary>
 		public static void OnSelfGuildNoticeInfo(CDataArray dataBuffer)
 		{
+			CGuild guild = CGuildManager.GetInstance().GetSelfGuild();
+			if (null == dataBuffer || null == guild)
+			{
+				return;
+			}
+
+			guild.Data.Notice = CSensitiveWordManager.GetInstance().FilterSensitiveWord(dataBuffer.GetWideStr(1));
+			CGuildManager.GetInstance().IsSelfGuildBaseChanged = true;
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace ZaldaDor.Logic
         enGNC_Guild_InviteJoinIn = (int)ZaldaDor.Net.CustomClient.CustomClient_Invite_JoinIn_Guild,
         enGNC_Guild_ConfirmJoinIn = (int)ZaldaDor.Net.CustomClient.CustomClient_Ack_Invite_JoinIn_Guild,
         enGNC_Guild_ApplyJoinIn = (int)ZaldaDor.Net.CustomClient.CustomClient_Request_JoinIn_Guild,
-        enGNC_Guild_JoinIn = (int)ZaldaDor.Net.CustomClient.CustomClient_Request_JoinIn_Guild,
+        enGNC_Guild_JoinIn = (int)ZaldaDor.Net.CustomClient.CustomClient_Cancel_JoinIn_Guild,     // RequestJoinInGuild(id, false): the list cell's cancel
         enGNC_Guild_Right = (int)ZaldaDor.Net.CustomClient.CustomClient_Distribute_Guild_Right,
         enGNC_Guild_Reject = (int)ZaldaDor.Net.CustomClient.CustomClient_Expel_Guild_Member,
         enGNC_Guild_Transfer = (int)ZaldaDor.Net.CustomClient.CustomClient_Transfer_Guild_Owner,

@@ -11,7 +11,7 @@ namespace ZaldaDor.Framework.Misc
             { "red", "ff2020" }, { "em", "ffea7f" },
             { "broadcast_system", "ffd800" }, { "broadcast_player", "7cff5a" },
             { "sweep_1", "ffffff" }, { "sweep_2", "ff2020" },           // 体力/次数 足够 / 不足
-            { "member1", "5aff5a" }, { "member2", "ffc000" }, { "member3", "ff5ae0" },
+            { "member0", "ffffff" }, { "member1", "5aff5a" }, { "member2", "ffc000" }, { "member3", "ff5ae0" },
             { "VIP0", "ffffff" }, { "VIP1", "a0ff7a" }, { "VIP2", "5aff5a" }, { "VIP3", "5ad8ff" },
             { "VIP4", "3c8cff" }, { "VIP5", "c07aff" }, { "VIP6", "ff5ae0" }, { "VIP7", "ffa040" },
             { "VIP8", "ffd800" }, { "VIP9", "ff2020" },
