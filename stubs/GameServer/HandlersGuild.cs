@@ -66,6 +66,10 @@ namespace ZaldaDor.GameServer
         {
             CGameServer.AddProp("GuildId", emUnitType.UNIT_TYPE_DWORD);
             CGameServer.AddProp("GuildContribute", emUnitType.UNIT_TYPE_DWORD);
+            if (!CGameServer.s_PropNames.Contains("Charm"))
+            {
+                CGameServer.AddProp("Charm", emUnitType.UNIT_TYPE_DWORD);     // the charm list's value (the gifts a role gets raise it)
+            }
             s_Table[(int)CustomClient.CustomClient_Get_Create_Guild_Condition] = OnCreateCondition;
             s_Table[(int)CustomClient.CustomClient_Request_Create_Guild] = OnCreateGuild;
             s_Table[(int)CustomClient.CustomClient_Request_Guild_List_Data] = OnGuildList;
