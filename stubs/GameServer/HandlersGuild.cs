@@ -58,7 +58,7 @@ namespace ZaldaDor.GameServer
         // the contribution shop: item, guild level, contribution, most a role buys (0 no limit), tag (2 plain, 12 counted)
         static readonly int[,] s_ContriGoods = { { 10001, 1, 30, 0, 2 }, { 10002, 1, 40, 2, 12 }, { 10003, 2, 80, 0, 2 } };
 
-        // rewards of the week's lists (charm, music, score, win): ranks from-to, items (id, count, valid), title
+        // rewards of the week's lists (charm, music, score, win): ranks from-to, items (id, count, valid); the first three get their rank's title
         static readonly int[][] s_RankRewards = { new[] { 1, 1, 10001, 3, 0, 10002, 1, 0 }, new[] { 2, 2, 10001, 2, 0 }, new[] { 3, 3, 10001, 1, 0 }, new[] { 4, 10, 10002, 1, 0 } };
         static readonly int[] s_RewardLists = { (int)enumTopListType.enumTaskType_Charm, (int)enumTopListType.enumTaskType_music, (int)enumTopListType.enumTaskType_score, (int)enumTopListType.enumTaskType_win };
 
@@ -108,6 +108,11 @@ namespace ZaldaDor.GameServer
         static CGuildState RoleGuild(CRole role)
         {
             return FindGuild(role.GetInt("GuildId"));
+        }
+
+        static CGuildMember Owner(CGuildState g)
+        {
+            return g.Members.Find(m => (int)enumGuildIndentity.enumGuildIndentity_President == m.Duty);
         }
 
         static CGuildMember FindMember(CGuildState g, long userId)
@@ -268,14 +273,14 @@ namespace ZaldaDor.GameServer
             List<CGuildState> rows = search ? found : found.GetRange(Math.Min(found.Count, (page - 1) * size), Math.Max(0, Math.Min(size, found.Count - (page - 1) * size)));
             CGameServer.Log("role " + s.m_Role.UserId + (search ? " searches guilds '" + key + "'" : " lists guilds, page " + page) + ": " + rows.Count);
             // the second number is the page's size: a full page makes the client ask for the next
-            CDataArray a = Answer(CustomServer.CustomServer_REPONSE_GUILD_LIST, search ? 1 : page, search ? rows.Count + 1 : size, rows.Count);
+            CDataArray a = Answer(CustomServer.CustomServer_REPONSE_GUILD_LIST, page, size, rows.Count);
             foreach (CGuildState g in rows)
             {
                 a.Push(g.Id);
                 a.Push(0L);
                 a.Push(g.Name);
                 a.Push(GuildLevel(g));
-                a.Push(RoleName(g.Members[0].UserId));
+                a.Push(RoleName(Owner(g).UserId));
                 a.Push(g.District);
                 a.Push(g.Members.Count);
                 a.Push(MaxMembers(g));
@@ -287,7 +292,7 @@ namespace ZaldaDor.GameServer
 
         static CDataArray BaseInfo(CGuildState g)
         {
-            CGuildMember owner = g.Members.Find(m => (int)enumGuildIndentity.enumGuildIndentity_President == m.Duty);
+            CGuildMember owner = Owner(g);
             return Answer(CustomServer.CustomServer_SELF_GUILD_BASE_INFO, g.Id, g.Name, 0L, g.CreateDate, g.District,
                 RoleName(null == owner ? 0 : owner.UserId), g.Members.Count, MaxMembers(g), GuildLevel(g), g.Exp,
                 g.Signature, g.Notice, g.DissolveTime, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), NextLevelExp(g));
@@ -723,7 +728,7 @@ namespace ZaldaDor.GameServer
             {
                 foreach (CGuildState g in CGameServer.s_State.Guilds)
                 {
-                    CGuildMember owner = g.Members.Find(m => (int)enumGuildIndentity.enumGuildIndentity_President == m.Duty);
+                    CGuildMember owner = Owner(g);
                     CRole role = CGameServer.FindRole(owner.UserId);
                     rows.Add(new CRankRow { UserId = owner.UserId, Name = role.GetName(), Sex = role.GetInt("Sex"), Vip = role.GetInt("Vip"), GuildId = g.Id, GuildName = g.Name, MemberLevel = role.GetInt("mbship_lv"), Value = g.Exp, Order = g.Exp });
                 }
