@@ -154,6 +154,12 @@ namespace ZaldaDor.Tests
             Type("BtnGrowth OnClick", "BtnRankGuild OnClick");
             RunUntil(() => 2 == CTopListManager.GetInstance().GetCount(enumTopListType.enumTaskType_guild), "the guild list");
             Assert.Equal("Full", CTopListManager.GetInstance().GetItem(enumTopListType.enumTaskType_guild, 0)._guildName);
+
+            // 公会榜上看公会 (玩家菜单的 "公会信息" 送给页面的, 页面 38)
+            GameObject.Find("Wnd_Rank_").SendMessage("OnShowGuildInfo", 1);
+            RunUntil(() => "Ivy" == Text("Wnd_GuildInfo/WndDetail/DetailOwner") && "10/10" == Text("Wnd_GuildInfo/WndDetail/DetailMembers"), "the guild's info");
+            Type("BtnCloseGuildInfo OnClick");
+            RunUntil(() => null != GameObject.Find("BtnRankGuild"), "the lists again");
         }
 
         private static List<string> Names(enumTopListType type)
