@@ -155,8 +155,10 @@ namespace ZaldaDor.Tests
             RunUntil(() => 2 == CTopListManager.GetInstance().GetCount(enumTopListType.enumTaskType_guild), "the guild list");
             Assert.Equal("Full", CTopListManager.GetInstance().GetItem(enumTopListType.enumTaskType_guild, 0)._guildName);
 
-            // 公会榜上看公会 (玩家菜单的 "公会信息" 送给页面的, 页面 38)
-            GameObject.Find("Wnd_Rank_").SendMessage("OnShowGuildInfo", 1);
+            // 公会榜上看公会: 点那一行, 玩家菜单的 "Guild info" (页面 38)
+            Type("RankRows8/Controler/item0/FirstPage/First0 OnClickItem");
+            RunUntil(() => "Guild info" == Text("Wnd_Menu/List0/Controler/item0/Desc"), "the menu");
+            Type("Wnd_Menu/List0/Controler/item0 OnClick");
             RunUntil(() => "Ivy" == Text("Wnd_GuildInfo/WndDetail/DetailOwner") && "10/10" == Text("Wnd_GuildInfo/WndDetail/DetailMembers"), "the guild's info");
             Type("BtnCloseGuildInfo OnClick");
             RunUntil(() => null != GameObject.Find("BtnRankGuild"), "the lists again");

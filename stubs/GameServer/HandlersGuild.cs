@@ -53,7 +53,7 @@ namespace ZaldaDor.GameServer
     public static partial class CCustomHandlers
     {
         public const int CREATE_GOLD = 500, CREATE_LEVEL = 1, NAME_LENGTH = 10, SIGN_IN_POINTS = 50;
-        static readonly string[] s_Duties = { string.Empty, "President", "Vice president", "Member" };
+        static readonly string[] s_GuildDuties = { string.Empty, "President", "Vice president", "Member" };
 
         // the contribution shop: item, guild level, contribution, most a role buys (0 no limit), tag (2 plain, 12 counted)
         static readonly int[,] s_ContriGoods = { { 10001, 1, 30, 0, 2 }, { 10002, 1, 40, 2, 12 }, { 10003, 2, 80, 0, 2 } };
@@ -82,8 +82,8 @@ namespace ZaldaDor.GameServer
             s_Table[(int)CustomClient.CustomClient_Cancel_JoinIn_Guild] = OnCancelApply;
             s_Table[(int)CustomClient.CustomClient_Open_Requst_JoninIn_List] = OnApplicants;
             s_Table[(int)CustomClient.CustomClient_Process_JoinIn_Request] = OnProcessApply;
-            s_Table[(int)CustomClient.CustomClient_Invite_JoinIn_Guild] = OnInvite;
-            s_Table[(int)CustomClient.CustomClient_Ack_Invite_JoinIn_Guild] = OnInviteAnswer;
+            s_Table[(int)CustomClient.CustomClient_Invite_JoinIn_Guild] = OnGuildInvite;
+            s_Table[(int)CustomClient.CustomClient_Ack_Invite_JoinIn_Guild] = OnGuildInviteAnswer;
             s_Table[(int)CustomClient.CustomClient_Distribute_Guild_Right] = OnDistributeRight;
             s_Table[(int)CustomClient.CustomClient_Expel_Guild_Member] = OnExpel;
             s_Table[(int)CustomClient.CustomClient_Transfer_Guild_Owner] = OnTransfer;
@@ -110,7 +110,7 @@ namespace ZaldaDor.GameServer
             return FindGuild(role.GetInt("GuildId"));
         }
 
-        static CGuildMember Owner(CGuildState g)
+        static CGuildMember GuildOwner(CGuildState g)
         {
             return g.Members.Find(m => (int)enumGuildIndentity.enumGuildIndentity_President == m.Duty);
         }
@@ -156,12 +156,12 @@ namespace ZaldaDor.GameServer
             return null == role ? string.Empty : role.GetName();
         }
 
-        static string Today()
+        static string GuildDay()
         {
             return DateTime.Now.ToString("yyyy-MM-dd");
         }
 
-        static void AddLog(CGuildState g, enumGuildLogType type, long who, long whom, string param)
+        static void AddGuildLog(CGuildState g, enumGuildLogType type, long who, long whom, string param)
         {
             g.Log.Insert(0, new CLogData { OpType = (int)type, OpTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm"), Operator = RoleName(who), Operatee = RoleName(whom), Params = param ?? string.Empty });
             CGameServer.Log("guild " + g.Id + " log: " + type + " " + RoleName(who) + (0 == whom ? string.Empty : " " + RoleName(whom)));
@@ -210,7 +210,7 @@ namespace ZaldaDor.GameServer
             }
         }
 
-        static CDataArray Answer(CustomServer id, params object[] items)
+        static CDataArray GuildAnswer(CustomServer id, params object[] items)
         {
             CDataArray a = NewAnswer(id);
             foreach (object item in items)
@@ -233,7 +233,7 @@ namespace ZaldaDor.GameServer
 
         static void OnCreateCondition(CGameSession s, CDataArray msg)
         {
-            s.SendCustom(Answer(CustomServer.CustomServer_CREATE_GUILD_CONDITON, CREATE_GOLD, CREATE_LEVEL, NAME_LENGTH));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_CREATE_GUILD_CONDITON, CREATE_GOLD, CREATE_LEVEL, NAME_LENGTH));
         }
 
         // 900 [name, district]: 1 made, 2 too little gold, 3 level too low, 4 already in a guild, 5 name taken or not allowed
@@ -249,16 +249,16 @@ namespace ZaldaDor.GameServer
             CGameServer.Log("role " + role.UserId + " creates guild " + name + ": " + (1 == err ? "ok" : "refused " + err));
             if (1 != err)
             {
-                s.SendCustom(Answer(CustomServer.CustomServer_CREATE_GUILD_RESULT, err));
+                s.SendCustom(GuildAnswer(CustomServer.CustomServer_CREATE_GUILD_RESULT, err));
                 return;
             }
-            CGuildState guild = new CGuildState { Id = CGameServer.s_State.NextGuildId++, Name = name, District = district, CreateDate = Today() };
+            CGuildState guild = new CGuildState { Id = CGameServer.s_State.NextGuildId++, Name = name, District = district, CreateDate = GuildDay() };
             guild.Members.Add(new CGuildMember { UserId = role.UserId, Duty = (int)enumGuildIndentity.enumGuildIndentity_President });
             CGameServer.s_State.Guilds.Add(guild);
             CGameServer.s_State.Guilds.ForEach(g => g.Applicants.Remove(role.UserId));
-            AddLog(guild, enumGuildLogType.enumGuildLogType_Create, role.UserId, 0, null);
+            AddGuildLog(guild, enumGuildLogType.enumGuildLogType_Create, role.UserId, 0, null);
             s.SetProps(new Dictionary<string, string> { { "GCash", (role.GetInt("GCash") - CREATE_GOLD).ToString() }, { "GuildId", guild.Id.ToString() }, { "GuildContribute", "0" } });
-            s.SendCustom(Answer(CustomServer.CustomServer_CREATE_GUILD_RESULT, 1));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_CREATE_GUILD_RESULT, 1));
             PushGuild(guild);
         }
 
@@ -273,14 +273,14 @@ namespace ZaldaDor.GameServer
             List<CGuildState> rows = search ? found : found.GetRange(Math.Min(found.Count, (page - 1) * size), Math.Max(0, Math.Min(size, found.Count - (page - 1) * size)));
             CGameServer.Log("role " + s.m_Role.UserId + (search ? " searches guilds '" + key + "'" : " lists guilds, page " + page) + ": " + rows.Count);
             // the second number is the page's size: a full page makes the client ask for the next
-            CDataArray a = Answer(CustomServer.CustomServer_REPONSE_GUILD_LIST, page, size, rows.Count);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_REPONSE_GUILD_LIST, page, size, rows.Count);
             foreach (CGuildState g in rows)
             {
                 a.Push(g.Id);
                 a.Push(0L);
                 a.Push(g.Name);
                 a.Push(GuildLevel(g));
-                a.Push(RoleName(Owner(g).UserId));
+                a.Push(RoleName(GuildOwner(g).UserId));
                 a.Push(g.District);
                 a.Push(g.Members.Count);
                 a.Push(MaxMembers(g));
@@ -292,8 +292,8 @@ namespace ZaldaDor.GameServer
 
         static CDataArray BaseInfo(CGuildState g)
         {
-            CGuildMember owner = Owner(g);
-            return Answer(CustomServer.CustomServer_SELF_GUILD_BASE_INFO, g.Id, g.Name, 0L, g.CreateDate, g.District,
+            CGuildMember owner = GuildOwner(g);
+            return GuildAnswer(CustomServer.CustomServer_SELF_GUILD_BASE_INFO, g.Id, g.Name, 0L, g.CreateDate, g.District,
                 RoleName(null == owner ? 0 : owner.UserId), g.Members.Count, MaxMembers(g), GuildLevel(g), g.Exp,
                 g.Signature, g.Notice, g.DissolveTime, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), NextLevelExp(g));
         }
@@ -312,7 +312,7 @@ namespace ZaldaDor.GameServer
 
         static CDataArray MemberList(CGuildState g)
         {
-            CDataArray a = Answer(CustomServer.CustomServer_SELF_GUILD_MEMBER_INFO, g.Members.Count);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_SELF_GUILD_MEMBER_INFO, g.Members.Count);
             foreach (CGuildMember m in g.Members)
             {
                 CRole role = CGameServer.FindRole(m.UserId);
@@ -326,7 +326,7 @@ namespace ZaldaDor.GameServer
                 a.Push(null != CGameServer.FindSession(m.UserId) ? 1 : 0);
                 a.Push(0);
                 a.Push(role.GetInt("Vip"));
-                a.Push(Today() == m.SignDay ? 1 : 0);
+                a.Push(GuildDay() == m.SignDay ? 1 : 0);
                 a.Push(role.Props.ContainsKey("HeadPhoto") ? long.Parse(role.Props["HeadPhoto"]) : 0L);
                 a.Push(role.GetInt("mbship_lv"));
             }
@@ -335,12 +335,12 @@ namespace ZaldaDor.GameServer
 
         static CDataArray NoticeInfo(CGuildState g)
         {
-            return Answer(CustomServer.CustomServer_SELF_GUILD_NOTICE_INFO, g.Notice);
+            return GuildAnswer(CustomServer.CustomServer_SELF_GUILD_NOTICE_INFO, g.Notice);
         }
 
         static CDataArray LogList(CGuildState g)
         {
-            CDataArray a = Answer(CustomServer.CustomServer_GUILD_LOG_LIST, g.Log.Count);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_GUILD_LOG_LIST, g.Log.Count);
             foreach (CLogData log in g.Log)
             {
                 a.Push(log.OpType);
@@ -363,10 +363,10 @@ namespace ZaldaDor.GameServer
             if (1 == err)
             {
                 g.Applicants.Add(uid);
-                AddLog(g, enumGuildLogType.enumGuildLogType_RequestJoin, uid, 0, null);
+                AddGuildLog(g, enumGuildLogType.enumGuildLogType_RequestJoin, uid, 0, null);
                 CGameServer.Save();
             }
-            s.SendCustom(Answer(CustomServer.CustomServer_REQUEST_JOININ_RESULT, id, err));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_REQUEST_JOININ_RESULT, id, err));
         }
 
         // 916 [guild id]: the application taken back
@@ -378,14 +378,14 @@ namespace ZaldaDor.GameServer
             CGameServer.Log("role " + s.m_Role.UserId + " cancels its application to guild " + id + ": " + (had ? "ok" : "none"));
             if (had)
             {
-                AddLog(g, enumGuildLogType.enumGuildLogType_CancelJoin, s.m_Role.UserId, 0, null);
+                AddGuildLog(g, enumGuildLogType.enumGuildLogType_CancelJoin, s.m_Role.UserId, 0, null);
                 CGameServer.Save();
             }
-            s.SendCustom(Answer(CustomServer.CustomServer_CANCEL_JONININ_RESULT, id, had ? 1 : 0));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_CANCEL_JONININ_RESULT, id, had ? 1 : 0));
         }
 
         // the president and vice presidents manage the guild
-        static bool IsManager(CGuildMember m)
+        static bool IsGuildManager(CGuildMember m)
         {
             return null != m && m.Duty <= (int)enumGuildIndentity.enumGuildIndentity_VicePresident;
         }
@@ -394,11 +394,11 @@ namespace ZaldaDor.GameServer
         static void OnApplicants(CGameSession s, CDataArray msg)
         {
             CGuildState g = RoleGuild(s.m_Role);
-            if (!IsManager(FindMember(g, s.m_Role.UserId)))
+            if (!IsGuildManager(FindMember(g, s.m_Role.UserId)))
             {
                 return;
             }
-            CDataArray a = Answer(CustomServer.CustomServer_REQUEST_JOININ_LIST, g.Applicants.Count);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_REQUEST_JOININ_LIST, g.Applicants.Count);
             foreach (long uid in g.Applicants)
             {
                 CRole role = CGameServer.FindRole(uid);
@@ -414,12 +414,12 @@ namespace ZaldaDor.GameServer
         }
 
         // a role into the guild, as a member
-        static void Join(CGuildState g, long uid)
+        static void JoinGuild(CGuildState g, long uid)
         {
             CGameServer.s_State.Guilds.ForEach(x => x.Applicants.Remove(uid));
             g.Members.Add(new CGuildMember { UserId = uid, Duty = (int)enumGuildIndentity.enumGuildIndentity_Member });
             SetMembership(uid, g.Id, 0);
-            AddLog(g, enumGuildLogType.enumGuildLogType_Join, 0, uid, null);
+            AddGuildLog(g, enumGuildLogType.enumGuildLogType_Join, 0, uid, null);
             PushGuild(g);
         }
 
@@ -430,7 +430,7 @@ namespace ZaldaDor.GameServer
             bool allow = 1 == msg.GetInt(2, 0);
             CGuildState g = RoleGuild(s.m_Role);
             CRole applicant = CGameServer.FindRole(uid);
-            int err = !IsManager(FindMember(g, s.m_Role.UserId)) ? 3
+            int err = !IsGuildManager(FindMember(g, s.m_Role.UserId)) ? 3
                 : (!g.Applicants.Contains(uid) || null == applicant || 0 != applicant.GetInt("GuildId")) ? 4
                 : (allow && g.Members.Count >= MaxMembers(g)) ? 2 : 1;
             CGameServer.Log("role " + s.m_Role.UserId + (allow ? " accepts " : " refuses ") + uid + ": " + (1 == err ? "ok" : "refused " + err));
@@ -440,42 +440,42 @@ namespace ZaldaDor.GameServer
             }
             if (1 == err)
             {
-                AddLog(g, allow ? enumGuildLogType.enumGuildLogType_AllowJoin : enumGuildLogType.enumGuildLogType_RefuseJoin, s.m_Role.UserId, uid, null);
+                AddGuildLog(g, allow ? enumGuildLogType.enumGuildLogType_AllowJoin : enumGuildLogType.enumGuildLogType_RefuseJoin, s.m_Role.UserId, uid, null);
             }
-            s.SendCustom(Answer(CustomServer.CustomServer_JOINREQUEST_PROCESS_RESULT, uid, err));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_JOINREQUEST_PROCESS_RESULT, uid, err));
             if (1 == err && allow)
             {
-                Join(g, uid);
+                JoinGuild(g, uid);
             }
             CGameServer.Save();
         }
 
         // 902 [user id, words]: an online role not in a guild is asked (1050)
-        static void OnInvite(CGameSession s, CDataArray msg)
+        static void OnGuildInvite(CGameSession s, CDataArray msg)
         {
             long uid = msg.GetLong(1, 0);
             CGuildState g = RoleGuild(s.m_Role);
             CGuildMember me = FindMember(g, s.m_Role.UserId);
             CGameSession other = CGameServer.FindSession(uid);
-            bool ok = IsManager(me) && null != other && 0 == other.m_Role.GetInt("GuildId");
+            bool ok = IsGuildManager(me) && null != other && 0 == other.m_Role.GetInt("GuildId");
             CGameServer.Log("role " + s.m_Role.UserId + " invites " + uid + ": " + (ok ? "asked" : "refused"));
             if (ok)
             {
-                AddLog(g, enumGuildLogType.enumGuildLogType_InviteJoin, s.m_Role.UserId, uid, null);
-                other.SendCustom(Answer(CustomServer.CustomServer_BEINVITED_JOININ_GUILD, g.Id, g.Name, s.m_Role.UserId, s.m_Role.GetName(), s_Duties[me.Duty]));
+                AddGuildLog(g, enumGuildLogType.enumGuildLogType_InviteJoin, s.m_Role.UserId, uid, null);
+                other.SendCustom(GuildAnswer(CustomServer.CustomServer_BEINVITED_JOININ_GUILD, g.Id, g.Name, s.m_Role.UserId, s.m_Role.GetName(), s_GuildDuties[me.Duty]));
             }
         }
 
         // 903 [guild id, accepted, inviter]: the invited role joins when the guild has room
-        static void OnInviteAnswer(CGameSession s, CDataArray msg)
+        static void OnGuildInviteAnswer(CGameSession s, CDataArray msg)
         {
             CGuildState g = FindGuild(msg.GetInt(1, 0));
             bool yes = 1 == msg.GetInt(2, 0);
-            bool ok = yes && null != g && IsManager(FindMember(g, msg.GetLong(3, 0))) && 0 == s.m_Role.GetInt("GuildId") && g.Members.Count < MaxMembers(g);
+            bool ok = yes && null != g && IsGuildManager(FindMember(g, msg.GetLong(3, 0))) && 0 == s.m_Role.GetInt("GuildId") && g.Members.Count < MaxMembers(g);
             CGameServer.Log("role " + s.m_Role.UserId + (yes ? " accepts" : " refuses") + " the invitation to guild " + msg.GetInt(1, 0) + (ok ? ": joins" : string.Empty));
             if (ok)
             {
-                Join(g, s.m_Role.UserId);
+                JoinGuild(g, s.m_Role.UserId);
             }
         }
 
@@ -491,13 +491,13 @@ namespace ZaldaDor.GameServer
             CGameServer.Log("role " + s.m_Role.UserId + (1 == option ? " promotes " : " demotes ") + uid + ": " + (ok ? "ok" : "refused"));
             if (!ok)
             {
-                s.SendCustom(Answer(CustomServer.CustomServer_DISTRIBUTE_RIGHT_RESULT, 2));
+                s.SendCustom(GuildAnswer(CustomServer.CustomServer_DISTRIBUTE_RIGHT_RESULT, 2));
                 return;
             }
             target.Duty = duty;
-            AddLog(g, 1 == option ? enumGuildLogType.enumGuildLogType_Promotion : enumGuildLogType.enumGuildLogType_Demotion, s.m_Role.UserId, uid, null);
+            AddGuildLog(g, 1 == option ? enumGuildLogType.enumGuildLogType_Promotion : enumGuildLogType.enumGuildLogType_Demotion, s.m_Role.UserId, uid, null);
             CGameServer.Save();
-            PushToMembers(g, Answer(CustomServer.CustomServer_DISTRIBUTE_RIGHT_RESULT, 1, uid, duty));
+            PushToMembers(g, GuildAnswer(CustomServer.CustomServer_DISTRIBUTE_RIGHT_RESULT, 1, uid, duty));
         }
 
         // 906 [user id]: a manager sends away one of lower duty; 1 done, 2 no right
@@ -506,17 +506,17 @@ namespace ZaldaDor.GameServer
             long uid = msg.GetLong(1, 0);
             CGuildState g = RoleGuild(s.m_Role);
             CGuildMember me = FindMember(g, s.m_Role.UserId), target = FindMember(g, uid);
-            bool ok = IsManager(me) && null != target && target.Duty > me.Duty;
+            bool ok = IsGuildManager(me) && null != target && target.Duty > me.Duty;
             CGameServer.Log("role " + s.m_Role.UserId + " expels " + uid + ": " + (ok ? "ok" : "refused"));
             if (!ok)
             {
-                s.SendCustom(Answer(CustomServer.CustomServer_EXPEL_MEMBER_RESULT, 2));
+                s.SendCustom(GuildAnswer(CustomServer.CustomServer_EXPEL_MEMBER_RESULT, 2));
                 return;
             }
-            PushToMembers(g, Answer(CustomServer.CustomServer_EXPEL_MEMBER_RESULT, 1, uid));
+            PushToMembers(g, GuildAnswer(CustomServer.CustomServer_EXPEL_MEMBER_RESULT, 1, uid));
             g.Members.Remove(target);
             SetMembership(uid, 0, 0);
-            AddLog(g, enumGuildLogType.enumGuildLogType_Expel, s.m_Role.UserId, uid, null);
+            AddGuildLog(g, enumGuildLogType.enumGuildLogType_Expel, s.m_Role.UserId, uid, null);
             PushGuild(g);
         }
 
@@ -530,13 +530,13 @@ namespace ZaldaDor.GameServer
             CGameServer.Log("role " + s.m_Role.UserId + " hands the guild to " + uid + ": " + (ok ? "ok" : "refused"));
             if (!ok)
             {
-                s.SendCustom(Answer(CustomServer.CustomServer_TRANSFER_MASTER_RESULT, 2));
+                s.SendCustom(GuildAnswer(CustomServer.CustomServer_TRANSFER_MASTER_RESULT, 2));
                 return;
             }
             target.Duty = (int)enumGuildIndentity.enumGuildIndentity_President;
             me.Duty = (int)enumGuildIndentity.enumGuildIndentity_Member;
-            AddLog(g, enumGuildLogType.enumGuildLogType_Transfer, s.m_Role.UserId, uid, null);
-            PushToMembers(g, Answer(CustomServer.CustomServer_TRANSFER_MASTER_RESULT, 0, uid));
+            AddGuildLog(g, enumGuildLogType.enumGuildLogType_Transfer, s.m_Role.UserId, uid, null);
+            PushToMembers(g, GuildAnswer(CustomServer.CustomServer_TRANSFER_MASTER_RESULT, 0, uid));
             PushGuild(g);
         }
 
@@ -551,7 +551,7 @@ namespace ZaldaDor.GameServer
             {
                 g.Members.Remove(me);
                 SetMembership(s.m_Role.UserId, 0, 0);
-                AddLog(g, enumGuildLogType.enumGuildLogType_Quit, s.m_Role.UserId, 0, null);
+                AddGuildLog(g, enumGuildLogType.enumGuildLogType_Quit, s.m_Role.UserId, 0, null);
                 PushGuild(g);
             }
         }
@@ -565,13 +565,13 @@ namespace ZaldaDor.GameServer
             CGameServer.Log("role " + s.m_Role.UserId + " dissolves its guild: " + (ok ? "in a day" : "refused"));
             if (!ok)
             {
-                s.SendCustom(Answer(CustomServer.CustomServer_REQUEST_DISSOLVE_RESULT, 2));
+                s.SendCustom(GuildAnswer(CustomServer.CustomServer_REQUEST_DISSOLVE_RESULT, 2));
                 return;
             }
             g.DissolveTime = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss");
-            AddLog(g, enumGuildLogType.enumGuildLogType_RequestDissolve, s.m_Role.UserId, 0, null);
+            AddGuildLog(g, enumGuildLogType.enumGuildLogType_RequestDissolve, s.m_Role.UserId, 0, null);
             CGameServer.Save();
-            s.SendCustom(Answer(CustomServer.CustomServer_REQUEST_DISSOLVE_RESULT, 0, g.DissolveTime, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_REQUEST_DISSOLVE_RESULT, 0, g.DissolveTime, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
         }
 
         static void OnCancelDissolve(CGameSession s, CDataArray msg)
@@ -583,10 +583,10 @@ namespace ZaldaDor.GameServer
             if (ok)
             {
                 g.DissolveTime = string.Empty;
-                AddLog(g, enumGuildLogType.enumGuildLogType_CancelDissolve, s.m_Role.UserId, 0, null);
+                AddGuildLog(g, enumGuildLogType.enumGuildLogType_CancelDissolve, s.m_Role.UserId, 0, null);
                 CGameServer.Save();
             }
-            s.SendCustom(Answer(CustomServer.CustomServer_CANCEL_DISSOLVE_RESULT, ok ? 0 : 2));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_CANCEL_DISSOLVE_RESULT, ok ? 0 : 2));
         }
 
         // the guilds whose day of dissolving has passed end, and their members are free
@@ -609,7 +609,7 @@ namespace ZaldaDor.GameServer
         {
             string text = msg.GetWideStr(1, string.Empty);
             CGuildState g = RoleGuild(s.m_Role);
-            bool ok = IsManager(FindMember(g, s.m_Role.UserId)) && text.Length <= GuildNormDef.MAX_CONTENT_RUNE;
+            bool ok = IsGuildManager(FindMember(g, s.m_Role.UserId)) && text.Length <= GuildNormDef.MAX_CONTENT_RUNE;
             CGameServer.Log("role " + s.m_Role.UserId + (signature ? " signature: " : " notice: ") + text + (ok ? string.Empty : " (refused)"));
             if (!ok)
             {
@@ -623,7 +623,7 @@ namespace ZaldaDor.GameServer
             {
                 g.Notice = text;
             }
-            AddLog(g, signature ? enumGuildLogType.enumGuildLogType_EditSign : enumGuildLogType.enumGuildLogType_EditNotice, s.m_Role.UserId, 0, null);
+            AddGuildLog(g, signature ? enumGuildLogType.enumGuildLogType_EditSign : enumGuildLogType.enumGuildLogType_EditNotice, s.m_Role.UserId, 0, null);
             CGameServer.Save();
             if (!signature)
             {
@@ -636,24 +636,24 @@ namespace ZaldaDor.GameServer
         {
             CGuildState g = RoleGuild(s.m_Role);
             CGuildMember me = FindMember(g, s.m_Role.UserId);
-            int err = null == me ? 2 : Today() == me.SignDay ? 1 : 0;
+            int err = null == me ? 2 : GuildDay() == me.SignDay ? 1 : 0;
             CGameServer.Log("role " + s.m_Role.UserId + " signs in at its guild: " + (0 == err ? "ok" : "refused " + err));
             if (0 != err)
             {
-                s.SendCustom(Answer(CustomServer.CustomServer_GUILD_SIGNIN_RESULT, err));
+                s.SendCustom(GuildAnswer(CustomServer.CustomServer_GUILD_SIGNIN_RESULT, err));
                 return;
             }
             int level = GuildLevel(g);
-            me.SignDay = Today();
+            me.SignDay = GuildDay();
             me.Contribute += SIGN_IN_POINTS;
             g.Exp += SIGN_IN_POINTS;
             s.SetProp("GuildContribute", s.m_Role.GetInt("GuildContribute") + SIGN_IN_POINTS);
-            s.SendCustom(Answer(CustomServer.CustomServer_GUILD_SIGNIN_RESULT, 0));
-            PushToMembers(g, Answer(CustomServer.CustomServer_ADD_CONTRIBUTION_VALUE, me.UserId, me.Contribute));
+            s.SendCustom(GuildAnswer(CustomServer.CustomServer_GUILD_SIGNIN_RESULT, 0));
+            PushToMembers(g, GuildAnswer(CustomServer.CustomServer_ADD_CONTRIBUTION_VALUE, me.UserId, me.Contribute));
             if (GuildLevel(g) > level)
             {
                 CGameServer.Log("guild " + g.Id + " rises to level " + GuildLevel(g));
-                PushToMembers(g, Answer(CustomServer.CustomServer_GUILD_LEVEL_UPGRADE, GuildLevel(g), MaxMembers(g), g.Exp, NextLevelExp(g)));
+                PushToMembers(g, GuildAnswer(CustomServer.CustomServer_GUILD_LEVEL_UPGRADE, GuildLevel(g), MaxMembers(g), g.Exp, NextLevelExp(g)));
             }
             CGameServer.Save();
         }
@@ -663,7 +663,7 @@ namespace ZaldaDor.GameServer
         {
             int count = s_ContriGoods.GetLength(0);
             int last = Math.Min(end, count - 1);
-            CDataArray a = Answer(CustomServer.CustomServer_RESPONSE_CONTISHOP, begin, 0 == role.GetInt("GuildId") ? -1 : role.GetInt("GuildContribute"), count, Math.Max(0, last - begin + 1), end - begin + 1);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_RESPONSE_CONTISHOP, begin, 0 == role.GetInt("GuildId") ? -1 : role.GetInt("GuildContribute"), count, Math.Max(0, last - begin + 1), end - begin + 1);
             for (int i = begin; i <= last; ++i)
             {
                 int bought;
@@ -728,7 +728,7 @@ namespace ZaldaDor.GameServer
             {
                 foreach (CGuildState g in CGameServer.s_State.Guilds)
                 {
-                    CGuildMember owner = Owner(g);
+                    CGuildMember owner = GuildOwner(g);
                     CRole role = CGameServer.FindRole(owner.UserId);
                     rows.Add(new CRankRow { UserId = owner.UserId, Name = role.GetName(), Sex = role.GetInt("Sex"), Vip = role.GetInt("Vip"), GuildId = g.Id, GuildName = g.Name, MemberLevel = role.GetInt("mbship_lv"), Value = g.Exp, Order = g.Exp });
                 }
@@ -758,7 +758,7 @@ namespace ZaldaDor.GameServer
             int type = msg.GetInt(1, 0) - 1;
             List<CRankRow> rows = RankList(type);
             CGameServer.Log("role " + s.m_Role.UserId + " asks for list " + (enumTopListType)type + ": " + rows.Count + " rows");
-            CDataArray a = Answer(CustomServer.CustomServer_TOPLIST_INFORMATION, type + 1, 1, rows.Count);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_TOPLIST_INFORMATION, type + 1, 1, rows.Count);
             for (int i = 0; i < rows.Count; ++i)
             {
                 CRole role = CGameServer.FindRole(rows[i].UserId);
@@ -779,7 +779,7 @@ namespace ZaldaDor.GameServer
         // 1210 -> 1235 [lists, each: type + 1, grades (from, to, items (id, count, valid)), titles (rank, title)]
         static void OnRewardList(CGameSession s, CDataArray msg)
         {
-            CDataArray a = Answer(CustomServer.CustomServer_Get_Reward_List, s_RewardLists.Length);
+            CDataArray a = GuildAnswer(CustomServer.CustomServer_Get_Reward_List, s_RewardLists.Length);
             foreach (int type in s_RewardLists)
             {
                 a.Push(type + 1);
@@ -804,7 +804,7 @@ namespace ZaldaDor.GameServer
             s.SendCustom(a);
         }
 
-        static string Week(DateTime day)
+        static string RankWeekOf(DateTime day)
         {
             return ISOWeek.GetYear(day) + "-" + ISOWeek.GetWeekOfYear(day).ToString("00");
         }
@@ -813,7 +813,7 @@ namespace ZaldaDor.GameServer
         // mail (items; the top three's title too), from the lists as they stand
         static void GiveWeekRewards()
         {
-            string week = Week(DateTime.Now);
+            string week = RankWeekOf(DateTime.Now);
             if (week == CGameServer.s_State.RankWeek)
             {
                 return;
