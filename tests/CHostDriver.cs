@@ -47,8 +47,9 @@ namespace ZaldaDor.Tests
             CNetMainLogic.ClearAllCachedServerTable();
             CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);
             CDelayBindWndCtrl.GetInstance().Clear();
-            // 道具按服务器的物品号保存, 而每个测试类有自己的服务器 (物品号从头算): 像新进程一样清空
-            foreach (Type type in new Type[] { typeof(CPropManager), typeof(CPropItemPool) })
+            // 道具按服务器的物品号保存, 而每个测试类有自己的服务器 (物品号从头算): 像新进程一样清空;
+            // 大厅的特效队列也像新进程一样 (上一个测试可能停在转盘转动时, 特效暂停着)
+            foreach (Type type in new Type[] { typeof(CPropManager), typeof(CPropItemPool), typeof(CEffectWndManager) })
             {
                 type.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
