@@ -18,6 +18,7 @@ namespace ZaldaDor.Net
 		/// </summary>
 		public static void OnNewMailNotify(CDataArray msg)
 		{
+			CMsgManager.GetInstance().PushHintUseTextHelp("mail_new_arrived", true);
 		}
 		
 		/// <summary>
@@ -93,7 +94,8 @@ namespace ZaldaDor.Net
 			
 			int i = 0;
 			int msgID = msg.GetInt(++i);
-			CMessageData msgToChanged = CMessageManager.GetInstance().GetMessageByMessageID(enumMessageType.enumMessageType_System, msgID);
+			CMessageData msgToChanged = CMessageManager.GetInstance().GetMessageByMessageID(enumMessageType.enumMessageType_System, msgID)
+				?? CMessageManager.GetInstance().GetMessageByMessageID(enumMessageType.enumMessageType_Player, msgID);
 			if (msgToChanged == null)
 			{
 				IHelp.GetLogManager().LogConsole("[Error]:Can't find mail ID : " + msgID.ToString());

@@ -414,6 +414,7 @@ namespace ZaldaDor.Logic
                 s_listFriends[j].Clear();
                 m_listOnLineState[j] = 0;
                 m_SendState[j] = 0;
+                m_RequestOverFlag[j] = false;
             }
 
             s_Changed = false;

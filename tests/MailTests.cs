@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using ZaldaDor.Logic;
+
+namespace ZaldaDor.Tests
+{
+    // 服务器替身带着保存的状态启动: 一个角色, 两封带附件的系统邮件 (金币 100; 道具 2 个), 如别的任务寄来的那样
+    public class CMailServerProcess : CServerProcess
+    {
+        public CMailServerProcess() : base(new[] { "--data", StateDir() })
+        {
+        }
+
+        static string StateDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "zaldador-mail-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "state.json"), @"{
+  ""Accounts"": [ { ""Name"": ""mailer"", ""Secret"": ""pw"", ""UserId"": 10001, ""Activated"": true } ],
+  ""Roles"": [ { ""UserId"": 10001,
+    ""Props"": { ""Name"": ""Mailer"", ""Sex"": ""1"", ""Model"": ""1"", ""Level"": ""1"", ""Tili"": ""100"", ""MaxTili"": ""100"", ""Vip"": ""0"", ""GCash"": ""0"", ""DCash"": ""0"", ""Fashion"": ""0"", ""mbship_lv"": ""0"", ""Title"": ""0"", ""HeadPhoto"": ""0"", ""IsRecharge"": ""0"" },
+    ""Mails"": [ { ""Id"": 1, ""Type"": 0, ""Title"": ""Keys"", ""Feature"": ""Two keys"", ""Text"": ""Two keys for you"", ""Time"": ""2024-01-01 10:00"",
+        ""Attach"": [ { ""Type"": 1, ""ConfigId"": 20001, ""Count"": 2 } ] },
+      { ""Id"": 2, ""Type"": 0, ""Title"": ""Gold"", ""Feature"": ""100 gold"", ""Text"": ""100 gold for you"", ""Time"": ""2024-01-02 10:00"",
+        ""Attach"": [ { ""Type"": 2, ""Count"": 100 } ] } ],
+    ""NextMailId"": 3 } ] }");
+            return dir;
+        }
+    }
+
+    // 邮件与附件 (任务 16)
+    public class MailTests : CHostDriver, IClassFixture<CMailServerProcess>
+    {
+        [Fact]
+        public void MailIsReadAndItsAttachmentTakenOnlyOnce()
+        {
+            BootToLogin();
+            Type("BtnLoginManager OnClick", "InputAccount OnInput mailer", "InputSecret OnInput pw", "BtnLoginAcc OnClick");
+            RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
+            m_Host.RunFrames(30);
+
+            Type("Camera OnClkToMessage", "BtnSystemMsg OnClick");
+            RunUntil(() => null != GameObject.Find("ListMail/Controler/item1/Title"), "the system mails");
+            Assert.Equal("Gold", GameObject.Find("ListMail/Controler/item0/Title").GetComponent<UILabel>().text);
+            CMessageData gold = CMessageManager.GetInstance().GetMessageByIndex(enumMessageType.enumMessageType_System, 0);
+            CMessageData keys = CMessageManager.GetInstance().GetMessageByIndex(enumMessageType.enumMessageType_System, 1);
+            Assert.False(gold.m_IsReadAlready);
+
+            // 读信: 正文与附件; 领金币; 再领一次: 服务器拒绝, 金币不多
+            Type("ListMail/Controler/item0 OnActive");
+            RunUntil(() => 1 == gold.GetAttachmentCount(), "the mail's text and attachment");
+            Assert.Equal("100 gold for you", gold.m_Description);
+            Type("ListMail/Controler/item0/BtnTakeAttachment OnClick");
+            RunUntil(() => 100 == IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0), "the gold");
+            Type("ListMail/Controler/item0/BtnTakeAttachment OnClick");
+            RunUntil(() => CTestEnv.LogContains("Server Error Code : 1601"), "the refusal");
+            m_Host.RunFrames(30);
+            Assert.Equal(100, IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0));
+
+            // 道具进包裹
+            Type("ListMail/Controler/item1 OnActive", "ListMail/Controler/item1/BtnTakeAttachment OnClick");
+            RunUntil(() => 2 == CPropManager.GetInstance().GetPropAmount(20001), "the keys in the package");
+            Assert.True(keys.m_IsGetAttachment);
+        }
+    }
+}
