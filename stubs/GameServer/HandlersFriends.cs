@@ -74,6 +74,7 @@ namespace ZaldaDor.GameServer
         {
             int type = msg.GetInt(1), page = Math.Max(1, msg.GetInt(2)), size = Math.Max(1, msg.GetInt(3));
             List<CRole> all = CGameServer.s_State.Roles.FindAll(r => r != session.m_Role && type == FriendType(session.m_Role, r));
+            CGameServer.Log("friend list " + type + " of " + session.m_UserId + ": " + all.Count);
             List<CRole> rows = all.GetRange(Math.Min(all.Count, (page - 1) * size), Math.Min(size, Math.Max(0, all.Count - (page - 1) * size)));
             CDataArray a = NewAnswer(CustomServer.CustomServer_FRIEND_LIST);
             a.Push(type);
@@ -106,6 +107,7 @@ namespace ZaldaDor.GameServer
             List<CRole> found = CGameServer.s_State.Roles.FindAll(r => r != session.m_Role && match(r));
             found.Sort((x, y) => OnlineState(y).CompareTo(OnlineState(x)));
             found = found.GetRange(0, Math.Min(20, found.Count));
+            CGameServer.Log("search by " + session.m_UserId + ": " + found.Count + " found");
             CDataArray a = NewAnswer(CustomServer.CustomServer_PUSH_NEAR_PLAYERS);
             a.Push(found.Count);
             foreach (CRole r in found)
@@ -248,6 +250,7 @@ namespace ZaldaDor.GameServer
             }
             a.Push(0);      // titles: the titles job's
             session.SendCustom(a);
+            CGameServer.Log("card of " + role.UserId + " to " + me.UserId);
             SendPhotos(session, role);
         }
 
