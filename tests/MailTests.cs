@@ -63,6 +63,8 @@ namespace ZaldaDor.Tests
             Type("ListMail/Controler/item1 OnActive", "ListMail/Controler/item1/BtnTakeAttachment OnClick");
             RunUntil(() => 2 == CPropManager.GetInstance().GetPropAmount(20001), "the keys in the package");
             Assert.True(keys.m_IsGetAttachment);
+            // 得到道具的窗口 (Prefab/uiItemGet) 是包裹任务的: 没有它, 它的等待会停住以后测试的大厅
+            GetItemWndManager.GetInstance().IsEnd = true;
         }
     }
 }

@@ -244,9 +244,18 @@ namespace ZaldaDor.GameServer
             foreach (KeyValuePair<enumCardParams, object> kv in card)
             {
                 a.Push((int)kv.Key);
-                if (kv.Value is long) a.Push((long)kv.Value);
-                else if (kv.Value is string) a.Push((string)kv.Value);
-                else a.Push((int)kv.Value);
+                if (kv.Value is long)
+                {
+                    a.Push((long)kv.Value);
+                }
+                else if (kv.Value is string)
+                {
+                    a.Push((string)kv.Value);
+                }
+                else
+                {
+                    a.Push((int)kv.Value);
+                }
             }
             a.Push(0);      // titles: the titles job's
             session.SendCustom(a);
