@@ -33,6 +33,32 @@ namespace ZaldaDor.Tests
     // 邮件与附件 (任务 16)
     public class MailTests : CHostDriver, IClassFixture<CMailServerProcess>
     {
+        static int Index(string title)
+        {
+            int i = 0;
+            while (null != CMessageManager.GetInstance().GetMessageByIndex(enumMessageType.enumMessageType_System, i) && title != Mail(i).m_Title)
+            {
+                ++i;
+            }
+            return i;
+        }
+
+        static CMessageData Mail(int index)
+        {
+            return CMessageManager.GetInstance().GetMessageByIndex(enumMessageType.enumMessageType_System, index);
+        }
+
+        static CMessageData Mail(string title)
+        {
+            return Mail(Index(title));
+        }
+
+        // 邮件列表中的那一行
+        static string Item(string title)
+        {
+            return "ListMail/Controler/item" + Index(title);
+        }
+
         [Fact]
         public void MailIsReadAndItsAttachmentTakenOnlyOnce()
         {
@@ -42,27 +68,28 @@ namespace ZaldaDor.Tests
             m_Host.RunFrames(30);
 
             Type("Camera OnClkToMessage", "BtnSystemMsg OnClick");
-            RunUntil(() => null != GameObject.Find("ListMail/Controler/item1/Title"), "the system mails");
-            Assert.Equal("Gold", GameObject.Find("ListMail/Controler/item0/Title").GetComponent<UILabel>().text);
-            CMessageData gold = CMessageManager.GetInstance().GetMessageByIndex(enumMessageType.enumMessageType_System, 0);
-            CMessageData keys = CMessageManager.GetInstance().GetMessageByIndex(enumMessageType.enumMessageType_System, 1);
-            Assert.False(gold.m_IsReadAlready);
+            RunUntil(() => 2 <= CMessageManager.GetInstance().GetMessageCount(enumMessageType.enumMessageType_System), "the system mails");
+            m_Host.RunFrames(5);
+            string gold = Item("Gold"), keys = Item("Keys");
+            Assert.NotNull(GameObject.Find(gold + "/Title"));
+            CMessageData goldMail = Mail("Gold"), keysMail = Mail("Keys");
+            Assert.False(goldMail.m_IsReadAlready);
 
             // 读信: 正文与附件; 领金币; 再领一次: 服务器拒绝, 金币不多
-            Type("ListMail/Controler/item0 OnActive");
-            RunUntil(() => 1 == gold.GetAttachmentCount(), "the mail's text and attachment");
-            Assert.Equal("100 gold for you", gold.m_Description);
-            Type("ListMail/Controler/item0/BtnTakeAttachment OnClick");
+            Type(gold + " OnActive");
+            RunUntil(() => 1 == goldMail.GetAttachmentCount(), "the mail's text and attachment");
+            Assert.Equal("100 gold for you", goldMail.m_Description);
+            Type(gold + "/BtnTakeAttachment OnClick");
             RunUntil(() => 100 == IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0), "the gold");
-            Type("ListMail/Controler/item0/BtnTakeAttachment OnClick");
+            Type(gold + "/BtnTakeAttachment OnClick");
             RunUntil(() => CTestEnv.LogContains("Server Error Code : 1601"), "the refusal");
             m_Host.RunFrames(30);
             Assert.Equal(100, IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0));
 
             // 道具进包裹
-            Type("ListMail/Controler/item1 OnActive", "ListMail/Controler/item1/BtnTakeAttachment OnClick");
+            Type(keys + " OnActive", keys + "/BtnTakeAttachment OnClick");
             RunUntil(() => 2 == CPropManager.GetInstance().GetPropAmount(20001), "the keys in the package");
-            Assert.True(keys.m_IsGetAttachment);
+            Assert.True(keysMail.m_IsGetAttachment);
             // 得到道具的窗口 (Prefab/uiItemGet) 是包裹任务的: 没有它, 它的等待会停住以后测试的大厅
             GetItemWndManager.GetInstance().IsEnd = true;
         }
