@@ -33,6 +33,12 @@ namespace ZaldaDor.Tests
     // 邮件与附件 (任务 16)
     public class MailTests : CHostDriver, IClassFixture<CMailServerProcess>
     {
+        public MailTests()
+        {
+            // 得到道具的窗口 (Prefab/uiItemGet) 是包裹任务的: 没有它, 先前测试得到的道具会让大厅一直等它
+            GetItemWndManager.GetInstance().IsEnd = true;
+        }
+
         static int Index(string title)
         {
             int i = 0;
@@ -90,7 +96,7 @@ namespace ZaldaDor.Tests
             Type(keys + " OnActive", keys + "/BtnTakeAttachment OnClick");
             RunUntil(() => 2 == CPropManager.GetInstance().GetPropAmount(20001), "the keys in the package");
             Assert.True(keysMail.m_IsGetAttachment);
-            // 得到道具的窗口 (Prefab/uiItemGet) 是包裹任务的: 没有它, 它的等待会停住以后测试的大厅
+            RunUntil(() => !GetItemWndManager.GetInstance().IsEnd, "the new item's notice");
             GetItemWndManager.GetInstance().IsEnd = true;
         }
     }

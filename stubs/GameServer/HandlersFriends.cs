@@ -135,7 +135,7 @@ namespace ZaldaDor.GameServer
                 Relate(me, other, () => me.Follows.Add(other.UserId));
                 bool bFriends = 1 == FriendType(me, other);
                 SendMail(other.UserId, new CMail { Type = (int)enumMessageType.enumMessageType_Player, SubType = (int)(bFriends ? enumPlayerMessageType.PlayerMsgType_BeFriend : enumPlayerMessageType.PlayerMsgType_BeAttention), SenderId = me.UserId, SenderName = me.GetName(), SenderSex = me.GetInt("Sex"), Title = me.GetName() });
-                AddReminder(other.UserId, 4, (int)SignsSubType.SUB_TYPE_FRIEND_REQUEST);
+                AddReminder(other.UserId, 4, (int)SignsSubType.SUB_TYPE_FRIEND_REQUEST);     // 好友的红点
             }
         }
 

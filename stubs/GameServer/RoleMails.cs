@@ -65,8 +65,9 @@ namespace ZaldaDor.GameServer
         static partial void OnMailSent(CRole role, CMail mail);
 
         public const int ERR_MAIL_NOTHING_TO_TAKE = 1601;
+        public const int MAIL_SIGN_MAIN = 3;        // 邮件红点的主类型 (大厅的红点: 3 邮件, 4 好友)
 
-        // 邮件的红点: 主类型 4 (好友与留言), 子类型按邮件类型
+        // 邮件红点的子类型, 按邮件类型 (CSignsMail)
         static int MailSign(int type)
         {
             return (int)(0 == type ? SignsSubType.SUB_TYPE_SYSTEM_MAIL : SignsSubType.SUB_TYPE_PLAYER_MAIL);
@@ -81,7 +82,7 @@ namespace ZaldaDor.GameServer
                 a.Push(mail.Type);
                 session.SendCustom(a);
             }
-            AddReminder(role.UserId, 4, MailSign(mail.Type));
+            AddReminder(role.UserId, MAIL_SIGN_MAIN, MailSign(mail.Type));
         }
 
         static void AddMail()
@@ -91,7 +92,7 @@ namespace ZaldaDor.GameServer
             s_Table[(int)CustomClient.CustomClient_GET_MAIL_ATTACHMENT] = OnTakeAttachment;
             s_Table[(int)CustomClient.CustomClient_CLEAR_ALL_READ_SIGNS] = (s, m) =>
             {
-                s.m_Role.Reminders.RemoveAll(r => 4 == r[0] && (MailSign(0) == r[1] || MailSign(1) == r[1]));
+                s.m_Role.Reminders.RemoveAll(r => MAIL_SIGN_MAIN == r[0] && (MailSign(0) == r[1] || MailSign(1) == r[1]));
                 CGameServer.Save();
             };
         }
