@@ -24,7 +24,7 @@ namespace ZaldaDor.Host
         }
 
         // 列表: 带裁剪面板的 DMListView, 克隆 item (不在页面之内的预制件)
-        private static DMListView NewList(string name, GameObject parent, GameObject item)
+        private static DMListView NewItemList(string name, GameObject parent, GameObject item)
         {
             UIPanel panel = NewWidget<UIPanel>(name, parent);
             panel.clipRange = new Vector4(0, 0, 400, 400);
@@ -72,7 +72,7 @@ namespace ZaldaDor.Host
             f.m_InGame = NewObj("InGame", friend);
             f.m_OnLine = NewObj("OnLine", friend);
             f.m_OffLine = NewObj("OffLine", friend);
-            wnd.m_ListFriends = NewList("ListFriends", root, friend);
+            wnd.m_ListFriends = NewItemList("ListFriends", root, friend);
 
             // 搜索项: 选中后显示关注 (BtnFollow) 与看名片 (BtnSearchCard)
             GameObject found = new GameObject("SearchItem");
@@ -90,7 +90,7 @@ namespace ZaldaDor.Host
             s.m_IfInGame = NewObj("InGame", found);
             s.m_OnLine = NewObj("OnLine", found);
             s.m_OffLine = NewObj("OffLine", found);
-            wnd.m_ListSearch = NewList("ListSearch", root, found);
+            wnd.m_ListSearch = NewItemList("ListSearch", root, found);
             return root;
         }
 
@@ -141,7 +141,7 @@ namespace ZaldaDor.Host
             cell.m_CharmValueRoot = NewObj("Charm", item).transform;
             cell.m_CharmValueOnes = NewWidget<UISprite>("Ones", cell.m_CharmValueRoot.gameObject);
             cell.m_CharmValueTens = NewWidget<UISprite>("Tens", cell.m_CharmValueRoot.gameObject);
-            wnd.m_MessageList = NewList("ListMail", root, item);
+            wnd.m_MessageList = NewItemList("ListMail", root, item);
             return root;
         }
 

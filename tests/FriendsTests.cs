@@ -9,12 +9,6 @@ namespace ZaldaDor.Tests
     // 好友, 名片与相片 (任务 15), 用输入行驱动: 本进程的玩家与另一个 host 进程的玩家
     public class FriendsTests : CHostDriver, IClassFixture<CServerProcess>
     {
-        public FriendsTests()
-        {
-            // 得到道具的窗口 (Prefab/uiItemGet) 是包裹任务的: 没有它, 先前测试得到的道具会让大厅一直等它
-            GetItemWndManager.GetInstance().IsEnd = true;
-        }
-
         static CFriendInfo Friend(enumFriendType type, long userId)
         {
             return CFriendManager.GetInstance().GetFriend(type, userId);

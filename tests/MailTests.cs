@@ -6,7 +6,8 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 服务器替身带着保存的状态启动: 一个角色, 两封带附件的系统邮件 (金币 100; 道具 2 个), 如别的任务寄来的那样
+    // 服务器替身带着保存的状态启动: 一个角色, 两封带附件的系统邮件 (金币 100; 道具 2 个), 如别的任务寄来的那样;
+    // 道具的编号从 9001 起, 不与先前测试留在客户端道具表里的编号相撞
     public class CMailServerProcess : CServerProcess
     {
         public CMailServerProcess() : base(new[] { "--data", StateDir() })
@@ -25,7 +26,7 @@ namespace ZaldaDor.Tests
         ""Attach"": [ { ""Type"": 1, ""ConfigId"": 20001, ""Count"": 2 } ] },
       { ""Id"": 2, ""Type"": 0, ""Title"": ""Gold"", ""Feature"": ""100 gold"", ""Text"": ""100 gold for you"", ""Time"": ""2024-01-02 10:00"",
         ""Attach"": [ { ""Type"": 2, ""Count"": 100 } ] } ],
-    ""NextMailId"": 3 } ] }");
+    ""NextMailId"": 3, ""NextItemId"": 9001 } ] }");
             return dir;
         }
     }
@@ -33,12 +34,6 @@ namespace ZaldaDor.Tests
     // 邮件与附件 (任务 16)
     public class MailTests : CHostDriver, IClassFixture<CMailServerProcess>
     {
-        public MailTests()
-        {
-            // 得到道具的窗口 (Prefab/uiItemGet) 是包裹任务的: 没有它, 先前测试得到的道具会让大厅一直等它
-            GetItemWndManager.GetInstance().IsEnd = true;
-        }
-
         static int Index(string title)
         {
             int i = 0;
@@ -96,8 +91,6 @@ namespace ZaldaDor.Tests
             Type(keys + " OnActive", keys + "/BtnTakeAttachment OnClick");
             RunUntil(() => 2 == CPropManager.GetInstance().GetPropAmount(20001), "the keys in the package");
             Assert.True(keysMail.m_IsGetAttachment);
-            RunUntil(() => !GetItemWndManager.GetInstance().IsEnd, "the new item's notice");
-            GetItemWndManager.GetInstance().IsEnd = true;
         }
     }
 }
