@@ -2,8 +2,8 @@
 // its path without extension (any extension; names compared ignoring case) and gives it as a TextAsset (a sound
 // file as an AudioClip).
 // A path with no file gives the prefab the host builds for it (UnityPlayer.OnLoadPrefab); a load typed as
-// art (texture, material, clip) gives a blank placeholder, since no art is shipped; else null, as Unity gives
-// for a missing asset.
+// art (texture, material, clip) gives a blank placeholder, since no art is shipped; so does a model or an
+// animation (ArtPrefab); else null, as Unity gives for a missing asset.
 using System;
 using System.IO;
 using System.Text;
@@ -54,6 +54,35 @@ namespace UnityEngine
             Object asset = (Object)AudioClip.FromWav(bytes) ?? new TextAsset(bytes);
             asset.name = Path.GetFileNameWithoutExtension(file);
             return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        // A model or an animation is art, so its prefab is a blank placeholder: a role's body (Model/boy/boy,
+        // Model/girl/Low/girl, Model/Npc/<id>/<id>) has the bones the scripts find, a piece of clothing
+        // (ModelItems/<sex>/<cat>/<idx>/<id>) is an empty object, an animation (Model/skeleton/<name>) is an
+        // object whose Animation holds a clip of 2 seconds. Anything else: null.
+        internal static GameObject ArtPrefab(string path)
+        {
+            string p = path.Replace('\\', '/').ToLowerInvariant();
+            string name = p.Substring(p.LastIndexOf('/') + 1);
+            if (p.StartsWith("model/skeleton/"))
+            {
+                GameObject anim = new GameObject(name);
+                anim.AddComponent<Animation>().clip = new AnimationClip { name = name, length = 2f };
+                return anim;
+            }
+            if (p.StartsWith("modelitems/")) return new GameObject(name);
+            if (!p.StartsWith("model/boy/") && !p.StartsWith("model/girl/") && !p.StartsWith("model/npc/")) return null;
+            GameObject role = new GameObject(name);
+            Transform bone = new GameObject("Bip01").transform;
+            bone.parent = role.transform;
+            new GameObject("Bip01 Footsteps").transform.parent = bone;
+            foreach (string b in new[] { "Bip01 Pelvis", "Bip01 Spine", "Bip01 Spine1", "Bip01 Spine2", "Bip01 Head" })
+            {
+                Transform child = new GameObject(b).transform;
+                child.parent = bone;
+                bone = child;
+            }
+            return role;
         }
 
         static string Match(string[] entries, string name, bool stripExtension)

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static string PersistentDataPath;                  // Application.persistentDataPath; if null a folder under the temp dir
         public static Action<string> OnLoadLevel;                 // builds a scene's root objects, after the old scene's are destroyed
         public static Action<string> LogSink = Console.WriteLine; // where Debug.Log* lines go
-        public static Func<string, GameObject> OnLoadPrefab;      // builds the prefab at a Resources path that has no file (null: none)
+        public static Func<string, GameObject> OnLoadPrefab;      // builds the prefab at a Resources path that has no file (null: none; then art gets a placeholder)
 
         internal static bool s_buildingPrefab;
         static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
@@ -28,7 +28,7 @@ namespace UnityEngine
             if (s_prefabs.TryGetValue(path, out prefab)) return prefab;
             if (OnLoadPrefab == null) return null;
             s_buildingPrefab = true;
-            try { prefab = OnLoadPrefab(path); }
+            try { prefab = OnLoadPrefab(path) ?? Resources.ArtPrefab(path); }
             finally { s_buildingPrefab = false; }
             s_prefabs[path] = prefab;
             return prefab;
