@@ -1,0 +1,81 @@
+// The roles in the scenes (job 11): nothing is drawn, so in each scene that shows roles the host watches
+// them (CRoleWatch) and prints, as it prints the message boxes, what a player would see of each role: its
+// name, the clothes on it (its model items that have a model) and the animation it plays, each time
+// that changes ("screen: role ...").
+using System.Collections.Generic;
+using UnityEngine;
+using ZaldaDor.Framework.Scene;
+using ZaldaDor.Logic;
+
+namespace ZaldaDor.Host
+{
+    public static partial class CSceneTable
+    {
+        static partial void AddAvatarPrefabs()
+        {
+            foreach (string scene in new[] { "createRole", "Personal", "waitingRoom", "stage" })
+            {
+                AddToScene(scene, () => NewObj("RoleWatch", null).AddComponent<CRoleWatch>());
+            }
+        }
+    }
+
+    public class CRoleWatch : MonoBehaviour
+    {
+        private Dictionary<ISceneRole, string> m_Shown = new Dictionary<ISceneRole, string>();
+
+        void LateUpdate()
+        {
+            List<ISceneRole> roles = new List<ISceneRole>();
+            ISceneBaseObj obj;
+            for (int i = 0; null != (obj = IHelp.GetSceneManager().GetRoleObj(i)); ++i)
+            {
+                if (obj is ISceneRole)
+                {
+                    roles.Add((ISceneRole)obj);
+                }
+            }
+            ISceneRole shopRole = shopModel.GetInstance().GetCurShopModel();
+            if (null != shopRole && !roles.Contains(shopRole))
+            {
+                roles.Add(shopRole);
+            }
+            foreach (ISceneRole role in roles)
+            {
+                string seen = Describe(role);
+                string shown;
+                if (null != seen && (!m_Shown.TryGetValue(role, out shown) || shown != seen))
+                {
+                    Debug.Log("screen: role " + seen);
+                }
+                m_Shown[role] = seen;
+            }
+        }
+
+        // 名字 (或对象名)、身上的衣服、正在播放的动画; 没有模型或不可见: null
+        private static string Describe(ISceneRole role)
+        {
+            Transform trans = role.GetTransform();
+            if (null == trans || !trans.gameObject.activeInHierarchy)
+            {
+                return null;
+            }
+            string name = role.GetNetProperty().GetWideStr("Name", string.Empty);
+            string text = (string.IsNullOrEmpty(name) ? trans.name : name) + ", clothes";
+            for (int category = 1; category < (int)enumModelCategory.Category_Max2; ++category)
+            {
+                CRoleModelItem item = role.GetModelItem(category);
+                if (item.IsValid())
+                {
+                    text += " " + CItemManager.GetSubModelID(item.GetSexVal(), category, item.GetSubModelItemIndex());
+                }
+            }
+            Animation anim = trans.GetComponent<Animation>();
+            if (null != anim && null != anim.clip && anim.isPlaying)
+            {
+                text += ", plays " + anim.clip.name;
+            }
+            return text;
+        }
+    }
+}
