@@ -1,7 +1,9 @@
 // The roles in the scenes (job 11): nothing is drawn, so in each scene that shows roles the host watches
 // them (CRoleWatch) and prints, as it prints the message boxes, what a player would see of each role: its
 // name, the clothes on it (its model items that have a model) and the animation it plays, each time
-// that changes ("screen: role ...").
+// that changes ("screen: role ..."). In the waiting room a touch on another role opens its menu
+// (uiWaitingRoom.OnCheckClkRole finds the touched role, then OnShowMenu): the typed line "role<userID> OnClick"
+// is that touch (CRoleTouch on each role).
 using System.Collections.Generic;
 using UnityEngine;
 using ZaldaDor.Framework.Scene;
@@ -42,6 +44,10 @@ namespace ZaldaDor.Host
             }
             foreach (ISceneRole role in roles)
             {
+                if (role.IsValid() && role != IHelp.GetMainRole() && "waitingRoom" == Application.loadedLevelName && null == role.GetTransform().GetComponent<CRoleTouch>())
+                {
+                    role.GetTransform().gameObject.AddComponent<CRoleTouch>().m_Role = role;
+                }
                 string seen = Describe(role);
                 string shown;
                 if (null != seen && (!m_Shown.TryGetValue(role, out shown) || shown != seen))
@@ -61,7 +67,7 @@ namespace ZaldaDor.Host
                 return null;
             }
             string name = role.GetNetProperty().GetWideStr("Name", string.Empty);
-            string text = (string.IsNullOrEmpty(name) ? trans.name : name) + ", clothes";
+            string text = (string.IsNullOrEmpty(name) ? trans.name : name + " (" + trans.name + ")") + ", clothes";
             for (int category = 1; category < (int)enumModelCategory.Category_Max2; ++category)
             {
                 CRoleModelItem item = role.GetModelItem(category);
@@ -76,6 +82,17 @@ namespace ZaldaDor.Host
                 text += ", plays " + anim.clip.name;
             }
             return text;
+        }
+    }
+
+    // 点到房间里的一个角色: 如 uiWaitingRoom.OnCheckClkRole 点中它之后, 打开它的菜单
+    public class CRoleTouch : MonoBehaviour
+    {
+        public ISceneRole m_Role;
+
+        void OnClick()
+        {
+            GameObject.Find("Wnd_WaitingRoom").SendMessage("OnShowMenu", m_Role);
         }
     }
 }
