@@ -37,11 +37,6 @@ namespace ZaldaDor.Host
                     roles.Add((ISceneRole)obj);
                 }
             }
-            ISceneRole shopRole = shopModel.GetInstance().GetCurShopModel();
-            if (null != shopRole && !roles.Contains(shopRole))
-            {
-                roles.Add(shopRole);
-            }
             foreach (ISceneRole role in roles)
             {
                 if (role.IsValid() && role != IHelp.GetMainRole() && "waitingRoom" == Application.loadedLevelName && null == role.GetTransform().GetComponent<CRoleTouch>())
