@@ -1,6 +1,6 @@
 // The roles in the scenes (job 11): nothing is drawn, so in each scene that shows roles the host watches
 // them (CRoleWatch) and prints, as it prints the message boxes, what a player would see of each role: its
-// name, the clothes on it (its model items that have a model) and the animation it plays, each time
+// name, the clothes on it (the model items under its category nodes) and the animation it plays, each time
 // that changes ("screen: role ..."). In the waiting room a touch on another role opens its menu
 // (uiWaitingRoom.OnCheckClkRole finds the touched role, then OnShowMenu): the typed line "role<userID> OnClick"
 // is that touch (CRoleTouch on each role).
@@ -63,12 +63,12 @@ namespace ZaldaDor.Host
             }
             string name = role.GetNetProperty().GetWideStr("Name", string.Empty);
             string text = (string.IsNullOrEmpty(name) ? trans.name : name + " (" + trans.name + ")") + ", clothes";
-            for (int category = 1; category < (int)enumModelCategory.Category_Max2; ++category)
+            for (int i = 0; i < trans.childCount; ++i)
             {
-                CRoleModelItem item = role.GetModelItem(category);
-                if (item.IsValid())
+                Transform category = trans.GetChild(i);
+                if (2 == category.name.Length && 0 < category.childCount)
                 {
-                    text += " " + CItemManager.GetSubModelID(item.GetSexVal(), category, item.GetSubModelItemIndex());
+                    text += " " + category.GetChild(0).name;
                 }
             }
             Animation anim = trans.GetComponent<Animation>();
