@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using ZaldaDor.Framework.Scene;
-using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
@@ -44,8 +43,8 @@ namespace ZaldaDor.Tests
             m_Host.RunFrames(10);
             Type("BtnPause OnClick", "BtnEnd OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
-            RunUntil(() => CTestEnv.LogContains("screen: role " + name + ", clothes 20200004 20700019 21300029 21500003, plays g_standby01"), "the main role in its clothes");
-            Assert.Equal("RoleStand", shopModel.GetInstance().GetCurShopModel().GetTransform().parent.name);
+            RunUntil(() => CTestEnv.LogContains("screen: role " + name + " (mainRole), clothes 20200004 20700019 21300029 21500003, plays g_standby01"), "the main role in its clothes");
+            Assert.Equal("RoleStand", IHelp.GetMainRole().GetTransform().parent.name);
         }
     }
 }
