@@ -2,8 +2,9 @@
 // wears one model item per category in its properties Equip_<category> (ISceneRole reads every Equip_
 // property); a new role is dressed in the default clothes of its sex (CJuniorRoleModelItem) when it first
 // enters the lobby. An interaction: the sender's invitation (1080) is passed to the invited role (1150) and
-// kept on its link until it answers (1081); the answer goes back to the sender (1151) and, accepted, both
-// play it (1152); each tells when it has played it (1082). A role already invited is not invited again.
+// kept on its link until it answers (1081); the answer goes back to the sender (1151) and, accepted, the
+// room's members see both play it (1152); each of the two tells when it has played it (1082). Only a role in
+// the sender's waiting room is invited, and not while an earlier invitation waits for its answer.
 namespace ZaldaDor.GameServer
 {
     using System.Collections.Generic;
@@ -40,7 +41,7 @@ namespace ZaldaDor.GameServer
             long targetId = msg.GetLong(1, 0);
             int action = msg.GetInt(2, 0);
             CGameSession target = CGameServer.FindSession(targetId);
-            if (null == target || target == session || 0 != target.m_InviteFrom)
+            if (null == target || target == session || null == target.m_Room || target.m_Room != session.m_Room || 0 != target.m_InviteFrom)
             {
                 CGameServer.Log("interaction " + action + ": " + session.m_UserId + " to " + targetId + " refused");
                 CDataArray refused = NewAnswer(CustomServer.CustomServer_ACCEED_INTERACTIVE_ACTIONS);
@@ -73,14 +74,13 @@ namespace ZaldaDor.GameServer
             CDataArray answer = NewAnswer(CustomServer.CustomServer_ACCEED_INTERACTIVE_ACTIONS);
             answer.Push(accepted);
             sender.SendCustom(answer);
-            if (1 == accepted)
+            if (1 == accepted && null != session.m_Room && session.m_Room == sender.m_Room)
             {
                 CDataArray play = NewAnswer(CustomServer.CustomServer_DO_INTERACTIVE_ACTIONS);
                 play.Push(senderId);
                 play.Push(session.m_UserId);
                 play.Push(action);
-                sender.SendCustom(play);
-                session.SendCustom(play);
+                session.m_Room.Members.ForEach(member => member.SendCustom(play));
             }
         }
 
