@@ -533,6 +533,7 @@ using System.Diagnostics;
             {
                 role.Props[key] = "0";
             }
+            CCustomHandlers.DressNewRole(role);
             CGameServer.s_State.Roles.Add(role);
             CGameServer.Save();
             SendByte(enumS2C.SERVER_CREATE_ROLE, 0);

@@ -1,13 +1,12 @@
 // Plain stand-in for ZaldaDor's game server: a role's clothes and the paired interactions (job 11). A role
 // wears one model item per category in its properties Equip_<category> (ISceneRole reads every Equip_
-// property); a new role is dressed in the default clothes of its sex (CJuniorRoleModelItem) when it first
-// enters the lobby. An interaction: the sender's invitation (1080) is passed to the invited role (1150) and
-// kept on its link until it answers (1081); the answer goes back to the sender (1151) and, accepted, the
-// room's members see both play it (1152); each of the two tells when it has played it (1082). Only a role in
-// the sender's waiting room is invited, and not while an earlier invitation waits for its answer.
+// property); a new role is dressed in the default clothes of its sex (CJuniorRoleModelItem) as it is made.
+// An interaction: the sender's invitation (1080) is passed to the invited role (1150) and kept on its link
+// until it answers (1081); the answer goes back to the sender (1151) and, accepted, the room's members see
+// both play it (1152); each of the two tells when it has played it (1082). Only a role in the sender's
+// waiting room is invited, and not while an earlier invitation waits for its answer.
 namespace ZaldaDor.GameServer
 {
-    using System.Collections.Generic;
     using ZaldaDor;
     using ZaldaDor.Framework.Scene;
     using ZaldaDor.Net;
@@ -29,7 +28,6 @@ namespace ZaldaDor.GameServer
                     CGameServer.AddProp(ISceneRole.s_EuqipWords + category, emUnitType.UNIT_TYPE_DWORD);
                 }
             }
-            s_OnEnterLobby.Add(DressNewRole);
             s_Table[(int)CustomClient.CustomClient_START_INTERACTIVE_ACTIONS] = OnInviteInteraction;
             s_Table[(int)CustomClient.CustomClient_ACCEED_INTERACTIVE_ACTIONS] = OnAnswerInteraction;
             s_Table[(int)CustomClient.CustomClient_END_INTERACTIVE_ACTIONS] = OnEndInteraction;
@@ -91,22 +89,13 @@ namespace ZaldaDor.GameServer
         }
 
         // 新角色: 穿上其性别的默认服装 (头发、上衣、裤子、鞋子)
-        private static void DressNewRole(CGameSession session)
+        public static void DressNewRole(CRole role)
         {
-            foreach (string key in session.m_Role.Props.Keys)
-            {
-                if (key.StartsWith(ISceneRole.s_EuqipWords))
-                {
-                    return;
-                }
-            }
-            bool bMale = 0 == session.m_Role.GetInt("Sex");
-            Dictionary<string, string> clothes = new Dictionary<string, string>();
+            bool bMale = 0 == role.GetInt("Sex");
             foreach (enumModelCategory category in new[] { enumModelCategory.CategoryHair, enumModelCategory.CategoryCoat, enumModelCategory.CategoryUnderwear, enumModelCategory.CategoryShoes })
             {
-                clothes[ISceneRole.s_EuqipWords + (int)category] = CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, category).ToString();
+                role.Props[ISceneRole.s_EuqipWords + (int)category] = CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, category).ToString();
             }
-            session.SetProps(clothes);
         }
     }
 }
