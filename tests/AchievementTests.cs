@@ -40,6 +40,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void FirstWishIsReachedByAWishClaimedOnceAndShownInTheMuseum()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Wi"));
             int fragments = Amount(80001), cards = Amount(10001);
             OpenFountain();
@@ -66,6 +67,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void WheelSpinIsPaidAndItsAwardAcceptedAndTooLittleMoneySpinsNothing()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Lo"));
             CLottery lottery = CLottery.GetInstance();
             Type("Camera OnClkToLottery");
@@ -100,6 +102,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void WorkshopComposesTheFountainsFragmentsAndDecomposesTheClothesBackAndTooFewFragmentsComposeNothing()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Ws"));
             int silk = Amount(80001), lace = Amount(80002), prints = Amount(90001), hair = Clothes(10200101);
             OpenFountain();

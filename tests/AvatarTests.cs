@@ -17,6 +17,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void RoleCreationShowsAndSwitchesBothAvatarsAndTheLobbyShowsTheNewRoleInItsClothes()
         {
+            if (InFreshClient()) return;
             BootToLogin();
             RegisterNewAccount();
             int mark = CTestEnv.s_Log.Count;
@@ -52,6 +53,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void TwoPlayersInAWaitingRoomPlayAnAcceptedInteractionOnBothSidesAndNotARefusedOne()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Al"));
             Type("Camera OnClkToCreateRoom");
             RunUntil(() => null != GameObject.Find("BtnCreateRoom"), "the dance hall");

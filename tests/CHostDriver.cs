@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -18,6 +22,47 @@ namespace ZaldaDor.Tests
         {
             CTestEnv.Init();
             m_Host = new CHost();
+        }
+
+        // 每个测试都像新启动的程序: 游戏的程序集 (ZaldaDor, ZaldaDor.Host) 与测试本身装进一个新的加载上下文,
+        // 客户端的单例与静态量都从头来, 上一个测试留下的线程与连接也碰不到它。测试的第一行:
+        // if (InFreshClient()) return;
+        protected bool InFreshClient([CallerMemberName] string test = null)
+        {
+            if (AssemblyLoadContext.Default != AssemblyLoadContext.GetLoadContext(GetType().Assembly))
+            {
+                return false;
+            }
+            Assembly tests = new CFreshContext().LoadFromAssemblyPath(GetType().Assembly.Location);
+            object driver = Activator.CreateInstance(tests.GetType(GetType().FullName));
+            try
+            {
+                driver.GetType().GetMethod(test).Invoke(driver, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+            finally
+            {
+                // 程序结束时连接随之断开
+                driver.GetType().GetMethod("EndClient", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(driver, null);
+            }
+            return true;
+        }
+
+        protected void EndClient()
+        {
+            CRoot.GetInstance().GetNetControl().Close();
+        }
+
+        private class CFreshContext : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name)
+            {
+                string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return name.Name.StartsWith("ZaldaDor") && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
         }
 
         protected void RunUntil(Func<bool> done, string what, int seconds = 20)
@@ -40,19 +85,11 @@ namespace ZaldaDor.Tests
             }
         }
 
-        // 像游戏自己回到启动场景那样: 断开连接, 清掉缓存的服务器表; 大厅像新启动的程序一样从主页开始
+        // 像游戏自己回到启动场景那样: 断开连接, 清掉缓存的服务器表
         protected void BootToLogin()
         {
             CRoot.GetInstance().GetNetControl().Close();
             CNetMainLogic.ClearAllCachedServerTable();
-            CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);
-            CDelayBindWndCtrl.GetInstance().Clear();
-            // 道具按服务器的物品号保存, 而每个测试类有自己的服务器 (物品号从头算): 像新进程一样清空;
-            // 大厅的特效队列也像新进程一样 (上一个测试可能停在转盘转动时, 特效暂停着)
-            foreach (Type type in new Type[] { typeof(CPropManager), typeof(CPropItemPool), typeof(CEffectWndManager) })
-            {
-                type.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
             m_Host.Start();
             RunUntil(() => null != GameObject.Find("WndMsgBox") || "Login" == Application.loadedLevelName, "the announcement");
             if (null != GameObject.Find("WndMsgBox"))

@@ -42,6 +42,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void FirstStartFetchesTheNewerFilesIntoTheDataFolderAndTheSecondFetchesNothing()
         {
+            if (InFreshClient()) return;
             string data = Path.Combine(Path.GetTempPath(), "zaldador-player-" + Guid.NewGuid().ToString("N"));
             string fitfun = Path.Combine(data, "fitfundata");
             using (CHostProcess first = new CHostProcess(data))
@@ -74,12 +75,10 @@ namespace ZaldaDor.Tests
         [Fact]
         public void FullDownloadFromTheLobbyFetchesEveryFileAndIsAwardedOnce()
         {
-            // 像新装的游戏第一次启动: 新的用户目录, 版本检查与本地版本库从头来 (别的测试类可能已在本进程里启动过)
+            if (InFreshClient()) return;
+            // 像新装的游戏第一次启动: 新的用户目录
             UnityPlayer.PersistentDataPath = Path.Combine(Path.GetTempPath(), "zaldador-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(UnityPlayer.PersistentDataPath);
-            typeof(CVersionManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(CVersionDB).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(CVersionWWW).GetField("s_LoadingWWWState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Enum.ToObject(typeof(CVersionWWW).GetNestedType("enumVersionState", BindingFlags.NonPublic), 0));
             NewRoleInLobby(NewName("Fd"));
             int ver = CVersionDB.GetInstance().GetLocalDBVersion();
             Assert.Equal(2, ver);

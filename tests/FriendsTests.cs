@@ -17,6 +17,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void TwoPlayersFindFollowAndSeeEachOtherOnlineThenOneDeletesTheOther()
         {
+            if (InFreshClient()) return;
             string name1 = NewName("Ann"), name2 = NewName("Ben");
             long id2;
             using (CHostProcess p2 = new CHostProcess())
@@ -64,6 +65,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void CardSignatureAndPhotoAreSavedAndShownToAnotherPlayer()
         {
+            if (InFreshClient()) return;
             string name1 = NewName("Cat");
             NewRoleInLobby(name1);
             long id1 = IHelp.GetMainRole().GetUserId();

@@ -18,6 +18,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void TwoPlayersRunAGuildFromCreationToItsShopAndSeeThemselvesRanked()
         {
+            if (InFreshClient()) return;
             string ann = NewName("Ann"), bob = NewName("Bob"), guild = NewName("Gd");
             NewRoleInLobby(ann);
             Type("Camera OnClkToGuild", "BtnOpenCreate OnClick", "InputGuildName OnInput " + guild, "BtnDistrict2 OnClick", "BtnCreateGuild OnClick");
@@ -136,6 +137,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void ListsRankTheRolesByTheirValuesAndANewWeekRewardsTheCharmRanks()
         {
+            if (InFreshClient()) return;
             LoginAs("eve");
             // 新的一周: 魅力榜第三名的 Eve 得到第三名的称号 (奖励物品在邮件里)
             RunUntil(() => 3 == IHelp.GetMainRole().GetNetProperty().GetInt("Title", 0), "the week's title");
@@ -177,6 +179,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void FullGuildTakesNoApplicationAndAnApplicationIsTakenBack()
         {
+            if (InFreshClient()) return;
             LoginAs("eve");
             Type("Camera OnClkToGuild");
             int row = -1;
@@ -199,6 +202,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void SecondSignInTheSameDayGivesNothing()
         {
+            if (InFreshClient()) return;
             LoginAs("gus");
             int row = OpenOwnGuild("Gus");
             Type("BtnSignIn OnClick");
@@ -213,6 +217,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void OnlyThePresidentGivesDutiesAndManagersSendMembersAway()
         {
+            if (InFreshClient()) return;
             LoginAs("jon");
             OpenOwnGuild("Jon");
             CGuildManager.GetInstance().ExpelGuildMember(CGuildStateServer.IVY);

@@ -22,6 +22,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void MainPageShowsItsGuideAndMusicAReturningRoleGoesOnWithTheGuideAndThenSeesTheActivityBills()
         {
+            if (InFreshClient()) return;
             string acc = NewRoleInLobby(NewName("Pg"));
             Assert.Equal(enumPersonPage.PersonPage_Main, CDelayBindWndCtrl.GetInstance().GetActivePage());
             Assert.True(GameObject.Find("UI Root (2D)/Camera/Wnd_GameStart").activeInHierarchy);
@@ -71,6 +72,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void NewRoleSeesTheWelcomeMailReminderUntilTheMailPageClearsIt()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Rm"));
             string dot = "UI Root (2D)/Camera/Wnd_GameStart/Menu/NewMessageSign";
             RunUntil(() => null != GameObject.Find(dot), "the mail's red dot");
@@ -95,6 +97,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void MenuOnAnotherPlayerShowsItsItemsGetsItsClothesAndOpensTheInteractions()
         {
+            if (InFreshClient()) return;
             string name2 = NewName("Mn");
             using (CHostProcess player2 = new CHostProcess())
             {

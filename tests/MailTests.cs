@@ -63,6 +63,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void MailIsReadAndItsAttachmentTakenOnlyOnce()
         {
+            if (InFreshClient()) return;
             BootToLogin();
             Type("BtnLoginManager OnClick", "InputAccount OnInput mailer", "InputSecret OnInput pw", "BtnLoginAcc OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");

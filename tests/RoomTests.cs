@@ -46,6 +46,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void RoomIsCreatedWithAPasswordAndJoinedWithItAfterAWrongOneIsRefused()
         {
+            if (InFreshClient()) return;
             CreateRoomWithPassword("12");
             Assert.Equal("Alice room", GameObject.Find("RoomName").GetComponent<UILabel>().text);
             Assert.True(GameObject.Find("RoomLocked").activeSelf);
@@ -62,6 +63,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void OwnerChoosesSceneModeAndSongAndStartsOnlyWhenTheOtherIsReady()
         {
+            if (InFreshClient()) return;
             CreateRoomWithPassword("7");
             using (CHostProcess bob = JoinWithPassword("7"))
             {

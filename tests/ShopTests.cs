@@ -52,6 +52,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void BoughtClothesAreTriedOnPaidWornAndShownInThePackage()
         {
+            if (InFreshClient()) return;
             OpenShop();
             PickGoods(0, 0);    // Long curls, 300 gold, for ever
             Assert.Equal(101, IHelp.GetMainRole().GetModelItem((int)ZaldaDor.Framework.Scene.enumModelCategory.CategoryHair).GetSubModelItemIndex());
@@ -67,6 +68,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void CartBuysItsGoodsForItsTotalAndTooLittleMoneyBuysNothing()
         {
+            if (InFreshClient()) return;
             OpenShop();
             PickGoods(1, 1);    // Crystal heels, 5000 gold
             Type("BtnBalanceOK OnClick");
@@ -101,6 +103,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void PropIsBoughtByCountAndUsedAndALimitedItemIsRenewedForItsPrice()
         {
+            if (InFreshClient()) return;
             OpenShop();
             PickGoods(0, 1);    // Silk blouse, 30 diamonds, 7 days
             Type("BtnBalanceOK OnClick");
@@ -129,6 +132,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void GiftIsBoughtAndGivenToTheOtherPlayerAndAnItemIsSentToIt()
         {
+            if (InFreshClient()) return;
             using (CHostProcess bob = new CHostProcess())
             {
                 string bobName = NewName("Bob");
@@ -190,6 +194,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void RunOutItemIsNotWornAndAGroupBuyCostsLessAsBuyersJoin()
         {
+            if (InFreshClient()) return;
             BootToLogin();
             Type("BtnLoginManager OnClick", "InputAccount OnInput " + CShopStateServer.ACC, "InputSecret OnInput " + CShopStateServer.SECRET, "BtnLoginAcc OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");

@@ -4,16 +4,12 @@ using ZaldaDor.Host;
 
 namespace ZaldaDor.Tests
 {
-    public class StartTests
+    public class StartTests : CHostDriver
     {
-        public StartTests()
-        {
-            CTestEnv.Init();
-        }
-
         [Fact]
         public void StartSceneRunsLogoStateThatTicksTheRoot()
         {
+            if (InFreshClient()) return;
             CHost host = new CHost();
             host.Start();
             Assert.Equal("start", Application.loadedLevelName);

@@ -15,6 +15,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void BootChecksVersionsReadsTheProxyShowsTheAnnouncementAndLoadsLogin()
         {
+            if (InFreshClient()) return;
             CRoot.GetInstance().GetNetControl().Close();
             m_Host.Start();
             RunUntil(() => null != GameObject.Find("WndMsgBox"), "the announcement");
@@ -32,6 +33,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void AccountIsRegisteredKeptInItsFileAndAWrongPasswordIsRefused()
         {
+            if (InFreshClient()) return;
             BootToLogin();
             string acc = NewAccount();
             Type("BtnLoginManager OnClick", "BtnGoRegister OnClick", "InputRegAccount OnInput " + acc, "InputRegSecret OnInput pw1", "BtnRegisterAcc OnClick");
@@ -52,6 +54,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void NewAccountCreatesARoleWithACheckedRandomNameAndEntersTheGame()
         {
+            if (InFreshClient()) return;
             BootToLogin();
             RegisterNewAccount();
             Type("BtnSubmit OnClick");
@@ -76,6 +79,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void ReturningAccountGoesThroughLoadingIntoTheLobbyWithoutRoleCreation()
         {
+            if (InFreshClient()) return;
             BootToLogin();
             RegisterNewAccount();
             Type("BtnMale OnClick", "InputName OnInput Bob" + Guid.NewGuid().ToString("N").Substring(0, 4), "BtnSubmit OnClick");
