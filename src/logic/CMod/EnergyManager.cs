@@ -64,7 +64,7 @@ namespace ZaldaDor.Logic
                 int curGetWay       = msg.GetInt(++index, 0);
 
                 m_BuyTimes.Add(curVipLevel, curBuyTimes);
-                m_PriceInfo.Add(curVipLevel, new KeyValuePair<int, int>(curCost, curGetWay));
+                m_PriceInfo.Add(curVipLevel, new KeyValuePair<int, int>(curGetWay, curCost));
             }
 
             IsConfigDataReady = true;

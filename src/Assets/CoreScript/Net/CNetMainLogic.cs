@@ -738,7 +738,7 @@ namespace ZaldaDor.Net
 					}
 					else if( kMsgType == ENERGY_NOT_ENOUGH )
 					{
-						kCamera.gameObject.SendMessage( "ShowEnergyWnd", SendMessageOptions.DontRequireReceiver );
+						kCamera.gameObject.SendMessage( "ShowEnergyValueWnd", SendMessageOptions.DontRequireReceiver );
 					}
 				}
 			}
