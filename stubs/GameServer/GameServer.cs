@@ -526,7 +526,8 @@ using System.Diagnostics;
             role.Props["Name"] = name;
             role.Props["Sex"] = role.Props["Model"] = sex.ToString();
             role.Props["Level"] = "1";
-            role.Props["Tili"] = role.Props["MaxTili"] = "100";
+            role.Props["Tili"] = "0";      // energy is what the role gets and spends: none yet, of 100 at most
+            role.Props["MaxTili"] = "100";
             role.Props["GCash"] = "1000";      // a new role's purse, to shop with
             role.Props["DCash"] = "100";
             foreach (string key in new[] { "Vip", "Fashion", "mbship_lv", "Title", "HeadPhoto", "IsRecharge" })
