@@ -118,12 +118,12 @@ namespace ZaldaDor.Host
             uiRechargeRow rechargeRow = row.AddComponent<uiRechargeRow>();
             rechargeRow.m_Cell0 = BuildRechargeCell("Cell0", row);
             rechargeRow.m_Cell1 = BuildRechargeCell("Cell1", row);
-            wnd.m_RechargeUnitList = NewList("List", root, row);
+            wnd.m_RechargeUnitList = NewCurrencyList("List", root, row);
             root.AddComponent<CHostWndLog>();
             return root;
         }
 
-        private static DMListView NewList(string name, GameObject parent, GameObject row)
+        private static DMListView NewCurrencyList(string name, GameObject parent, GameObject row)
         {
             UIPanel panel = NewWidget<UIPanel>(name, parent);
             panel.clipRange = new Vector4(0f, 0f, 600f, 400f);
@@ -187,7 +187,7 @@ namespace ZaldaDor.Host
             GameObject row = NewObj("Row", null);
             row.AddComponent<DMListViewItem>();
             row.AddComponent<uiPrivilegeCell>().m_PrivilegeDesc = NewWidget<UILabel>("Label", row);
-            wnd.m_PrivilegeList = NewList("PrivilegeList", root, row);
+            wnd.m_PrivilegeList = NewCurrencyList("PrivilegeList", root, row);
 
             GameObject detail = NewObj("GiftDetail", root);
             wnd.m_WndGiftDetail = detail.transform;

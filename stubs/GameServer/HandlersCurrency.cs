@@ -28,7 +28,7 @@ namespace ZaldaDor.GameServer
 
     public static partial class CCustomHandlers
     {
-        public const int ENERGY_COST = 20, ENERGY_GOT = 50, ENERGY_AWARD = 30, EXCHANGE_TIMES = 10;
+        public const int ENERGY_COST = 20, ENERGY_GOT = 30, ENERGY_AWARD = 20, EXCHANGE_TIMES = 10;
         public const string ENERGY_AWARD_TIME = "00:00-24:00";
         public const string MEMBER_PRICES = "15,60,90";
         // diamonds -> gold (uiExchange's two buttons)
