@@ -123,7 +123,7 @@ namespace ZaldaDor.Tests
             RunUntil(() => null != (drink = FindPkgItem("Energy drink")), "the drinks in the package");
             Assert.Equal("x2", Text("PkgList/Controler/" + drink + "/UIRoot/Count"));
             Type("PkgList/Controler/" + drink + " OnItemPress", drink + "/UIRoot/ActiveRoot/BtnUse OnClick");
-            RunUntil(() => 120 == Prop("Tili") && 1 == CPropManager.GetInstance().GetPropAmount(50001), "a drink used");
+            RunUntil(() => 20 == Prop("Tili") && 1 == CPropManager.GetInstance().GetPropAmount(50001), "a drink used");
         }
 
         [Fact]
