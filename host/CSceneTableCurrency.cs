@@ -17,9 +17,19 @@ namespace ZaldaDor.Host
         static partial void AddCurrencyPrefabs()
         {
             AddToScene("Personal", AddCurrencyBar);
-            s_Prefabs["Prefab/uiGoldGet"] = () => BuildCurrencyGet<uiMonoGoldGet>("uiGoldGet");
-            s_Prefabs["Prefab/uiDiamondGet"] = () => BuildCurrencyGet<uiMonoDiamondGet>("uiDiamondGet");
-            s_Prefabs["Prefab/uiEnergyGet"] = () => BuildCurrencyGet<uiMonoEnergyGet>("uiEnergyGet");
+            s_Prefabs["Prefab/uiGoldGet"] = BuildGoldGet;
+            s_Prefabs["Prefab/uiDiamondGet"] = () =>
+            {
+                UILabel label = NewCurrencyGet("uiDiamondGet");
+                label.transform.parent.gameObject.AddComponent<uiMonoDiamondGet>().m_DiamondVal = label;
+                return label.transform.parent.gameObject;
+            };
+            s_Prefabs["Prefab/uiEnergyGet"] = () =>
+            {
+                UILabel label = NewCurrencyGet("uiEnergyGet");
+                label.transform.parent.gameObject.AddComponent<uiMonoEnergyGet>().m_EnergyVal = label;
+                return label.transform.parent.gameObject;
+            };
             s_Prefabs["Prefab/Wnd_EnergyValue"] = BuildEnergyValue;
             s_Prefabs["Prefab/Wnd_Exchange"] = BuildExchange;
             s_Prefabs["Prefab/Wnd_Recharge"] = BuildRecharge;
@@ -48,22 +58,26 @@ namespace ZaldaDor.Host
             top.AddComponent<uiMyEnergyWnd>();
         }
 
-        // 获得金币/钻石/体力的窗口: 数量标签 (Label), 金币的惊喜倍数 (RateTimes/giftBG)
-        private static GameObject BuildCurrencyGet<T>(string name) where T : MonoBehaviour
+        // 获得金币/钻石/体力的窗口: 数量标签 (Label); 点一下 (BtnNext) 跳过
+        private static UILabel NewCurrencyGet(string name)
         {
             GameObject root = NewObj(name, null);
-            UILabel label = NewWidget<UILabel>("Label", root);
-            T wnd = root.AddComponent<T>();
-            if (wnd is uiMonoGoldGet)
-            {
-                GameObject rate = NewObj("RateTimes", root);
-                NewWidget<UISprite>("giftBG", rate);
-                rate.SetActive(false);
-                ((uiMonoGoldGet)(object)wnd).m_RateTimes = rate.transform;
-            }
-            typeof(T).GetField(wnd is uiMonoGoldGet ? "m_GoldVal" : (wnd is uiMonoDiamondGet ? "m_DiamondVal" : "m_EnergyVal")).SetValue(wnd, label);
+            NewButton("BtnNext", root, root, "OnShowNext");
             root.AddComponent<CHostWndLog>();
-            return root;
+            return NewWidget<UILabel>("Label", root);
+        }
+
+        // 获得金币的窗口还有惊喜倍数 (RateTimes/giftBG)
+        private static GameObject BuildGoldGet()
+        {
+            UILabel label = NewCurrencyGet("uiGoldGet");
+            uiMonoGoldGet wnd = label.transform.parent.gameObject.AddComponent<uiMonoGoldGet>();
+            wnd.m_GoldVal = label;
+            GameObject rate = NewObj("RateTimes", wnd.gameObject);
+            NewWidget<UISprite>("giftBG", rate);
+            rate.SetActive(false);
+            wnd.m_RateTimes = rate.transform;
+            return wnd.gameObject;
         }
 
         // 体力购买: 标题、说明、价格; 按钮组 btnOK (购买) / btnGetMore (去充值) / btnNGOK (今日已满), btnClose
