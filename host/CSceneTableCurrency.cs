@@ -127,24 +127,13 @@ namespace ZaldaDor.Host
             wnd.m_previlegeBtn = NewButton("btnPrivilege", root, root, "OnBtnClickCallback").transform;
             NewButton("btnClose", root, root, "OnBtnClickCallback");
 
-            GameObject row = NewObj("Row", null);       // 行的模板, 在页面之外 (DMListView 复制它)
-            row.AddComponent<DMListViewItem>();
+            GameObject row = NewObj("Row", null);       // 行的模板 (NewList 把它放在列表下关着)
             uiRechargeRow rechargeRow = row.AddComponent<uiRechargeRow>();
             rechargeRow.m_Cell0 = BuildRechargeCell("Cell0", row);
             rechargeRow.m_Cell1 = BuildRechargeCell("Cell1", row);
-            wnd.m_RechargeUnitList = NewCurrencyList("List", root, row);
+            wnd.m_RechargeUnitList = NewList("List", root, row);
             root.AddComponent<CHostWndLog>();
             return root;
-        }
-
-        private static DMListView NewCurrencyList(string name, GameObject parent, GameObject row)
-        {
-            UIPanel panel = NewWidget<UIPanel>(name, parent);
-            panel.clipRange = new Vector4(0f, 0f, 600f, 400f);
-            DMListView list = panel.gameObject.AddComponent<DMListView>();
-            list.m_Type = DMListView.Type.Vertical;
-            list.m_child = row.transform;
-            return list;
         }
 
         private static uiRechargeCell BuildRechargeCell(string name, GameObject row)
@@ -199,9 +188,8 @@ namespace ZaldaDor.Host
             NewButton("BtnVipReturn", root, root, "OnClkReturn");
 
             GameObject row = NewObj("Row", null);
-            row.AddComponent<DMListViewItem>();
             row.AddComponent<uiPrivilegeCell>().m_PrivilegeDesc = NewWidget<UILabel>("Label", row);
-            wnd.m_PrivilegeList = NewCurrencyList("PrivilegeList", root, row);
+            wnd.m_PrivilegeList = NewList("PrivilegeList", root, row);
 
             GameObject detail = NewObj("GiftDetail", root);
             wnd.m_WndGiftDetail = detail.transform;
