@@ -15,7 +15,7 @@ namespace ZaldaDor.Net
                 int progress = msg.GetInt(++offset,0);
                 int target = msg.GetInt(++offset,0);
                 int statValue = msg.GetInt(++offset,0);
-                CTaskManager.GetInstance().FreshTask(taskType, index_A, target, statValue, progress);
+                CTaskManager.GetInstance().FreshTask(taskType, index_A, progress, statValue, target);
             }           
         }
 
@@ -33,7 +33,7 @@ namespace ZaldaDor.Net
 
             IHelp.GetLogManager().LogConsole( index.ToString() + " " + statValue);
 
-            CTaskManager.GetInstance().FreshTask(taskType,index,target,statValue,progress);
+            CTaskManager.GetInstance().FreshTask(taskType,index,progress,statValue,target);
         }
 
         public static void OnFreshDailyActiveData(CDataArray msg)

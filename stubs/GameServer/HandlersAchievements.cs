@@ -68,6 +68,7 @@ namespace ZaldaDor.GameServer
             session.m_Role.Done[what] = (session.m_Role.Done.TryGetValue(what, out done) ? done : 0) + count;
             CGameServer.Save();
             s_Achs.ForEach(ach => PushAchProgress(session, ach));
+            PushTaskProgress(session, what);
         }
 
         static void PushAchProgress(CGameSession session, CAchCfg ach)

@@ -160,6 +160,7 @@ namespace ZaldaDor.GameServer
             SendResult(session, enumS2C.SERVER_CREATE_ROOM, result);
             if (0 == result)
             {
+                CountDone(session, "Room", 1);
                 EnterRoom(session, NewRoom(session, roomType, name, pwd));
             }
         }

@@ -320,6 +320,7 @@ namespace ZaldaDor.GameServer
             }
             CGameServer.Log("role " + session.m_Role.UserId + " buys " + goods.Count + " goods for " + gold + " gold, " + diamonds + " diamonds");
             session.SendCustom(a);
+            CountDone(session, "Buy", goods.Count);
         }
 
         // Puts a worn-able item on: the part's other item comes off; the role's Equip_<part> and Fashion change.

@@ -148,8 +148,8 @@ public class ScenePersonalMainPage : MonoBehaviour
 
             if (CActivityManager.HasActivityBillShowOver)
             {
-                CSignActivity signActivity = (CSignActivity)CActivityManager.GetInstance().GetActivityDetail(enumActivity.Activity_SignAward);
-                if (null != signActivity && signActivity.IsNewUpdate() && signActivity.EnableSign)
+                CSignInNewActivity signActivity = CActivityManager.GetInstance().GetActivityDetail(enumActivity.Activity_SignIn_new) as CSignInNewActivity;
+                if (null != signActivity && signActivity.IsNewUpdate() && signActivity.bIsSignIn)
                 {
                     Debug.Log("Open Sign Wnd");
                     signActivity.SetNewTag(false);

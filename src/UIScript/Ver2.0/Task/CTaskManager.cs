@@ -72,6 +72,7 @@ namespace ZaldaDor.Logic
             
             m_TaskDataList.Add((int)enumTaskType.enumTaskType_Daily,new List<CTaskItem>());
             m_TaskDataList.Add((int)enumTaskType.enumTaskType_Main, new List<CTaskItem>());
+            m_TaskDataList.Add((int)enumTaskType.enumTaskType_Weekly, new List<CTaskItem>());
             m_TaskDataList.Add((int)enumTaskType.enumTaskType_Guild, new List<CTaskItem>());
 
             m_descrip.m_ifSelfClose = true;
