@@ -175,11 +175,6 @@ namespace ZaldaDor.GameServer
             return s_OnlineSince.TryGetValue(session.m_UserId, out since) ? (int)(DateTime.Now - since).TotalMinutes : 0;
         }
 
-        static string Today()
-        {
-            return DateTime.Now.ToString("yyyy-MM-dd");
-        }
-
         static bool CanSign(CRole role)
         {
             return !role.ActivityGot.Contains("13@" + Today());
