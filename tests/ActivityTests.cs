@@ -102,6 +102,7 @@ namespace ZaldaDor.Tests
             Type("BtnGoldOnce OnClick");
             CTaskItem task = null;
             RunUntil(() => null != (task = CTaskManager.GetInstance().FindTaskItem(enumTaskType.enumTaskType_Daily, 101)) && task.IfDone(), "the wish's daily task");
+            Assert.Equal(2, CTaskManager.GetInstance().FindTaskItem(enumTaskType.enumTaskType_Weekly, 201).GetPassValue());
 
             OpenPage("Camera OnClkToTask", "Wnd_Task");
             Type("BtnTaskDaily OnClick");
