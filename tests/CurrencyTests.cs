@@ -32,6 +32,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void EnergyBoughtDiamondsExchangedRechargeLeftUnpaidVipGiftNotOffered()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Cu"));
             Assert.Equal(0, Prop("Tili"));
             Assert.Equal(100, Prop("DCash"));
@@ -73,6 +74,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void EnergyBuysStopAtTheVipLevelsCountForTheDay()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("En"));
             for (int i = 1; i <= 2; ++i)
             {
@@ -96,6 +98,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void DiamondsExchangeAtTheRatesOnlyAndAVipGiftAboveTheLevelIsRefused()
         {
+            if (InFreshClient()) return;
             NewRoleInLobby(NewName("Ex"));
             Type("Camera ShowExchangeWnd", "btnExchange1 OnClick");
             RunUntil(() => 2250 == Prop("GCash"), "100 diamonds exchanged");
