@@ -5,6 +5,7 @@
 // player's persistent data folder (the account file, downloads, the log file).
 using System;
 using System.Collections.Concurrent;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -79,6 +80,7 @@ namespace ZaldaDor.Host
                 m_ShownGift = gift;
                 Debug.Log("screen: gift " + gift.m_ShowLabel.text);
             }
+            CSceneTable.PrintChat();
         }
 
         public void PushLine(string line)
@@ -110,13 +112,30 @@ namespace ZaldaDor.Host
             }
             else if (parts.Length > 2)
             {
-                target.SendMessage(parts[1], parts[2], SendMessageOptions.RequireReceiver);
+                target.SendMessage(parts[1], TypedArg(target, parts[1], parts[2]), SendMessageOptions.RequireReceiver);
             }
             else
             {
                 target.SendMessage(parts[1], SendMessageOptions.RequireReceiver);
             }
             return true;
+        }
+
+        // 键入的参数按接收的方法所要的类型给出 (如 OnOpenPrivateChatPage 的 long 用户 ID), 否则是字符串
+        private static object TypedArg(GameObject target, string methodName, string text)
+        {
+            foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>())
+            {
+                foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name == methodName && 1 == ps.Length && ps[0].ParameterType.IsPrimitive)
+                    {
+                        return Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                    }
+                }
+            }
+            return text;
         }
 
         public static int Main(string[] args)

@@ -2,8 +2,8 @@
 // adds the CLoading* class of the target scene), "createRole" (uiLoginAvatar with uiLogin3DAvatar) and
 // "Personal" (the lobby: ScenePersonalMainPage and ScenePersonalBtnCallBack on the UI camera, the main
 // role's stand under LogicRoot), with the usual roots "MainCamera" (with "Audio"), "UI Root (2D)/Camera"
-// (the UI camera) and "LogicRoot"; and the prefabs met on the way (the first login's movie window, the
-// lobby's loudspeaker window). The lobby's pages are made by CDelayBindWndCtrl from text/uiPageCfg.
+// (the UI camera) and "LogicRoot"; and the prefabs met on the way (the first login's movie window; the
+// lobby's loudspeaker window is the chat's). The lobby's pages are made by CDelayBindWndCtrl from text/uiPageCfg.
 using UnityEngine;
 
 namespace ZaldaDor.Host
@@ -16,7 +16,6 @@ namespace ZaldaDor.Host
             s_Scenes["createRole"] = BuildCreateRole;
             s_Scenes["Personal"] = BuildPersonal;
             s_Prefabs["Prefab/Wnd_MoviePlayer"] = BuildMoviePlayer;
-            s_Prefabs["ui/Speaker/Wnd_Speaker"] = () => new GameObject("Wnd_Speaker");
         }
 
         // 主摄像机 "MainCamera" (带 "Audio"), 与 UI 摄像机 "UI Root (2D)/Camera", 返回 UI 摄像机
