@@ -86,14 +86,12 @@ namespace ZaldaDor.Host
 
             chat.m_btnVioce = NewButton("btn_Voice", main, wnd, "OnClkVoice");
             chat.m_InputType = NewChatSprites("InputType", chat.m_btnVioce, 2);
+            // 按住说话: 按下 btn_Talk 开始录音, 它换成 btn_Talking, 松开即停 ("btn_Talk OnPress true", "btn_Talking OnPress false")
             GameObject talk = NewButton("btn_Talk", main, wnd, "OnVoiceStartProc");
             talk.GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
-            UIButtonMessage release = talk.AddComponent<UIButtonMessage>();
-            release.target = wnd;
-            release.functionName = "OnVoiceStopProc";
-            release.trigger = UIButtonMessage.Trigger.OnRelease;
             chat.m_InputBG = new GameObject[] { talk, NewObj("TextBG", main) };
-            chat.m_StartVoiceInput = NewObj("StartVoiceInput", main);
+            chat.m_StartVoiceInput = NewButton("btn_Talking", main, wnd, "OnVoiceStopProc");
+            chat.m_StartVoiceInput.GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnRelease;
             GameObject tips = NewObj("VoiceInputTips", main);
             uiVoiceInputTips voiceTips = tips.AddComponent<uiVoiceInputTips>();
             voiceTips.m_TipStartInput = NewObj("TipStart", tips).transform;

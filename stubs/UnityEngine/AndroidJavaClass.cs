@@ -15,13 +15,14 @@ namespace UnityEngine
         {
             { "com.plugin.systemtool.SystemTool", SystemTool },
             { "com.plugin.snapshot.Snapshot", Snapshot },
+            { "com.yunva.sdk.core.YvChatManager", Yunva },
         };
 
         readonly Func<string, object[], object> m_plugin;
 
         public AndroidJavaClass(string className) { s_plugins.TryGetValue(className, out m_plugin); }
 
-        public void CallStatic(string methodName, params object[] args) { }
+        public void CallStatic(string methodName, params object[] args) { if (m_plugin != null) m_plugin(methodName, args); }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
@@ -38,6 +39,14 @@ namespace UnityEngine
             if ((string)args[0] != (string)args[1]) System.IO.File.Copy((string)args[0], (string)args[1], true);
             System.IO.File.Copy((string)args[0], (string)args[2], true);
             return true;
+        }
+
+        // The Yunva voice service (voice lines, recording, playing, the world channel's text): nobody is on the other
+        // side; each call is logged and does nothing (no record, no upload, SendMessage gives false)
+        static object Yunva(string methodName, object[] args)
+        {
+            Debug.Log("device: Yunva " + methodName + "(" + string.Join(", ", args) + "): no voice service here");
+            return null;
         }
 
         static object SystemTool(string methodName, object[] args)

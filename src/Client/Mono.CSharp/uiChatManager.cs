@@ -355,6 +355,7 @@ public class uiChatManager : MonoBehaviour
     void OnDisable()
     {
         CRecentInteractiveObj.SaveRecentInteractive();
+        CChatManager.GetInstance().SerializePrivateAll();
         CYunvaSDK.GetInstance().StopPlay();
         m_ChatImageContainer.gameObject.SetActive(false);
         CChatManager.GetInstance().IsNeedStopVoiceAni = true;

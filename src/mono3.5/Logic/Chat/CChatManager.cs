@@ -840,8 +840,18 @@ namespace ZaldaDor.Logic
         #endregion
 
         #region 世界频道
+        //频道号是从 1 起的任一正数 (949 进入, 1090 回答所在频道), 按页列出: 第 pageindex 页, 每页 pagesize 个, 后面总还有一页
         public void RequestWorldChannelList(int pagesize, int pageindex)
         {
+            m_ChannelInfo.curChannelId = GetWorldChannel();
+            m_ChannelInfo.curPage = Mathf.Max(1, pageindex);
+            m_ChannelInfo.maxPage = m_ChannelInfo.curPage + 1;
+            m_ChannelInfo.channelList.Clear();
+            for (int i = 1; i <= pagesize; ++i)
+            {
+                m_ChannelInfo.channelList.Add(((m_ChannelInfo.curPage - 1) * pagesize + i).ToString());
+            }
+            SetChanneled(true);
         }
         /// <summary>
         /// //服务器返回当前频道有多少人
