@@ -37,12 +37,19 @@ namespace ZaldaDor.Tests
     }
 
     // 聊天 (任务 14): 公共频道 (小喇叭)、私聊 (对方离线时留给他)、屏蔽词、记录; 世界频道号; 小喇叭的花费
-    public class ChatTests : CHostDriver, IClassFixture<CChatServerProcess>
+    public class ChatTests : CHostDriver, IClassFixture<CChatServerProcess>, IDisposable
     {
         const long ALICE = 10001, BOB = 10002;
 
+        // 断开, 服务器随后推来的 (如频道人数) 不再进到别的测试里
+        public void Dispose()
+        {
+            CRoot.GetInstance().GetNetControl().Close();
+        }
+
         private void LoginToLobby(string account)
         {
+            CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);    // 如新开的程序: 大厅从主页开始
             BootToLogin();
             Type("BtnLoginManager OnClick");
             m_Host.RunFrames(30);
