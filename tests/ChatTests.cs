@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -49,7 +50,9 @@ namespace ZaldaDor.Tests
 
         private void LoginToLobby(string account)
         {
-            CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);    // 如新开的程序: 大厅从主页开始
+            // 如新开的程序: 大厅从主页开始, 没有别的测试留下的待显示的得到物品窗口
+            CRoot.GetInstance().SetOpenPage(enumPersonPage.PersonPage_Main);
+            typeof(GetItemWndManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             BootToLogin();
             Type("BtnLoginManager OnClick");
             m_Host.RunFrames(30);
