@@ -11,7 +11,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 聊天的服务器替身: 它的状态里已有三个角色 (alice 与 carol 各有 100 钻石, 即一条小喇叭; bob 什么也没有)
+    // 聊天的服务器替身: 它的状态里已有三个角色 (alice 与 carol 各有 100 钻石, 即一条小喇叭的钱, carol 还有一个小喇叭; bob 什么也没有)
     public class CChatServerProcess : CServerProcess
     {
         public CChatServerProcess() : base(new[] { "--data", Seed() })
@@ -30,7 +30,8 @@ namespace ZaldaDor.Tests
                 accounts += sep + "{\"Name\":\"chat" + names[i] + "\",\"Secret\":\"pw\",\"UserId\":" + (10001 + i) + ",\"Activated\":true}";
                 roles += sep + "{\"UserId\":" + (10001 + i) + ",\"Props\":{\"Name\":\"" + char.ToUpper(names[i][0]) + names[i].Substring(1)
                     + "\",\"Sex\":\"" + (i % 2) + "\",\"Model\":\"" + (i % 2) + "\",\"Level\":\"1\",\"Tili\":\"100\",\"MaxTili\":\"100\",\"Vip\":\"0\",\"GCash\":\"0\",\"DCash\":\""
-                    + (1 == i ? 0 : 100) + "\",\"Fashion\":\"0\",\"mbship_lv\":\"0\",\"Title\":\"0\",\"HeadPhoto\":\"0\",\"IsRecharge\":\"0\"}}";
+                    + (1 == i ? 0 : 100) + "\",\"Fashion\":\"0\",\"mbship_lv\":\"0\",\"Title\":\"0\",\"HeadPhoto\":\"0\",\"IsRecharge\":\"0\"}"
+                    + (2 == i ? ",\"Items\":[{\"ConfigId\":20001,\"ItemId\":1,\"Count\":1}],\"NextItemId\":2}" : "}");
             }
             File.WriteAllText(Path.Combine(dir, "state.json"), "{\"Accounts\":[" + accounts + "],\"Roles\":[" + roles + "]}");
             return dir;
@@ -100,7 +101,7 @@ namespace ZaldaDor.Tests
             // 对方离线时的私聊: 服务器留着, 他进大厅时收到
             LoginToLobby("chatalice");
             Type("Camera OnOpenPrivateChatPage " + BOB);
-            m_Host.RunFrames(30);
+            RunUntil(() => null != GameObject.Find("PrivateName") && "@Bob: " == GameObject.Find("PrivateName").GetComponent<UILabel>().text, "his name from the server");
             Type("Input_Private OnInput hi bob, admin here", "btn_Send OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: chat Alice: hi bob, *** here"), "the private line");
 
@@ -163,21 +164,32 @@ namespace ZaldaDor.Tests
         }
 
         [Fact]
-        public void LoudspeakerLineCostsHundredDiamondsAndIsNotSentWithout()
+        public void LoudspeakerLineTakesALoudspeakerThenHundredDiamondsAndIsNotSentWithout()
         {
             LoginToLobby("chatcarol");
+            RunUntil(() => 1 == CPropManager.GetInstance().GetPropAmount(20001), "the package");
             Type("Camera OnClkToChatPage");
             ChooseChannel(enumChatChannel.enumChatChannel_Public);
-            Type("Input_Chat OnInput first line", "btn_Send OnClick", "BtnMsgOK OnClick");
+            // 有小喇叭: 不问, 用掉它
+            Type("Input_Chat OnInput first line", "btn_Send OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: loudspeaker Carol: first line"), "the first line");
-            Assert.Equal(0, IHelp.GetMainRole().GetNetProperty().GetInt("DCash", -1));
+            RunUntil(() => 0 == CPropManager.GetInstance().GetPropAmount(20001), "the loudspeaker used");
+            Assert.False(CTestEnv.LogContains("send this line to everyone for 100 diamonds"));
+            Assert.Equal(100, IHelp.GetMainRole().GetNetProperty().GetInt("DCash", -1));
 
+            // 没有了: 问过后花 100 钻石
             m_Host.RunFrames(30);
             Type("Input_Chat OnInput second line", "btn_Send OnClick", "BtnMsgOK OnClick");
+            RunUntil(() => CTestEnv.LogContains("screen: loudspeaker Carol: second line"), "the second line");
+            Assert.Equal(0, IHelp.GetMainRole().GetNetProperty().GetInt("DCash", -1));
+
+            // 钱也不够: 不发
+            m_Host.RunFrames(30);
+            Type("Input_Chat OnInput third line", "btn_Send OnClick", "BtnMsgOK OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: message box [Notice] Not enough diamonds"), "the refusal");
             Type("BtnMsgCancel OnClick");
             m_Host.RunFrames(60);
-            Assert.False(CTestEnv.LogContains("Carol: second line"));
+            Assert.False(CTestEnv.LogContains("Carol: third line"));
             Type("btn_Close OnClick");
         }
     }
