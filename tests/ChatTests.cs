@@ -11,7 +11,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 聊天的服务器替身: 它的状态里已有三个角色 (alice 与 carol 各有 100 钻石, 即一条小喇叭的钱, carol 还有一个小喇叭; bob 什么也没有)
+    // 聊天的服务器替身: 它的状态里已有三个角色 (alice 与 carol 各有 100 钻石, 即一条小喇叭的钱, carol 还有一个小喇叭, 编号不与别的测试的物品相同; bob 什么也没有)
     public class CChatServerProcess : CServerProcess
     {
         public CChatServerProcess() : base(new[] { "--data", Seed() })
@@ -31,7 +31,7 @@ namespace ZaldaDor.Tests
                 roles += sep + "{\"UserId\":" + (10001 + i) + ",\"Props\":{\"Name\":\"" + char.ToUpper(names[i][0]) + names[i].Substring(1)
                     + "\",\"Sex\":\"" + (i % 2) + "\",\"Model\":\"" + (i % 2) + "\",\"Level\":\"1\",\"Tili\":\"100\",\"MaxTili\":\"100\",\"Vip\":\"0\",\"GCash\":\"0\",\"DCash\":\""
                     + (1 == i ? 0 : 100) + "\",\"Fashion\":\"0\",\"mbship_lv\":\"0\",\"Title\":\"0\",\"HeadPhoto\":\"0\",\"IsRecharge\":\"0\"}"
-                    + (2 == i ? ",\"Items\":[{\"ConfigId\":20001,\"ItemId\":1,\"Count\":1}],\"NextItemId\":2}" : "}");
+                    + (2 == i ? ",\"Items\":[{\"ConfigId\":20001,\"ItemId\":90001,\"Count\":1}],\"NextItemId\":90002}" : "}");
             }
             File.WriteAllText(Path.Combine(dir, "state.json"), "{\"Accounts\":[" + accounts + "],\"Roles\":[" + roles + "]}");
             return dir;
