@@ -2,7 +2,7 @@
 // public (loudspeaker) 1016 -> 1037 to the sender, 1033 to everyone; world 1021 -> 1038 (the line itself then
 // goes through the voice service, which is not here); private 1022 -> 1030 to the sender, 1031 to the
 // receiver, kept for a receiver who is offline and given when it comes into the lobby (marked as history);
-// guild 922 -> 1085 to the sender's guild (the role property GuildId; none yet); a player's info 1017 -> 1046;
+// guild 922 -> 1085 to the online members of the sender's guild (the role property GuildId); a player's info 1017 -> 1046;
 // the world channel 949 -> 1090 and the channel's head count 1257. A "/GM broadcast TEXT" line (sent on 1022
 // in its own layout) goes to everyone as a system broadcast (SERVER_SYSTEM_INFO, bit 0x10).
 namespace ZaldaDor.GameServer
