@@ -79,6 +79,7 @@ namespace ZaldaDor.Host
                 m_ShownGift = gift;
                 Debug.Log("screen: gift " + gift.m_ShowLabel.text);
             }
+            CHostDance.Print();
         }
 
         public void PushLine(string line)
@@ -95,6 +96,11 @@ namespace ZaldaDor.Host
                 return false;
             }
             string[] parts = line.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if ("Touch" == parts[0])
+            {
+                Debug.Log("host: " + line);
+                return CHostDance.Touch(line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            }
             GameObject target = GameObject.Find(parts[0]);
             if (null == target || parts.Length < 2)
             {

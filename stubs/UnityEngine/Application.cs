@@ -129,11 +129,20 @@ namespace UnityEngine
         public static int processorCount => Environment.ProcessorCount;
     }
 
-    // No pointer is attached: nothing is pressed and the mouse stays at the corner.
+    // One finger (mouse button 0): pressed only through Touch, which the host's typed line calls; otherwise
+    // nothing is pressed and the pointer stays where it was last put.
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetMouseButton(int button) => false;
+        static int s_from = -1, s_until = -1;
+        public static Vector3 mousePosition { get; private set; }
+        public static bool GetMouseButton(int button) => button == 0 && s_from <= UnityPlayer.s_frame && UnityPlayer.s_frame <= s_until;
+        // Presses at pos (pixels from the bottom-left, as mousePosition) for the next `frames` frames.
+        public static void Touch(Vector3 pos, int frames)
+        {
+            mousePosition = pos;
+            s_from = UnityPlayer.s_frame + 1;
+            s_until = UnityPlayer.s_frame + Math.Max(1, frames);
+        }
         public static LocationService location { get; } = new LocationService();
     }
 
