@@ -14,6 +14,36 @@ namespace ZaldaDor.Host
     {
         private static ConditionalWeakTable<CAnimNode, object> s_Shown = new ConditionalWeakTable<CAnimNode, object>();
         private static int[] s_Counts = new int[4];
+        private static GameObject s_Results;
+        private static int s_ResultsFrames;
+
+        // 成绩界面出现后的第二帧 (各脚本的 Start 已填好): 名次、分数、评价与收入
+        private static void PrintResults()
+        {
+            GameObject root = GameObject.Find("DanceScoreRoot");
+            if (null == root || root == s_Results)
+            {
+                s_ResultsFrames = 0;
+                return;
+            }
+            if (2 > ++s_ResultsFrames)
+            {
+                return;
+            }
+            s_Results = root;
+            for (int i = 0; i < 4; ++i)
+            {
+                GameObject role = GameObject.Find("DanceScoreRoot/UIRoot/Camera/Role" + i);
+                uiDanceScorePlayerScore player = null != role ? role.GetComponent<uiDanceScorePlayerScore>() : null;
+                if (null != player)
+                {
+                    Debug.Log("screen: result " + (i + 1) + ". " + player.m_LabelName.text + " score " + player.m_LabelScore.text + " rate " + player.m_SpriteRate.spriteName);
+                }
+            }
+            uiDanceScoreMyScore my = root.GetComponentInChildren<uiDanceScoreMyScore>();
+            Debug.Log("screen: result mine " + my.m_MyLevel.spriteName + ", " + my.m_RevenueDetail.m_ExpValue.text + ", " + my.m_RevenueDetail.m_GoldValue.text
+                + " (BtnReturn OnClick: the lobby; in 10 s: again, back to the room)");
+        }
 
         // "Touch X Y [FRAMES]"
         public static bool Touch(string[] parts)
@@ -31,6 +61,7 @@ namespace ZaldaDor.Host
 
         public static void Print()
         {
+            PrintResults();
             CAnimSystem movie = IHelp.GetMovieSystem();
             for (int i = 0; null != movie && i < movie.GetSequenceCount(); ++i)
             {

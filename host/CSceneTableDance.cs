@@ -10,8 +10,154 @@ namespace ZaldaDor.Host
         static partial void AddDancePrefabs()
         {
             s_Prefabs["ui/beatkey/beatkey_items"] = BuildBeatKeyItems;
+            s_Prefabs["Prefab/WndMusicInfo"] = BuildMusicInfo;
+            s_Prefabs["ui/props/UIprops"] = BuildPropsInDance;
+            s_Prefabs["Prefab/Wnd_Complete"] = () => new GameObject("Wnd_Complete");
+            s_Prefabs["Prefab/DanceScoreRoot"] = BuildDanceScoreRoot;
+            AddToScene("stage", AddDanceModes);
             s_Prefabs["Model/skeleton/misc/boy/B_WIN02"] = () => NewAnimPrefab("B_WIN02");
             s_Prefabs["Model/skeleton/misc/girl/G_WIN02"] = () => NewAnimPrefab("G_WIN02");
+        }
+
+        // 空白图集 (有贴图, 无图块): 读 mainTexture 的精灵用它
+        private static UIAtlas s_BlankAtlas;
+        private static UISprite NewSprite(string name, GameObject parent)
+        {
+            if (null == s_BlankAtlas)
+            {
+                s_BlankAtlas = new GameObject("BlankAtlas").AddComponent<UIAtlas>();
+                s_BlankAtlas.spriteMaterial = new Material((Shader)null) { mainTexture = new Texture2D(256, 256, TextureFormat.ARGB32, false) };
+            }
+            UISprite sprite = NewWidget<UISprite>(name, parent);
+            sprite.atlas = s_BlankAtlas;
+            return sprite;
+        }
+
+        // 歌曲信息 (舞台开场): 歌名、歌手、BPM 三位、难度、星级
+        private static GameObject BuildMusicInfo()
+        {
+            GameObject root = new GameObject("WndMusicInfo");
+            root.SetActive(false);
+            uiMusicInfo info = root.AddComponent<uiMusicInfo>();
+            info.m_WndFxRoot = NewObj("Fx", root);
+            info.m_WndTexture = NewWidget<UITexture>("Cover", root);
+            info.m_LabelMusicName = NewWidget<UILabel>("MusicName", root);
+            info.m_LabelSinger = NewWidget<UILabel>("Singer", root);
+            info.m_SingerDash = NewObj("SingerDash", root).transform;
+            info.m_BPM0 = NewSprite("BPM0", root);
+            info.m_BPM1 = NewSprite("BPM1", root);
+            info.m_BPM2 = NewSprite("BPM2", root);
+            info.m_Difficute = NewSprite("Difficulty", root);
+            info.m_SpritStars = new GameObject[7];
+            for (int i = 0; i < info.m_SpritStars.Length; ++i)
+            {
+                info.m_SpritStars[i] = NewObj("Star" + i, root);
+            }
+            root.SetActive(true);
+            return root;
+        }
+
+        // 跳舞时的道具栏 (三格, 取自 Config/propEquipCfg) 与表情按钮 BtnFace0..3 (广播 106)
+        private static GameObject BuildPropsInDance()
+        {
+            GameObject root = new GameObject("UIprops");
+            root.SetActive(false);
+            uiPropEquipInDance props = root.AddComponent<uiPropEquipInDance>();
+            props.m_uiEquipPropArr = new uiEquipItemInDance[3];
+            for (int i = 0; i < 3; ++i)
+            {
+                uiEquipItemInDance item = NewWidget<uiEquipItemInDance>("Prop" + i, root);
+                item.m_uiIcon = NewWidget<UITexture>("Icon", item.gameObject);
+                item.m_uiCount = NewWidget<UILabel>("Count", item.gameObject);
+                props.m_uiEquipPropArr[i] = item;
+            }
+            props.m_roots = new Transform[] { root.transform };
+            props.m_faceList = new UISprite[4];
+            for (int i = 0; i < 4; ++i)
+            {
+                props.m_faceList[i] = NewSprite("Fill", NewButton("BtnFace" + i, root, root, "OnClkFace" + i));
+            }
+            props.m_midi = new AudioClip();
+            root.SetActive(true);
+            return root;
+        }
+
+        // 舞台的三种玩法面板: 普通 (胜点, 每两段的段结果), 心动, 积分
+        private static void AddDanceModes()
+        {
+            GameObject dancing = GameObject.Find("UI Root (2D)/Camera").transform.Find("GameDancing").gameObject;
+            GameObject normal = dancing.transform.Find("ModeNormal").gameObject;
+            uiDanceModeNormal modeNormal = normal.AddComponent<uiDanceModeNormal>();
+            modeNormal.m_Stage0 = NewObj("Stage0", normal);
+            modeNormal.m_Stage0.AddComponent<GameStage0>().Roles = new GameStageRole[0];
+            modeNormal.m_Stage1 = NewObj("Stage1", normal);
+            modeNormal.m_StagePVE = NewObj("StagePVE", normal);
+            modeNormal.m_WinPoint0 = NewObj("WinPoint0", normal);
+            modeNormal.m_WinPoint1 = NewObj("WinPoint1", normal);
+            modeNormal.m_WinPoint2 = NewObj("WinPoint2", normal);
+            modeNormal.m_uiRootSectionResult = NewWidget<GameStageSectionResult>("SectionResult", normal);
+            modeNormal.m_uiRootSectionResult.m_listSectionUI = new GameStageSectionRole[0];
+            dancing.transform.Find("ModeHeart").gameObject.AddComponent<uiDanceModeHeart>();
+            GameObject score = dancing.transform.Find("ModeScore").gameObject;
+            uiDanceModeScore modeScore = score.AddComponent<uiDanceModeScore>();
+            modeScore.m_StagePVE = NewObj("StagePVE", score);
+            modeScore.m_uiRoot = NewObj("Root", score);
+            modeScore.m_Roles = new GameStageRoleScore[0];
+        }
+
+        // 成绩: 自己的分数与评价 (十秒后自动再来一首: 101), 收入, 各玩家的名次 (Role0..Role3), 回大厅 (BtnReturn: 100)
+        private static GameObject BuildDanceScoreRoot()
+        {
+            GameObject root = new GameObject("DanceScoreRoot");
+            root.SetActive(false);
+            GameObject role3D = NewObj("3DRoot", root);
+            NewObj("RolePos", role3D).AddComponent<DanceScoreRole>().m_uiWatchPos = NewObj("WatchPos", role3D).transform;
+            GameObject uiCamera = NewUICamera(NewObj("UIRoot", root));     // 成绩界面自带 UI 摄像机 (消息框在它下面)
+            GameObject my = NewObj("MyScore", uiCamera);
+            uiDanceScoreMyScore myScore = my.AddComponent<uiDanceScoreMyScore>();
+            myScore.m_ObjZero = NewSprite("Zero", NewObj("Score", my)).transform;
+            myScore.m_LabelMusicName = NewWidget<UILabel>("MusicName", my);
+            myScore.m_LabelBPM = NewWidget<UILabel>("BPM", my);
+            myScore.m_MyLevel = NewSprite("Level", NewObj("LevelRoot", my));
+            myScore.m_MusicICON = NewWidget<UITexture>("MusicIcon", my);
+            myScore.m_SpriteTime = NewSprite("Time", my);
+            myScore.m_MsgType = NewSprite("MsgType", my);
+            myScore.m_Audio0 = new AudioClip();
+            myScore.m_Audio1 = new AudioClip();
+            myScore.m_Audio2 = new AudioClip();
+            GameObject revenue = NewObj("Revenue", my);
+            myScore.m_RevenueDetail = revenue.AddComponent<uiDanceRevenue>();
+            myScore.m_RevenueDetail.m_ExpRoot = NewObj("Exp", revenue).transform;
+            myScore.m_RevenueDetail.m_ExpValue = NewWidget<UILabel>("ExpValue", revenue);
+            myScore.m_RevenueDetail.m_GoldRoot = NewObj("Gold", revenue).transform;
+            myScore.m_RevenueDetail.m_GoldValue = NewWidget<UILabel>("GoldValue", revenue);
+            myScore.m_RevenueDetail.m_ExpFlagList = new Transform[5];
+            myScore.m_RevenueDetail.m_GoldFlagList = new Transform[5];
+            for (int i = 0; i < 5; ++i)
+            {
+                myScore.m_RevenueDetail.m_ExpFlagList[i] = NewObj("ExpFlag" + i, revenue).transform;
+                myScore.m_RevenueDetail.m_GoldFlagList[i] = NewObj("GoldFlag" + i, revenue).transform;
+            }
+            NewButton("BtnContinue", my, my, "OnClkContinue");
+            myScore.m_WndRoles = new GameObject[4];
+            for (int i = 0; i < 4; ++i)
+            {
+                GameObject role = NewObj("Role" + i, uiCamera);
+                uiDanceScorePlayerScore player = role.AddComponent<uiDanceScorePlayerScore>();
+                player.m_LabelName = NewWidget<UILabel>("Name", role);
+                player.m_LabelScore = NewWidget<UILabel>("Score", role);
+                player.m_ObjIfMySelf = NewObj("IfMySelf", role);
+                player.m_ObjFocus = NewButton("BtnFocus", role, role, "OnClkFocus");
+                player.m_SpriteRate = NewSprite("Rate", role);
+                player.m_Type = NewSprite("Type", role);
+                player.m_SignX = NewObj("SignX", role);
+                player.m_SpriteWinPt = NewSprite("WinPt", role);
+                player.m_MaxPerfectCount = NewWidget<UILabel>("MaxCombo", role);
+                myScore.m_WndRoles[i] = role;
+            }
+            NewWidget<uiDanceScoreReturn>("BtnReturn", uiCamera);
+            root.SetActive(true);
+            return root;
         }
 
         // 动作: 带 Animation 的预制体, 它的 clip 是空白的动作 (教学结束时的胜利动作)

@@ -22,6 +22,7 @@ namespace ZaldaDor.GameServer
         public int SectionScore, Combo;     // running values (104)
         public int Score, Perfect, Cool, Nice, Miss, MaxCombo, WinCount;
         public List<int> SectionScores = new List<int>();
+        public List<int[]> SectionCounts = new List<int[]>();  // 每段的 perfect, cool, nice, miss
         public int ExpGot, GoldGot;         // the revenue of the end
     }
 
@@ -186,10 +187,12 @@ namespace ZaldaDor.GameServer
             int score = msg.GetInt(2, 0);
             me.SectionScores.Add(score);
             me.Score += score;
-            me.Perfect += msg.GetInt(3, 0);
-            me.Cool += msg.GetInt(4, 0);
-            me.Nice += msg.GetInt(5, 0);
-            me.Miss += msg.GetInt(6, 0);
+            int[] counts = { msg.GetInt(3, 0), msg.GetInt(4, 0), msg.GetInt(5, 0), msg.GetInt(6, 0) };
+            me.SectionCounts.Add(counts);
+            me.Perfect += counts[0];
+            me.Cool += counts[1];
+            me.Nice += counts[2];
+            me.Miss += counts[3];
             me.MaxCombo = Math.Max(me.MaxCombo, msg.GetInt(8, 0));
             me.Section = section + 1;
             CheckSectionDone(match);
@@ -211,13 +214,14 @@ namespace ZaldaDor.GameServer
                 foreach (CDancePlayer p in match.Players)
                 {
                     p.WinCount += (0 < best && p.SectionScores[index] == best) ? 1 : 0;
+                    // 这一段的分数与判定 (客户端累加分数), 赢的段数与最大连击是至今的
                     a.Push(p.Session.m_UserId);
                     a.Push(p.WinCount);
-                    a.Push(p.Score);
-                    a.Push(p.Perfect);
-                    a.Push(p.Cool);
-                    a.Push(p.Nice);
-                    a.Push(p.Miss);
+                    a.Push(p.SectionScores[index]);
+                    foreach (int count in p.SectionCounts[index])
+                    {
+                        a.Push(count);
+                    }
                     a.Push(p.MaxCombo);
                 }
                 CGameServer.Log("dance: section " + index + " done");
@@ -321,6 +325,7 @@ namespace ZaldaDor.GameServer
             a.Push(match.SceneId);
             a.Push(match.MusicId);
             a.Push(match.MusicLevel);
+            CGameServer.Log("dance: " + session.m_Role.GetName() + " again, back to the room");
             LeaveMatch(session);
             session.SendCustom(a);
         }
@@ -328,6 +333,7 @@ namespace ZaldaDor.GameServer
         // 100: 回大厅
         static void OnReturnLobby(CGameSession session, CDataArray msg)
         {
+            CGameServer.Log("dance: " + session.m_Role.GetName() + " back to the lobby");
             LeaveMatch(session);
             session.EnterLobby(session.m_Role);
         }
