@@ -2,6 +2,8 @@
 // when it is judged on the dance's clock) and each judgement with the combo and the score, and presses a finger
 // where a typed line says: "Touch X Y [FRAMES]" (pixels from the top-left of the 960x640 screen, as the keys'
 // centres are printed; held FRAMES frames, 1 if not given).
+using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -15,6 +17,7 @@ namespace ZaldaDor.Host
         private static ConditionalWeakTable<CAnimNode, object> s_Shown = new ConditionalWeakTable<CAnimNode, object>();
         private static int[] s_Counts = new int[4];
         private static GameObject s_Results;
+        private static List<ClassicalKeyUnit> s_ClassicalSet;
         private static int s_ResultsFrames;
 
         // 成绩界面出现后的第二帧 (各脚本的 Start 已填好): 名次、分数、评价与收入
@@ -87,6 +90,17 @@ namespace ZaldaDor.Host
                     }
                 }
             }
+
+            // 经典键: 新的一组方向键, 按完后在判定时刻按判定键
+            List<ClassicalKeyUnit> set = CDanceModeManager.KeyMode == ENUM_KEY_MODE.KEY_MODE_CLASSICS && null != GameObject.Find("triggerJudgement") ? ClassicalKeyLogic.GetInstance().ActiveKeySet : null;
+            if (null != set && set != s_ClassicalSet && 0 < set.Count)
+            {
+                string[] keyNames = { "", "Up", "Left", "Down" };
+                string line = "screen: classical keys";
+                set.ForEach(k => line += " triggerKey" + keyNames[(int)k.KeyValue % 4]);
+                Debug.Log(string.Format(CultureInfo.InvariantCulture, "{0}, then triggerJudgement in {1:0.00} s", line, ClassicalKeyLogic.GetInstance().JudgeTime - ClassicalKeyLogic.GetInstance().TimeToStart));
+            }
+            s_ClassicalSet = set;
 
             CBeatKeyManager keys = IHelp.GetBeatKeyManager();
             CBeatKeyCtrlNode ctrl = null != keys ? keys.GetCtrlNode() : null;

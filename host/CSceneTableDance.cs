@@ -12,6 +12,7 @@ namespace ZaldaDor.Host
             s_Prefabs["ui/beatkey/beatkey_items"] = BuildBeatKeyItems;
             s_Prefabs["Prefab/WndMusicInfo"] = BuildMusicInfo;
             s_Prefabs["ui/props/UIprops"] = BuildPropsInDance;
+            s_Prefabs["ui/beatkey/New Anjian/BeatKeyClassical"] = BuildClassicalKeys;
             s_Prefabs["Prefab/Wnd_Complete"] = () => new GameObject("Wnd_Complete");
             s_Prefabs["Prefab/DanceScoreRoot"] = BuildDanceScoreRoot;
             AddToScene("stage", AddDanceModes);
@@ -78,6 +79,80 @@ namespace ZaldaDor.Host
                 props.m_faceList[i] = NewSprite("Fill", NewButton("BtnFace" + i, root, root, "OnClkFace" + i));
             }
             props.m_midi = new AudioClip();
+            root.SetActive(true);
+            return root;
+        }
+
+        // 经典键盘: 方向键 triggerKeyUp / triggerKeyLeft / triggerKeyDown 与判定键 triggerJudgement (OnButtonClickProc),
+        // 键位组 (至多七个键), 来回的小球与判定点, 评价
+        private static GameObject BuildClassicalKeys()
+        {
+            GameObject root = new GameObject("BeatKeyClassical");
+            root.SetActive(false);
+            uiClassicKey keys = root.AddComponent<uiClassicKey>();
+            keys.m_uiRootBall = NewObj("RootBall", root).transform;
+            keys.m_uiRootOther = NewObj("RootOther", root).transform;
+            keys.m_uiJudgePoint = NewObj("JudgePoint", keys.m_uiRootBall.gameObject);
+            keys.m_uiBallBG = NewObj("BallBG", keys.m_uiRootBall.gameObject);
+            keys.m_uiBallBG.transform.localScale = new Vector3(600f, 40f, 1f);
+            keys.m_uiBall = NewObj("Ball", keys.m_uiRootBall.gameObject);
+            keys.m_uiBall.transform.localScale = new Vector3(40f, 40f, 1f);
+            keys.m_uiBallShadow = NewObj("BallShadow", keys.m_uiRootBall.gameObject);
+            GameObject group = NewObj("KeyGroup", keys.m_uiRootOther.gameObject);
+            keys.m_keyGroup = group.AddComponent<uiKeyGroup>();
+            keys.m_keyGroup.m_keys = new uiKey[7];
+            for (int i = 0; i < 7; ++i)
+            {
+                uiKey key = NewWidget<uiKey>("Key" + i, group);
+                key.transform.localScale = new Vector3(60f, 60f, 1f);
+                key.m_keyRoot = NewSprite("Sprite", key.gameObject);
+                keys.m_keyGroup.m_keys[i] = key;
+            }
+            string[] bgs = { "BgLeft", "BgMiddle", "BgRight", "BgLightLeft", "BgLightMiddle", "BgLightRight", "FinishMove", "FinishMoveLeft", "FinishMoveMiddle", "FinishMoveRight", "FinishMoveFX1", "FinishMoveFX2" };
+            GameObject[] bg = new GameObject[bgs.Length];
+            for (int i = 0; i < bgs.Length; ++i)
+            {
+                bg[i] = NewObj(bgs[i], group);
+            }
+            keys.m_keyGroup.m_bgLeft = bg[0];
+            keys.m_keyGroup.m_bgMiddle = bg[1];
+            keys.m_keyGroup.m_bgRight = bg[2];
+            keys.m_keyGroup.m_bgLightLeft = bg[3];
+            keys.m_keyGroup.m_bgLightMiddle = bg[4];
+            keys.m_keyGroup.m_bgLightRight = bg[5];
+            keys.m_keyGroup.m_bgFinishMoveRoot = bg[6];
+            keys.m_keyGroup.m_bgFinishMoveLeft = bg[7];
+            keys.m_keyGroup.m_bgFinishMoveMiddle = bg[8];
+            keys.m_keyGroup.m_bgFinishMoveRight = bg[9];
+            keys.m_keyGroup.m_bgFinishMoveFX1 = bg[10];
+            keys.m_keyGroup.m_bgFinishMoveFX2 = bg[11];
+            keys.m_uiFinishMove = NewObj("FinishMove", keys.m_uiRootOther.gameObject);
+            keys.m_uiRootLevel = NewObj("Level", keys.m_uiRootOther.gameObject);
+            keys.m_uiLevel = NewSprite("Num", keys.m_uiRootLevel);
+            GameObject eval = NewObj("Evaluation", root);
+            uiKeyEvaluation evaluation = keys.m_uiKeyEvaluation = eval.AddComponent<uiKeyEvaluation>();
+            evaluation.m_rootPerfect = NewObj("Perfect", eval).transform;
+            evaluation.m_perfectLightEffect = NewSprite("Light", evaluation.m_rootPerfect.gameObject);
+            evaluation.m_perfectResult = NewSprite("Result", evaluation.m_rootPerfect.gameObject);
+            evaluation.m_perfectCount = NewObj("Count", evaluation.m_rootPerfect.gameObject).transform;
+            evaluation.m_count100 = NewSprite("Count100", evaluation.m_perfectCount.gameObject);
+            evaluation.m_count10 = NewSprite("Count10", evaluation.m_perfectCount.gameObject);
+            evaluation.m_count1 = NewSprite("Count1", evaluation.m_perfectCount.gameObject);
+            evaluation.m_perfectRatio = NewObj("Ratio", evaluation.m_rootPerfect.gameObject).transform;
+            evaluation.m_ratioInteger = NewSprite("Integer", evaluation.m_perfectRatio.gameObject);
+            evaluation.m_ratioDigital = NewSprite("Digital", evaluation.m_perfectRatio.gameObject);
+            evaluation.m_rootOther = NewObj("Other", eval).transform;
+            evaluation.m_otherLightEffect = NewSprite("Light", evaluation.m_rootOther.gameObject);
+            evaluation.m_otherResult = NewSprite("Result", evaluation.m_rootOther.gameObject);
+            keys.m_effectBeatKey = NewObj("EffectBeat", root);
+            keys.m_effectUpKey = NewObj("EffectUp", root);
+            keys.m_effectLeftKey = NewObj("EffectLeft", root);
+            keys.m_effectDownKey = NewObj("EffectDown", root);
+            keys.m_effectFinishMove = NewObj("EffectFinishMove", root);
+            foreach (string name in new[] { "triggerJudgement", "triggerKeyUp", "triggerKeyLeft", "triggerKeyDown" })
+            {
+                NewButton(name, root, root, "OnButtonClickProc");
+            }
             root.SetActive(true);
             return root;
         }
