@@ -107,5 +107,32 @@ namespace ZaldaDor.Tests
             BeatKeyResult result = ctrl.GetBeatkeySectionResult(0);
             Assert.Equal(new[] { 80, 1, 1, 1 }, new[] { result.m_PerfectCnt, result.m_CoolCnt, result.m_NiceCnt, result.m_MissCnt });
         }
+
+        [Fact]
+        public void TheEndRankingPutsMoreSectionsWonFirstThenTheHigherAddedUpScore()
+        {
+            CDanceModeManager.PlayMode = ENUM_PLAY_MODE.PLAY_MODE_NORMAL;
+            CDanceMode mode = CDanceModeManager.GetDanceModeIns();
+            mode.Clear();
+            // 三段的结果 (各人: 赢的段数至今, 这一段的分): 1 赢两段分少, 2 赢一段分多, 3 与 4 没赢, 4 的分比 3 多
+            int[,] wins = { { 1, 2, 2 }, { 0, 0, 1 }, { 0, 0, 0 }, { 0, 0, 0 } };
+            int[,] scores = { { 500, 500, 100 }, { 400, 400, 2000 }, { 300, 300, 300 }, { 350, 350, 350 } };
+            for (int section = 0; section < 3; ++section)
+            {
+                for (int role = 0; role < 4; ++role)
+                {
+                    mode.SetData_Total(new CRoleBeatKeyData_Total { userId = 9001 + role, winCount = wins[role, section], score = scores[role, section] });
+                }
+            }
+            mode.SortRoleResult();
+            long[] order = new long[4];
+            for (int i = 0; i < 4; ++i)
+            {
+                order[i] = mode.GetData_TotalByIndex(i).userId;
+            }
+            Assert.Equal(new long[] { 9001, 9002, 9004, 9003 }, order);
+            Assert.Equal(2800, mode.GetData_TotalByUserID(9002).score);
+            mode.Clear();
+        }
     }
 }
