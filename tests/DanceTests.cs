@@ -78,6 +78,7 @@ namespace ZaldaDor.Tests
             }
             Type("BtnFinish OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
+            m_Host.RunFrames(30);
         }
 
         [Fact]
