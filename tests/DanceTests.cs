@@ -78,7 +78,8 @@ namespace ZaldaDor.Tests
             }
             Type("BtnFinish OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
-            m_Host.RunFrames(30);
+            DateTime settled = DateTime.Now.AddSeconds(1.5);
+            RunUntil(() => DateTime.Now > settled, "the lobby to settle (its music is downloaded)");
         }
 
         [Fact]
