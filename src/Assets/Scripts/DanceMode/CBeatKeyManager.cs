@@ -47,10 +47,7 @@ namespace ZaldaDor.DanceMode
 
             AddChild(m_CtrlNode);
 
-            if (CDanceModeManager.KeyMode == ENUM_KEY_MODE.KEY_MODE_CLASSICS)
-            {
-                m_beatkeyTexture = ZaldaDor.Framework.CUIAtlasHelp.GetImageTexuture("ui/beatkey/beatkey_items");
-            }
+            m_beatkeyTexture = ZaldaDor.Framework.CUIAtlasHelp.GetImageTexuture("ui/beatkey/beatkey_items");
 
             m_ptrCurBeatKeyInfo = null;
             m_nBeatKeyJudged = 0;
