@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -12,8 +13,18 @@ namespace ZaldaDor.Tests
     public class DanceTests : CHostDriver, IClassFixture<CServerProcess>
     {
         private int m_nLogMark = 0;
+        private static readonly Regex s_KeyLine = new Regex(@"screen: key \w+ at (\d+) (\d+)(?: and \d+ \d+)?(?:, hold ([\d.]+) s)?, judged at [\d.]+ s \(in ([\d.]+) s\)");
 
-        // 等下一个键出现 ("screen: key NAME at X Y[, hold H s], judged at J s (in T s)"), 在判定时刻再晚 late 秒按下去
+        // 键的那一行 -> 在判定时刻再晚 late 秒按下的输入行, 与从现在起还要等的帧数
+        private static string TouchFor(Match m, float late, out int frames)
+        {
+            float wait = float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) + late;
+            int hold = m.Groups[3].Success ? (int)(float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) / CHost.FRAME_TIME) + 6 : 1;
+            frames = (int)Math.Round(wait / CHost.FRAME_TIME) - 1;
+            return "Touch " + m.Groups[1].Value + " " + m.Groups[2].Value + " " + hold;
+        }
+
+        // 等下一个键出现, 在判定时刻再晚 late 秒按下去
         private void PressNextKey(float late)
         {
             Match m = null;
@@ -22,14 +33,41 @@ namespace ZaldaDor.Tests
                 string[] lines = CTestEnv.s_Log.ToArray();
                 for (; m_nLogMark < lines.Length && (null == m || !m.Success); ++m_nLogMark)
                 {
-                    m = Regex.Match(lines[m_nLogMark], @"screen: key \w+ at (\d+) (\d+)(?: and \d+ \d+)?(?:, hold ([\d.]+) s)?, judged at [\d.]+ s \(in ([\d.]+) s\)");
+                    m = s_KeyLine.Match(lines[m_nLogMark]);
                 }
                 return null != m && m.Success;
             }, "a beat key", 40);
-            float wait = float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) + late;
-            int hold = m.Groups[3].Success ? (int)(float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) / CHost.FRAME_TIME) + 6 : 1;
-            m_Host.RunFrames((int)Math.Round(wait / CHost.FRAME_TIME) - 1);
-            Assert.True(m_Host.Deliver("Touch " + m.Groups[1].Value + " " + m.Groups[2].Value + " " + hold));
+            int frames;
+            string touch = TouchFor(m, late, out frames);
+            m_Host.RunFrames(frames);
+            Assert.True(m_Host.Deliver(touch));
+        }
+
+        // 一直跳: 每个键都在判定时刻按下去, 直到日志里出现 until
+        private void DanceUntil(string until, int seconds)
+        {
+            List<KeyValuePair<int, string>> due = new List<KeyValuePair<int, string>>();
+            RunUntil(() =>
+            {
+                string[] lines = CTestEnv.s_Log.ToArray();
+                for (; m_nLogMark < lines.Length; ++m_nLogMark)
+                {
+                    Match m = s_KeyLine.Match(lines[m_nLogMark]);
+                    if (m.Success)
+                    {
+                        int frames;
+                        string touch = TouchFor(m, 0f, out frames);
+                        due.Add(new KeyValuePair<int, string>(m_Host.GetFrameCount() + frames, touch));
+                    }
+                    if (lines[m_nLogMark].Contains(until))
+                    {
+                        return true;
+                    }
+                }
+                due.FindAll(d => d.Key <= m_Host.GetFrameCount()).ForEach(d => Assert.True(m_Host.Deliver(d.Value)));
+                due.RemoveAll(d => d.Key <= m_Host.GetFrameCount());
+                return false;
+            }, until, seconds);
         }
 
         private string[] JudgedSince(int mark)
@@ -135,6 +173,55 @@ namespace ZaldaDor.Tests
             Assert.Equal(new long[] { 9001, 9002, 9004, 9003 }, order);
             Assert.Equal(2800, mode.GetData_TotalByUserID(9002).score);
             mode.Clear();
+        }
+
+        [Fact]
+        public void TwoPlayersDanceASongFromTheWaitingRoomAndTheBetterScoreGetsTheWinnersRevenueBackInTheLobby()
+        {
+            NewRoleInLobby(NewName("Al"));
+            int gold = IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0);
+            Type("Camera OnClkToCreateRoom");
+            RunUntil(() => null != GameObject.Find("BtnCreateRoom"), "the dance hall");
+            Type("BtnCreateRoom OnClick", "InputNewRoomName OnInput Dance", "InputNewRoomPwd OnInput 5", "BtnCreateOK OnClick");
+            RunUntil(() => "waitingRoom" == Application.loadedLevelName, "the waiting room", 30);
+            m_Host.RunFrames(30);
+            Type("BtnChooseMusic OnClick");
+            m_Host.RunFrames(30);
+            Type("item0/Song1 OnClick", "BtnSongOK OnClick");
+            RunUntil(() => 10001 == IHelp.GetSceneManager().GetSceneNetProperty().GetInt("MusicId", 0), "the song");
+            using (CHostProcess bob = new CHostProcess())
+            {
+                bob.NewRoleInLobby(NewName("Bo"));
+                bob.Type("Camera OnClkToCreateRoom");
+                bob.WaitFor("OnFreshRoomList");
+                bob.Type("item1/Room0 OnClick", "BtnDetailJoin OnClick", "InputRoomPwd OnInput 5", "BtnPwdOK OnClick");
+                bob.WaitFor("host: scene waitingRoom");
+                bob.Type("BtnReady OnClick");
+                RunUntil(() => null != IHelp.GetSceneManager().GetRoleObj(1) && 1 == IHelp.GetSceneManager().GetRoleObj(1).GetNetProperty().GetInt("ReadyState", 0), "the other's ready");
+                Type("BtnStart OnClick");
+                RunUntil(() => "stage" == Application.loadedLevelName, "the stage", 60);
+
+                // 第一个玩家每个键都按, 第二个一个也不按: 第一个分高, 拿胜者的加成
+                m_nLogMark = CTestEnv.s_Log.Count;
+                DanceUntil("screen: result mine", 150);
+                string mine = Array.FindLast(CTestEnv.s_Log.ToArray(), l => l.StartsWith("screen: result mine"));
+                Assert.Contains("+10, Gold +", mine);
+                Assert.True(CTestEnv.LogContains("screen: result 1. Al"));
+                Assert.Contains(" score 0 ", Array.Find(CTestEnv.s_Log.ToArray(), l => l.StartsWith("screen: result 2. Bo")));
+                Assert.Contains("Experience +10 , Gold +20 ", bob.WaitFor("screen: result mine"));
+                Assert.True(CTestEnv.LogContains("screen: judged PERFECT"));
+
+                // 回大厅: 收入的金币已记到角色上
+                int got = int.Parse(Regex.Match(mine, @"Gold \+(\d+) \+30").Groups[1].Value) + 30;
+                Type("BtnReturn OnClick");
+                m_Host.RunFrames(10);
+                if (null != GameObject.Find("WndMsgBox"))
+                {
+                    Type("BtnMsgOK OnClick");
+                }
+                RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby", 30);
+                RunUntil(() => gold + got == IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0), "the gold");
+            }
         }
     }
 }

@@ -209,6 +209,7 @@ using System.Diagnostics;
         public CAccount m_PendingAcc;   // account waiting for its activation code
         public long m_UserId;           // after CMsgLogin
         public CRole m_Role;            // after the lobby login
+        private bool m_bPropTableSent;  // the property table went out on this link
 
         public CGameSession(Socket socket)
         {
@@ -569,6 +570,8 @@ using System.Diagnostics;
             {
                 CGameServer.s_Sessions.Add(this);
             }
+            // the table once a link: the client appends a second one to the first (CPropDictionary), and then
+            // finds no property by name
             BetterList<byte> b = Begin(enumS2C.SERVER_PROPERTY_TABLE);
             Help.Push(ref b, (short)CGameServer.s_PropNames.Count);
             for (int i = 0; i < CGameServer.s_PropNames.Count; ++i)
@@ -576,7 +579,11 @@ using System.Diagnostics;
                 Help.Push(ref b, CGameServer.s_PropNames[i], CGameServer.s_PropNames[i].Length);
                 Help.Push(ref b, (byte)CGameServer.s_PropTypes[i]);
             }
-            Send(b);
+            if (!m_bPropTableSent)
+            {
+                Send(b);
+            }
+            m_bPropTableSent = true;
 
             b = Begin(enumS2C.SERVER_SCENE_PROPERTY);
             CGameServer.PushProps(ref b, new Dictionary<string, string> { { "StageModel", "0" } });

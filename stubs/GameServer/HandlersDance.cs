@@ -271,6 +271,13 @@ namespace ZaldaDor.GameServer
                     { "GCash", (role.GetInt("GCash") + p.GoldGot).ToString() },
                     { "Exp", (role.GetInt("Exp") + p.ExpGot).ToString() } });
                 CGameServer.Log("dance: " + role.GetName() + " score " + p.Score + ", exp +" + p.ExpGot + ", gold +" + p.GoldGot);
+                // 这首歌这个难度的最高分 (房间的排行榜读它); 房间又在等待
+                string key = match.MusicId + "_" + match.MusicLevel;
+                role.BestScores[key] = Math.Max(p.Score, role.BestScores.TryGetValue(key, out int best) ? best : 0);
+                if (null != p.Session.m_Room)
+                {
+                    p.Session.m_Room.State = 0;
+                }
             }
         }
 

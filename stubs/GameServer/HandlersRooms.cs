@@ -466,6 +466,7 @@ namespace ZaldaDor.GameServer
                 return;
             }
             room.State = 1;
+            StartMatch(room.Members, int.Parse(room.Props["MusicId"]), int.Parse(room.Props["MusicLevel"]), 2000, "1" == room.Props["KeyMode"]);
             foreach (CGameSession s in room.Members)
             {
                 s.SendCustom(NewAnswer(CustomServer.CustomServer_SWITCH_TO_DANCE_ROOM));
