@@ -70,6 +70,13 @@ namespace ZaldaDor.Tests
             }, until, seconds);
         }
 
+        // 大厅的音乐下载完 (下一个测试可能换掉版本库)
+        private void SettleInTheLobby()
+        {
+            DateTime settled = DateTime.Now.AddSeconds(1.5);
+            RunUntil(() => DateTime.Now > settled, "the lobby to settle (its music is downloaded)");
+        }
+
         private string[] JudgedSince(int mark)
         {
             string[] lines = CTestEnv.s_Log.ToArray();
@@ -116,8 +123,7 @@ namespace ZaldaDor.Tests
             }
             Type("BtnFinish OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
-            DateTime settled = DateTime.Now.AddSeconds(1.5);
-            RunUntil(() => DateTime.Now > settled, "the lobby to settle (its music is downloaded)");
+            SettleInTheLobby();
         }
 
         [Fact]
@@ -221,6 +227,7 @@ namespace ZaldaDor.Tests
                 }
                 RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby", 30);
                 RunUntil(() => gold + got == IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0), "the gold");
+                SettleInTheLobby();
             }
         }
     }
