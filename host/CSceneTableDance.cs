@@ -16,8 +16,6 @@ namespace ZaldaDor.Host
             s_Prefabs["Prefab/Wnd_Complete"] = () => new GameObject("Wnd_Complete");
             s_Prefabs["Prefab/DanceScoreRoot"] = BuildDanceScoreRoot;
             AddToScene("stage", AddDanceModes);
-            s_Prefabs["Model/skeleton/misc/boy/B_WIN02"] = () => NewAnimPrefab("B_WIN02");
-            s_Prefabs["Model/skeleton/misc/girl/G_WIN02"] = () => NewAnimPrefab("G_WIN02");
         }
 
         // 空白图集 (有贴图, 无图块): 读 mainTexture 的精灵用它
@@ -232,14 +230,6 @@ namespace ZaldaDor.Host
             }
             NewWidget<uiDanceScoreReturn>("BtnReturn", uiCamera);
             root.SetActive(true);
-            return root;
-        }
-
-        // 动作: 带 Animation 的预制体, 它的 clip 是空白的动作 (教学结束时的胜利动作)
-        private static GameObject NewAnimPrefab(string name)
-        {
-            GameObject root = new GameObject(name);
-            root.AddComponent<Animation>().clip = new AnimationClip { name = name };
             return root;
         }
 
