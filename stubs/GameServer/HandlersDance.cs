@@ -31,7 +31,7 @@ namespace ZaldaDor.GameServer
         public int MusicId, MusicLevel, SceneId;
         public int SectionCount, SectionsSent;
         public List<CDancePlayer> Players = new List<CDancePlayer>();
-        public bool Ended;
+        public bool Started, Ended;
     }
 
     public static partial class CCustomHandlers
@@ -144,8 +144,9 @@ namespace ZaldaDor.GameServer
 
         static void CheckAllLoaded(CDanceMatch match)
         {
-            if (match.Players.TrueForAll(x => x.Loaded) && 0 == match.Players[0].SectionScores.Count && !match.Ended && match.Players.Exists(x => x.Loaded))
+            if (!match.Started && match.Players.TrueForAll(x => x.Loaded))
             {
+                match.Started = true;
                 CGameServer.Log("dance: all ready");
                 foreach (CDancePlayer p in match.Players)
                 {
