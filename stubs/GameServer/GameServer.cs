@@ -273,8 +273,9 @@ using System.Diagnostics;
             {
                 m_Socket.Send(frame.buffer, 0, frame.size, SocketFlags.None);
             }
-            catch (SocketException e)
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
             {
+                // a link that has just ended (its own thread takes it out of the sessions)
                 CGameServer.Log("link " + m_UserId + ": " + e.Message);
             }
         }
