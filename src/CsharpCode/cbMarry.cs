@@ -160,10 +160,6 @@ namespace ZaldaDor.Net
 				temp.bless = bless;
 				blessData.Add(temp);
 			}
-			if(code == 1)
-			{
-				CMarryListManager.GetInstance().ClearOldBlessData();
-			}
 			CMarryListManager.GetInstance().InitBlessData(blessData, code);
 		}
 		#endregion

@@ -24,6 +24,7 @@ public class uiMarryList : MonoBehaviour
 
     public void Init(List<MarryListItemData> dataList)
     {
+        mDMListViewMarry.DeleteAll();
         mDMListViewMarry.SetCount(3);
         this.dataList = dataList;
     }

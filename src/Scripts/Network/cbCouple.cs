@@ -132,7 +132,7 @@ public static class cbCouple
         string strMsg = string.Format(tipStr, qinmidu);
         CMsgManager.GetInstance().PushHint(strMsg, true);
 
-        CoupleCardManager.GetInstance().SetCoupleWater(qinmidu, flag, qinmidu_day, qinmidu_lv);
+        CoupleCardManager.GetInstance().SetCoupleWater(qinmidu, qinmidu_day, flag, qinmidu_lv);
 
     }
 

@@ -790,6 +790,8 @@ namespace ZaldaDor.Net
 				}
 			}
 			
+			CMarryListManager.GetInstance().CurPage = msgObj.nCurPage;
+			CMarryListManager.GetInstance().MaxPage = msgObj.nTotalPage;
 			CMarryListManager.GetInstance().InitMarryData(selfData, otherDataList);
         }
 

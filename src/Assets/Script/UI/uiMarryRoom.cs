@@ -356,7 +356,9 @@ public class uiMarryRoom : MonoBehaviour
 
 		if (CCandyManager.GetInstance().Changed && CCandyManager.GetInstance().IsMarriySceneReady)
 		{
-			CMiscHelp.SetActive(CCandyManager.GetInstance().InitUI(), true);
+			GameObject candy = CCandyManager.GetInstance().InitUI();
+			CMiscHelp.SetActive(candy, true);
+			m_Candy = (null != candy) ? candy.GetComponent<uiCandies>() : null;
 		}
 
 		if (CMarryListManager.GetInstance().MarryStart)

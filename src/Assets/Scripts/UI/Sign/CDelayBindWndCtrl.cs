@@ -795,7 +795,7 @@ namespace ZaldaDor.Logic
             }
 
             Transform trans = uiCamera.transform.Find(GetWndName());
-            return ((null != trans) ? trans.gameObject : null);
+            return ((null != trans && trans != uiCamera.transform) ? trans.gameObject : null);     // a page with no row has no window
         }
     }
 

@@ -182,6 +182,7 @@ namespace ZaldaDor.Logic
         /// </summary>
         public void RequestBlessList()
         {
+            ClearOldBlessData();
             CDataArray param = new CDataArray();
 
             param.Push((int)MessageID.CMarry_blessListRequest);

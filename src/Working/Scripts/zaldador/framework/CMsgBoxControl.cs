@@ -232,7 +232,7 @@ namespace ZaldaDor
         {
             //UI Camera Error
             UnityEngine.Camera uiCamera = CRoot.GetInstance().GetCamera().GetUICamera();
-            if (null == uiCamera)
+            if (null == uiCamera || 0 == m_listAll.Count)     // 没有消息框可关
             {
                 return;
             }
