@@ -300,7 +300,7 @@ namespace ZaldaDor.GameServer
 
             BetterList<byte> b = CGameSession.Begin(enumS2C.SERVER_ENTRY_SCENE);
             Help.Push(ref b, session.m_UserId);
-            Help.Push(ref b, 2000);
+            Help.Push(ref b, MARRY_ROOM_TYPE == room.Type ? 2001 : 2000);     // 2001: a wedding room (HandlersMarriage)
             Help.Push(ref b, room.Members.Count);
             session.Send(b);
             b = CGameSession.Begin(enumS2C.SERVER_SCENE_PROPERTY);
