@@ -224,8 +224,8 @@ namespace ZaldaDor.Host
             NewObj("SpriteCard", lt);
             NewObj("SpriteEdit", lt);
             GameObject rt = NewObj("anchorRT", shared);
-            NewObj("Btn_Lover", rt);
-            NewObj("Btn_Partner", rt);
+            NewButton("Btn_Lover", rt, root, "OnClkToLover");      // the couple card (the marriage job's)
+            NewButton("Btn_Partner", rt, root, "OnClkToLover");
 
             GameObject photoEdit = NewObj("SubWnd_EditPhoto", root);
             uiPhotoEdit pe = photoEdit.AddComponent<uiPhotoEdit>();

@@ -86,7 +86,7 @@ namespace ZaldaDor.GameServer
                 PushPlayer(a, r);
                 a.Push(OnlineState(r));
                 a.Push(HeadPhoto(r));
-                a.Push(0);      // lover: the marriage job's
+                a.Push(LoverTag(session.m_UserId, r.UserId));      // lover: the marriage job's
                 a.Push(r.GetInt("mbship_lv"));
             }
             session.SendCustom(a);
@@ -185,7 +185,7 @@ namespace ZaldaDor.GameServer
                 add.Push(OnlineState(other));
                 add.Push(HeadPhoto(other));
                 add.Push(other.GetInt("mbship_lv"));
-                add.Push(0);
+                add.Push(LoverTag(role.UserId, other.UserId));
                 session.SendCustom(add);
             }
         }

@@ -2,11 +2,12 @@
 // confession (job 21). It keeps the couples (saved in state.json): the two lovers, since when, the wedding day,
 // intimacy (and today's part of it), the love tree's waterings, the couple's gift, a parting under way, the
 // blessings the wedding got and the love history. A wedding room is a room of the rooms' stand-in (type
-// MARRY_ROOM_TYPE, scene 2001) with the couple as its hosts and the candies they hand out.
+// MARRY_ROOM_TYPE, scene 2001) with the couple as its hosts, the candies they hand out and the red envelope each
+// guest is handed as he first comes in.
 //   confession (in a waiting room): 1506 [1, to] -> 1504 [1, ...] to the room; the other's 1506 [1 yes / 0 no, from]
 //     -> 1504 [2 lovers / 3 refused, ...] to the room; 943 [1 gift / 2 cheer, kind, to] -> 1505 to the room
 //   couple: 1523 [user] -> 1523 state; 1508 [user] -> 1508 card; 1507 love tree -> 1507 [added, waterings left,
-//     intimacy, level]; 1509 gift -> 1509; 1511 [1 part / 2 stay] -> 1511 to both; 1518 divorce -> 1511 [3];
+//     intimacy, level]; 1509 gift -> 1509; 1511 [1 part / 2 stay] -> 1511; 1518 divorce -> 1511 [3];
 //     1512 -> 1512 love history
 //   marriage: 1513 proposal -> 1513 to the lover, who answers 1514 [1 yes / 2 no]: married, 1519 tags, a wedding
 //     room, the marriage list (19 -> 174) again; 20 -> 175 and into the room; 1517 -> 1518 to the room; candies
@@ -68,6 +69,7 @@ namespace ZaldaDor.GameServer
             public CCouple Couple;
             public int Candies1, Candies2;      // handed out by User1 and User2, not yet taken
             public List<long> Takers = new List<long>();     // who has had a candy
+            public List<long> Guests = new List<long>();     // who has come as a guest (and had his red envelope)
             public DateTime Made = DateTime.Now;
         }
 
@@ -127,14 +129,6 @@ namespace ZaldaDor.GameServer
             session.SendCustom(answer);
         }
 
-        static void SendToBoth(CCouple couple, CDataArray answer)
-        {
-            foreach (long userId in new[] { couple.User1, couple.User2 })
-            {
-                CGameServer.FindSession(userId)?.SendCustom(answer);
-            }
-        }
-
         // 0 no lover, 1 lovers, 2 married (IdolIslover)
         static int LoveState(CCouple couple)
         {
@@ -142,6 +136,13 @@ namespace ZaldaDor.GameServer
         }
 
         // a role's couple; a parting whose time has run out ends it here
+        // how the other is tagged in one's friend list: 1 one's lover, 2 one's partner, else 0
+        public static int LoverTag(long userId, long other)
+        {
+            CCouple couple = FindCouple(userId);
+            return null != couple && couple.Other(userId) == other ? LoveState(couple) : 0;
+        }
+
         static CCouple FindCouple(long userId)
         {
             CCouple couple = CGameServer.s_State.Couples.Find(c => c.User1 == userId || c.User2 == userId);
@@ -371,7 +372,8 @@ namespace ZaldaDor.GameServer
             SendInt(session, CustomServer.CustomServer_RESPONSE_COUPLE_GIFT, ok ? 1 : 0);
         }
 
-        // 1511 [1]: lovers (not married) start parting, which happens after REMOVE_SECONDS; [2]: either stays
+        // 1511 [1]: lovers (not married) start parting, which happens after REMOVE_SECONDS; [2]: either stays -> 1511
+        // to the one on the couple card (the other sees it on the card next time)
         static void OnPart(CGameSession session, CDataArray msg)
         {
             CCouple couple = FindCouple(session.m_UserId);
@@ -389,10 +391,10 @@ namespace ZaldaDor.GameServer
             answer.Push(1);
             answer.Push(1 == type ? REMOVE_SECONDS : 0);
             answer.Push(session.m_UserId);
-            SendToBoth(couple, answer);
+            session.SendCustom(answer);
         }
 
-        // 1518: a married couple divorces at once -> 1511 [3] to both
+        // 1518: a married couple divorces at once -> 1511 [3]; the other's love state and tag go to 0
         static void OnDivorce(CGameSession session, CDataArray msg)
         {
             CCouple couple = FindCouple(session.m_UserId);
@@ -406,7 +408,7 @@ namespace ZaldaDor.GameServer
             answer.Push(1);
             answer.Push(0);
             answer.Push(session.m_UserId);
-            SendToBoth(couple, answer);
+            session.SendCustom(answer);
             EndCouple(couple);
         }
 
@@ -429,12 +431,12 @@ namespace ZaldaDor.GameServer
 
         // ---- marriage ----
 
-        // 1513: a proposal to one's lover, who is online and not in a room; neither married
+        // 1513: a proposal to one's lover, who is online and not in a room; not to one's partner again
         static void OnApplyMarry(CGameSession session, CDataArray msg)
         {
             CCouple couple = FindCouple(session.m_UserId);
             CGameSession lover = null == couple ? null : CGameServer.FindSession(couple.Other(session.m_UserId));
-            int err = null == lover || null != lover.m_Room || 0 != couple.RemoveUntil ? ERR_NO_LOVER_ONLINE : (couple.IsMarried() ? ERR_MARRIED : 0);
+            int err = null != couple && couple.IsMarried() ? ERR_MARRIED : (null == lover || null != lover.m_Room || 0 != couple.RemoveUntil ? ERR_NO_LOVER_ONLINE : 0);
             CGameServer.Log("proposal of " + session.m_UserId + ": " + (0 == err ? "to " + lover.m_UserId : "refused " + err));
             if (0 != err)
             {
@@ -555,7 +557,8 @@ namespace ZaldaDor.GameServer
         }
 
         // 20 [entry type, room type, room]: into a wedding room (the couple, or up to WatchNumMax guests) -> 175
-        // (8: full or over), then the room's scene 2001 as the rooms' EnterRoom gives it
+        // (8: full or over), then the room's scene 2001 as the rooms' EnterRoom gives it; a guest is handed a small
+        // red envelope the first time, to bless a wedding with
         static void OnEntryMarryRoom(CGameSession session, byte[] m, int i)
         {
             int entryType = 0, roomType = 0, roomId = 0;
@@ -573,6 +576,11 @@ namespace ZaldaDor.GameServer
             EnterRoom(session, room);
             FreshWatchNum(session);
             SendCandies(room, session);
+            if (!IsHost(room, session.m_UserId) && !s_Weddings[room.Id].Guests.Contains(session.m_UserId))
+            {
+                s_Weddings[room.Id].Guests.Add(session.m_UserId);
+                session.GiveItem(ITEM_SMALL_RED, 1, 999);
+            }
         }
 
         // the guests' count of each wedding room, as roles come and go
