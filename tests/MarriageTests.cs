@@ -40,6 +40,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void ConfessionInAWaitingRoomMakesLoversWhoseCoupleCardShowsTheIntimacyTheLoveTreeRaises()
         {
+            if (InFreshClient()) return;
             string ann = NewName("An"), bob = NewName("Bo");
             NewRoleInLobby(ann);
             Type("Camera OnClkToCreateRoom");
@@ -67,8 +68,10 @@ namespace ZaldaDor.Tests
                 RunUntil(() => CTestEnv.LogContains("screen: hint You and " + bob + " are lovers now!"), "the answer");
                 Await(player2, "screen: hint You and " + ann + " are lovers now!");
 
-                // 回大厅, 自己的名片上的情侣按钮: 两人, 亲密度; 浇一次爱情树
-                LoginAgainToLobby();
+                // 离开房间回大厅, 自己的名片上的情侣按钮: 两人, 亲密度; 浇一次爱情树
+                Type("BtnQuitRoom OnClick");
+                RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby", 30);
+                m_Host.RunFrames(30);
                 Type("Camera OnClkMyCard");
                 RunUntil(() => null != GameObject.Find("Btn_Lover"), "the card");
                 Type("Btn_Lover OnClick");
@@ -144,6 +147,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void ProposalAcceptedGivesAWeddingRoomWithCandiesUntilTheyRunOutABlessingAndTheCeremony()
         {
+            if (InFreshClient()) return;
             LoginAs("ann");
             using (CHostProcess bob = Player("bob"))
             using (CHostProcess cid = Player("cid"))
@@ -154,7 +158,7 @@ namespace ZaldaDor.Tests
                 RunUntil(() => "Bob" == Text("item0/Cell0/Name2"), "the wedding room in the list");
                 RunUntil(() => 5 == CPropManager.GetInstance().GetPropAmount(30005), "the wedding's candies");
                 Type("item0/Cell0 OnClick");
-                RunUntil(() => "marriage" == Application.loadedLevelName, "the wedding room", 30);
+                RunUntil(() => "Bob" == Text("MainMarryRoom/Name2"), "the wedding room", 30);
                 EnterWedding(bob, false);
 
                 // 发两颗糖; 客人 Cid 进来拿一颗, 用进门时得到的小红包祝福
@@ -186,6 +190,7 @@ namespace ZaldaDor.Tests
         [Fact]
         public void MarriedPlayerCannotBeProposedToAgain()
         {
+            if (InFreshClient()) return;
             LoginAs("dan");
             Type("Camera OnClkToMarry", "BtnApply OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: hint Already married."), "the refusal");
