@@ -213,7 +213,7 @@ namespace ZaldaDor.Host
             e.m_GuildName = NewWidget<UILabel>("Guild", edit);
             e.m_WndStarSign = NewObj("WndStarSign", edit);
             e.m_StarSignAniRoot = NewObj("StarSignAni", e.m_WndStarSign);
-            e.m_WndTitleList = NewWidget<uiTitleSeletect>("WndTitleList", edit);
+            e.m_WndTitleList = BuildTitleList(main, edit, root);
             e.m_StatusLocation = NewObj("StatusLocation", edit).transform;
 
             GameObject shared = NewObj("PanelShared", main);

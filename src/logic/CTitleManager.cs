@@ -231,7 +231,7 @@ namespace ZaldaDor.Logic
                 xmlDoc.XmlResolver = null;
                 xmlDoc.LoadXml(loadedObj.text);
                 
-                IResourceManager.GetInstance().ClearCache("Config/titleCfg");
+                IResourceManager.GetInstance().ClearCache("text/titleCfg");
                 loadedObj = null;
 
                 XmlElement root = null != xmlDoc ? xmlDoc.FirstChild as XmlElement : null;

@@ -4,7 +4,7 @@
 // (ZaldaDor.Net.Help, NetEncrypt, CDataArray, CDataUnit), and serves the boot's HTTP URLs (CWebServer).
 // It keeps just enough state: accounts with passwords, roles and their properties (in memory, and in
 // --data DIR/state.json when given). Help keeps its buffers and key in statics: one process, one lock.
-//   GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT]
+//   GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation on] [--app-version VER] [--notice TEXT]
 //              [--res-version PATH=VER]
 namespace ZaldaDor.GameServer
 {
@@ -65,7 +65,7 @@ using System.Diagnostics;
         public static int s_Port = 2001;
         public static int s_HttpPort = 8001;
         public static string s_DataDir;
-        public static string s_Activation;        // when set, accounts need this code once (SMsgActivationCode)
+        public static string s_Activation;        // when set, new accounts ask for an activation code (SMsgActivationCode)
         public static readonly object s_Lock = new object();
         public static CState s_State = new CState();
         public static readonly List<CGameSession> s_Sessions = new List<CGameSession>();     // links in the lobby or a room
@@ -107,10 +107,11 @@ using System.Diagnostics;
                     case "--key": key = val; break;
                     case "--activation": s_Activation = val; break;
                     case "--notice": CWebServer.s_Notice = val; break;
+                    case "--app-version": CWebServer.s_AppVersion = val; break;
                     case "--res-version": CWebServer.SetResVersion(val); break;
                     case "--parent": WatchParent(int.Parse(val)); break;
                     default:
-                        Console.Error.WriteLine("usage: GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation CODE] [--notice TEXT] [--res-version PATH=VER] [--parent PID]");
+                        Console.Error.WriteLine("usage: GameServer [--port 2001] [--http-port 8001] [--data DIR] [--key TEXT] [--activation on] [--app-version VER] [--notice TEXT] [--res-version PATH=VER] [--parent PID]");
                         Environment.Exit(2);
                         break;
                 }
@@ -452,18 +453,12 @@ using System.Diagnostics;
             }
         }
 
+        // The activation code is an access check: like a licence server with nobody behind it, the stand-in
+        // accepts no code, and makes none.
         private void OnActivationCode(string code)
         {
-            if (null == m_PendingAcc || code != CGameServer.s_Activation)
-            {
-                SendError(CGameServer.ERR_ACTIVATION);
-                return;
-            }
-            m_PendingAcc.Activated = true;
-            CGameServer.Save();
-            m_Acc = m_PendingAcc;
-            m_PendingAcc = null;
-            SendByte(enumS2C.SERVER_VALID_ACC, 0);
+            CGameServer.Log("activation code for " + (null != m_PendingAcc ? m_PendingAcc.Name : "nobody") + ": refused");
+            SendError(CGameServer.ERR_ACTIVATION);
         }
 
         private void OnLogin()

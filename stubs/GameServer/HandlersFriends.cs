@@ -210,7 +210,7 @@ namespace ZaldaDor.GameServer
             return DateTime.Now.ToString("yyyy-MM-dd");
         }
 
-        // 1025 [n, (param, value)..., titles 0] as CUserCardParams reads it, for the one who asks; then its photos
+        // 1025 [n, (param, value)..., titles (n, ids)] as CUserCardParams reads it, for the one who asks; then its photos
         static void SendCard(CGameSession session, CRole role)
         {
             if (null == role)
@@ -257,7 +257,7 @@ namespace ZaldaDor.GameServer
                     a.Push((int)kv.Value);
                 }
             }
-            a.Push(0);      // titles: the titles job's
+            PushTitles(a, role);
             session.SendCustom(a);
             CGameServer.Log("card of " + role.UserId + " to " + me.UserId);
             SendPhotos(session, role);
@@ -312,7 +312,10 @@ namespace ZaldaDor.GameServer
                         me.Card[(int)param] = msg.GetInt(i + 1).ToString();
                         break;
                     case enumCardParams.enumCardParam_TitleID:
-                        session.SetProp("Title", msg.GetInt(i + 1));
+                        if (OwnsTitle(me, msg.GetInt(i + 1)))
+                        {
+                            session.SetProp("Title", msg.GetInt(i + 1));
+                        }
                         break;
                     case enumCardParams.enumCardParam_HeadPhotoID:
                         long id = msg.GetLong(i + 1);

@@ -840,6 +840,7 @@ namespace ZaldaDor.GameServer
                     SendMail(rows[i].UserId, mail);
                     if (i < 3)
                     {
+                        GiveTitle(CGameServer.FindRole(rows[i].UserId), i + 1);
                         CGameSession session = CGameServer.FindSession(rows[i].UserId);
                         if (null != session)
                         {

@@ -19,6 +19,7 @@ namespace ZaldaDor.GameServer
     public static class CWebServer
     {
         public static string s_Notice = "Welcome to ZaldaDor! This is the local stand-in server.";
+        public static string s_AppVersion = "0.0.0";     // the app's version (--app-version): 0.0.0 is never newer than the client's
         static readonly string s_Files = Path.Combine(AppContext.BaseDirectory, "files");
         static readonly ConcurrentDictionary<string, byte[]> s_Photos = new ConcurrentDictionary<string, byte[]>();
         static string s_PhotoDir;
@@ -124,7 +125,7 @@ namespace ZaldaDor.GameServer
             }
             else if ("/appversion" == path)
             {
-                text = "0.0.0";     // the lowest version: never newer than the client's, so no update
+                text = s_AppVersion;
             }
             else if ("/serverlist.txt" == path)
             {

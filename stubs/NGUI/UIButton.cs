@@ -1,6 +1,7 @@
 // Stand-in for NGUI's buttons: UIButton (enabled state through its collider), UIButtonScale (only switched
 // on and off by the game), UIButtonMessage (on a touch, sends its functionName to its target or its own
-// GameObject, as NGUI's does), UICheckbox and UICheckButton (keep isChecked; a click toggles it).
+// GameObject, as NGUI's does), UICheckbox and UICheckButton (keep isChecked; a click toggles it; UICheckButton
+// then sends the new state to its eventReceiver's functionName, as NGUI's check box does).
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
@@ -44,5 +45,14 @@ public class UICheckbox : MonoBehaviour
 public class UICheckButton : MonoBehaviour
 {
     public bool isChecked;
-    void OnClick() { if (enabled) isChecked = !isChecked; }
+    public GameObject eventReceiver;
+    public string functionName;
+
+    // as NGUI's check box: the new state goes to the receiver's function
+    void OnClick()
+    {
+        if (!enabled) return;
+        isChecked = !isChecked;
+        if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, isChecked, SendMessageOptions.DontRequireReceiver);
+    }
 }

@@ -223,6 +223,11 @@ namespace ZaldaDor.Net
 
 		private static void OnActivationCodeInvalid( bool bConfirmed, CDataArray userData )
 		{
+			UnityEngine.Camera uiCamera = IHelp.GetUICamera();
+			if( null != uiCamera )
+			{
+				uiCamera.transform.BroadcastMessage( "OnReturnActivationInputWnd", SendMessageOptions.DontRequireReceiver );
+			}
 		}
 
 		public static void OnMsgBoxRelink( bool bConfirmed, CDataArray userData )

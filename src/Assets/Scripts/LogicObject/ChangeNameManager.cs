@@ -236,7 +236,7 @@ namespace ZaldaDor.Logic
                 return;
             }
 
-            if (string.IsNullOrEmpty(msg.new_name))
+            if (msg.result == (int)enumCheckNameResult.NickName_Is_Valid && string.IsNullOrEmpty(msg.new_name))
             {
                 return;
             }

@@ -122,9 +122,14 @@ public class ScenePersonalWndSystemSet : MonoBehaviour
     void OnClickChangeAccout()
     {
         Debug.Log("OnClickChangeAccout");
-        if (null != CPriroNorApi.GetInstance())
+        if (null != CPriroNorApi.GetInstance() && CPriroNorApi.GetInstance().IsEnable())
         {
             CPriroNorApi.GetInstance().SwitchAccount(string.Empty);
+        }
+        else if (null != CPriroNorApi.GetInstance())
+        {
+            // 没有平台SDK: 如同SDK的注销, 回到登录 (账号页)
+            CPriroNorApi.GetInstance().OnLogoutGame(string.Empty);
         }
     }
 

@@ -46,6 +46,7 @@ namespace ZaldaDor.Logic
                     item = new DrawingPropItem();
                     break;
 
+                case 0:     // 组外的道具: 改名卡 (CChangeNameManager.enumItemID.Change_name_card = 6)
                 case (int)EnumPropGroup.ePROP_GROUP_HADA:
                 case (int)EnumPropGroup.ePROP_GROUP_MISC:
                     item = new MiscPropItem();
