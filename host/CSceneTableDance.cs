@@ -188,6 +188,7 @@ namespace ZaldaDor.Host
             GameObject uiCamera = NewUICamera(NewObj("UIRoot", root));     // 成绩界面自带 UI 摄像机 (消息框在它下面)
             GameObject my = NewObj("MyScore", uiCamera);
             uiDanceScoreMyScore myScore = my.AddComponent<uiDanceScoreMyScore>();
+            NewButton("BtnShareScore", my, my, "OnClkShareMyScore");      // 分享成绩 (ShareSDK)
             myScore.m_ObjZero = NewSprite("Zero", NewObj("Score", my)).transform;
             myScore.m_LabelMusicName = NewWidget<UILabel>("MusicName", my);
             myScore.m_LabelBPM = NewWidget<UILabel>("BPM", my);
