@@ -41,7 +41,7 @@ namespace ZaldaDor.GameServer
             if (!role.Welcomed)
             {
                 role.Welcomed = true;
-                SendMail(role.UserId, new CMail { Title = "Welcome to ZaldaDor", Text = "Dance, dress up and make friends!" });
+                SendMail(role.UserId, new CMail { Title = "Welcome to ZaldaDor", Text = "Dance, dress up and make friends! A rename card for a new name.", Attach = { new CMailAttach { Type = 1, ConfigId = RENAME_CARD, Count = 1 } } });
                 AddReminder(role.UserId, REMINDER_MAIL, (int)SignsSubType.SUB_TYPE_SYSTEM_MAIL);
             }
         }
