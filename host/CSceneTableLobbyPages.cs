@@ -197,7 +197,7 @@ namespace ZaldaDor.Host
             Show(1, null != guide && guide.m_BG.activeSelf ? "guide: " + guide.m_Text.text + " (BG OnClick)" : "guide: none");
             Show(2, "reminders" + (signs.Length > 0 ? signs : " none"));
             Show(3, "menu" + (menu.Length > 0 ? menu : " none"));
-            Show(4, null != audio && null != audio.clip ? "music " + Song() + (audio.isPlaying ? " playing" : " paused") : "music none");
+            Show(4, null != audio && null != audio.clip && null != GetComponent<ScenePersonalBtnCallBack>() ? "music " + Song() + (audio.isPlaying ? " playing" : " paused") : "music none");
         }
 
         // 大厅正放的歌 (ScenePersonalBtnCallBack 的 m_PlayIndex): 编号与歌名

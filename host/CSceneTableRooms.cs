@@ -27,6 +27,7 @@ namespace ZaldaDor.Host
             ctrl.m_ShowCamera = NewWidget<UnityEngine.Camera>("ShowCamera", root);
             ctrl.m_ShowCamera.gameObject.SetActive(false);
             ctrl.m_ShowPos = NewObj("ShowPos", root).transform;
+            GameObject.Find("UI Root (2D)/Camera").AddComponent<CLobbyScreen>();   // 房间里的页面与菜单的行也打印出来
             return root;
         }
 
