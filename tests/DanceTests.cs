@@ -185,6 +185,40 @@ namespace ZaldaDor.Tests
         }
 
         [Fact]
+        public void AloneInAClassicalRoomTheFirstSetTypedAndJudgedAtItsPrintedTimeIsPerfect()
+        {
+            if (InFreshClient()) return;
+            NewRoleInLobby(NewName("Cl"));
+            Type("Camera OnClkToCreateRoom");
+            RunUntil(() => null != GameObject.Find("BtnCreateRoom"), "the dance hall");
+            Type("BtnCreateRoom OnClick", "InputNewRoomName OnInput Classic", "BtnCreateOK OnClick");
+            RunUntil(() => "waitingRoom" == Application.loadedLevelName, "the waiting room", 30);
+            m_Host.RunFrames(30);
+            Type("BtnChooseMusic OnClick");
+            m_Host.RunFrames(30);
+            Type("item0/Song1 OnClick", "BtnSongOK OnClick", "BtnChooseMode OnClick", "jingdianBtn OnClick", "btnModeClassicalNormal OnClick", "WndChooseMode/btnOK OnClick");
+            RunUntil(() => 1 == IHelp.GetSceneManager().GetSceneNetProperty().GetInt("KeyMode", 0), "the classical mode");
+            Type("BtnStart OnClick");
+            RunUntil(() => "stage" == Application.loadedLevelName, "the stage", 60);
+
+            // 第一组 (9 秒判定) 在开始时 (5 秒) 就显示, 离判定还有 4 秒: 按方向键, 到时按判定键
+            string line = null;
+            RunUntil(() => null != (line = Array.Find(CTestEnv.s_Log.ToArray(), l => l.StartsWith("screen: classical keys"))), "a classical set", 40);
+            Match set = Regex.Match(line, @"screen: classical keys (.+), then triggerJudgement in ([\d.]+) s");
+            Assert.Equal("triggerKeyUp triggerKeyLeft triggerKeyDown", set.Groups[1].Value);
+            float wait = float.Parse(set.Groups[2].Value, CultureInfo.InvariantCulture);
+            Assert.InRange(wait, 3.9f, 4.0f);
+            foreach (string key in set.Groups[1].Value.Split(' '))
+            {
+                Assert.True(m_Host.Deliver(key + " OnClick"));
+            }
+            m_Host.RunFrames((int)Math.Round(wait / CHost.FRAME_TIME) - 1);
+            Assert.True(m_Host.Deliver("triggerJudgement OnClick"));
+            RunUntil(() => CTestEnv.LogContains("screen: judged "), "the judgement");
+            Assert.True(CTestEnv.LogContains("screen: judged PERFECT, combo 1"));
+        }
+
+        [Fact]
         public void TwoPlayersDanceASongFromTheWaitingRoomAndTheBetterScoreGetsTheWinnersRevenueBackInTheLobby()
         {
             if (InFreshClient()) return;
