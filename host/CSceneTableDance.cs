@@ -242,7 +242,7 @@ namespace ZaldaDor.Host
             atlas.spriteMaterial = new Material((Shader)null) { mainTexture = new Texture2D(1024, 1024, TextureFormat.ARGB32, false) };
             string[] keys = { "key_G", "key_G2", "key_H", "key_H2", "key_P", "key_P2", "BallBG", "BallBG_H", "BallEnd", "BallEnd_H", "border_G", "border_G_H", "hold_bg" };
             string[] marks = { "help_G0", "help_P0", "help_B0", "help_H0", "perfect", "PERFECT2", "cool", "nice", "miss", "miss_1", "crit1", "crit2", "crit3",
-                "point", "arrow", "ball_Active", "ball_Active_H", "Ball-FX3", "partHoldStar", "hold_2", "countdownBG", "1", "h_perfect_1", "h_cool_1", "h_nice_1", "h_miss_1", "perfect_1", "cool_1", "nice_1", "pat1", "pat4" };
+                "point", "arrow", "ball_Active", "ball_Active_H", "Ball-FX3", "partHoldStar", "hold_2", "countdownBG", "countdown1", "countdown2", "countdown3", "1", "2", "3", "4", "5", "6", "7", "8", "9", "h_perfect_1", "h_cool_1", "h_nice_1", "h_miss_1", "perfect_1", "cool_1", "nice_1", "pat1", "pat4" };
             foreach (string name in keys)
             {
                 atlas.spriteList.Add(new UIAtlas.Sprite { name = name, outer = new Rect(0f, 0f, 100f, 100f), inner = new Rect(0f, 0f, 100f, 100f) });
