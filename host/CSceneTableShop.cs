@@ -14,6 +14,10 @@ namespace ZaldaDor.Host
         {
             s_Prefabs["Prefab/Wnd_Shop"] = BuildShop;
             s_Prefabs["Prefab/Wnd_MyPackage"] = BuildMyPackage;
+            s_Prefabs["Prefab/Wnd_SimpleShop"] = BuildSimpleShop;
+            s_Prefabs["Prefab/Wnd_SimplePackage"] = BuildSimplePackage;
+            AddToScene("waitingRoom", () => GameObject.Find("UI Root (2D)/Camera").AddComponent<CRoomScreen>());
+            AddToScene("marriage", () => GameObject.Find("UI Root (2D)/Camera").AddComponent<CRoomScreen>());
             s_Prefabs["Prefab/Wnd_Gift"] = BuildGift;
             s_Prefabs["Prefab/Wnd_RenewBox"] = BuildRenewBox;
             s_Prefabs["Prefab/Wnd_SendEquip"] = BuildSendEquip;
@@ -373,6 +377,24 @@ namespace ZaldaDor.Host
             return root;
         }
 
+        // 房间里的商城 (页 31): 商城本身加上 SimpleShop, 它的 OnOpenPackage 换到房间里的背包 (BtnToPackage)
+        private static GameObject BuildSimpleShop()
+        {
+            GameObject root = BuildShop();
+            root.AddComponent<SimpleShop>();
+            NewButton("BtnToPackage", root, root, "OnOpenPackage");
+            return root;
+        }
+
+        // 房间里的背包 (页 30): 背包本身加上 SimplePackage, BtnToShop 换到房间里的商城 (OnOpenShop)
+        private static GameObject BuildSimplePackage()
+        {
+            GameObject root = BuildMyPackage();
+            root.AddComponent<SimplePackage>();
+            root.transform.Find("BtnToShop").GetComponent<UIButtonMessage>().functionName = "OnOpenShop";
+            return root;
+        }
+
         // 续费框 (CRenewMsgBoxControl): 续费 (BtnRenewOK) 或关闭 (BtnRenewCancel)
         private static GameObject BuildRenewBox()
         {
@@ -551,6 +573,36 @@ namespace ZaldaDor.Host
             middle = wnd.transform.Find("MiddleStatic").GetComponent<UILabel>();
             user = wnd.transform.Find("UserName").GetComponent<UILabel>();
             end = wnd.transform.Find("EndStatic").GetComponent<UILabel>();
+        }
+    }
+
+    // 没有画面: 房间里显示着的窗口 (商城页 31、背包页 30 的开与关) 与背包里列出的物品一有变化就打印出来
+    public class CRoomScreen : MonoBehaviour
+    {
+        private string m_Shown;
+
+        void Update()
+        {
+            string text = "pages";
+            for (int i = 0; i < transform.childCount; ++i)
+            {
+                GameObject wnd = transform.GetChild(i).gameObject;
+                text += (wnd.activeSelf && wnd.name.StartsWith("Wnd_")) ? " " + wnd.name : string.Empty;
+            }
+            Transform pkg = transform.Find("Wnd_SimplePackage");
+            if (null != pkg && pkg.gameObject.activeSelf)
+            {
+                text += ", package:";
+                foreach (ScenePersonalPkgItem item in pkg.GetComponentsInChildren<ScenePersonalPkgItem>())
+                {
+                    text += item.m_UIRoot.activeSelf ? " " + item.m_LabelName.text + ";" : string.Empty;
+                }
+            }
+            if (m_Shown != text)
+            {
+                m_Shown = text;
+                Debug.Log("screen: " + text);
+            }
         }
     }
 }
