@@ -66,6 +66,29 @@ namespace ZaldaDor.Tests
         }
 
         [Fact]
+        public void RoleInAWaitingRoomBuysInTheRoomShopSeesItInTheRoomPackageAndClosesThemBackToTheRoom()
+        {
+            if (InFreshClient()) return;
+            NewRoleInLobby(NewName("Ann"));
+            Type("Camera OnClkToCreateRoom");
+            RunUntil(() => null != GameObject.Find("BtnCreateRoom"), "the dance hall");
+            Type("BtnCreateRoom OnClick", "InputNewRoomName OnInput Ann room", "BtnCreateOK OnClick");
+            RunUntil(() => "waitingRoom" == Application.loadedLevelName, "the waiting room", 30);
+            m_Host.RunFrames(30);
+            Type("BtnShop OnClick");
+            RunUntil(() => 1 == Prop("BusyState") && null != GameObject.Find("Wnd_SimpleShop"), "the room's shop");
+            PickGoods(0, 0);    // Long curls, 300 gold
+            Type("BtnBalanceOK OnClick");
+            RunUntil(() => 700 == Prop("GCash"), "the payment");
+            Type("BtnToPackage OnClick");
+            RunUntil(() => null != FindPkgItem("Long curls"), "the curls in the room's package");
+            Assert.Null(GameObject.Find("Wnd_SimpleShop"));
+            Type("BtnCloseBagOrShop OnClick");
+            RunUntil(() => 0 == Prop("BusyState") && null == GameObject.Find("Wnd_SimplePackage"), "back to the room");
+            Assert.NotNull(GameObject.Find("MainWaitingRoom"));
+        }
+
+        [Fact]
         public void CartBuysItsGoodsForItsTotalAndTooLittleMoneyBuysNothing()
         {
             if (InFreshClient()) return;
