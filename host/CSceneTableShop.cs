@@ -576,23 +576,18 @@ namespace ZaldaDor.Host
         }
     }
 
-    // 没有画面: 房间里显示着的窗口 (商城页 31、背包页 30 的开与关) 与背包里列出的物品一有变化就打印出来
+    // 没有画面: 房间里的背包 (页 30) 列出的物品一有变化就打印出来 (页面本身由 CLobbyScreen 打印)
     public class CRoomScreen : MonoBehaviour
     {
         private string m_Shown;
 
         void Update()
         {
-            string text = "pages";
-            for (int i = 0; i < transform.childCount; ++i)
-            {
-                GameObject wnd = transform.GetChild(i).gameObject;
-                text += (wnd.activeSelf && wnd.name.StartsWith("Wnd_")) ? " " + wnd.name : string.Empty;
-            }
+            string text = null;
             Transform pkg = transform.Find("Wnd_SimplePackage");
             if (null != pkg && pkg.gameObject.activeSelf)
             {
-                text += ", package:";
+                text = "package:";
                 foreach (ScenePersonalPkgItem item in pkg.GetComponentsInChildren<ScenePersonalPkgItem>())
                 {
                     text += item.m_UIRoot.activeSelf ? " " + item.m_LabelName.text + ";" : string.Empty;
@@ -601,7 +596,10 @@ namespace ZaldaDor.Host
             if (m_Shown != text)
             {
                 m_Shown = text;
-                Debug.Log("screen: " + text);
+                if (null != text)
+                {
+                    Debug.Log("screen: " + text);
+                }
             }
         }
     }
