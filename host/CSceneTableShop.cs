@@ -1,5 +1,6 @@
 // The shop, package and gift windows (jobs 22, 23, 24), read off their scripts: the lobby pages Shop (1),
-// MyPackage (2) and Gift (24) that CDelayBindWndCtrl makes from text/uiPageCfg, and the windows their code
+// MyPackage (2) and Gift (24) that CDelayBindWndCtrl makes from text/uiPageCfg (and the rooms' SimplePackage (30)
+// and SimpleShop (31): the same windows with SimplePackage / SimpleShop on them), and the windows their code
 // loads by path: the renewal box, the send-to-a-friend window, the got-items effect and a gift's effect.
 // A list is a DMListView whose row template is a switched-off child; its rows are "item0", "item1"...
 // under its "Controler", each with three items "Obj0".."Obj2" (typed lines: "item0/Obj0 OnItemClickedProc").
