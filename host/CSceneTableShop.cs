@@ -1,5 +1,6 @@
 // The shop, package and gift windows (jobs 22, 23, 24), read off their scripts: the lobby pages Shop (1),
-// MyPackage (2) and Gift (24) that CDelayBindWndCtrl makes from text/uiPageCfg, and the windows their code
+// MyPackage (2) and Gift (24) that CDelayBindWndCtrl makes from text/uiPageCfg (and the rooms' SimplePackage (30)
+// and SimpleShop (31): the same windows with SimplePackage / SimpleShop on them), and the windows their code
 // loads by path: the renewal box, the send-to-a-friend window, the got-items effect and a gift's effect.
 // A list is a DMListView whose row template is a switched-off child; its rows are "item0", "item1"...
 // under its "Controler", each with three items "Obj0".."Obj2" (typed lines: "item0/Obj0 OnItemClickedProc").
@@ -14,6 +15,10 @@ namespace ZaldaDor.Host
         {
             s_Prefabs["Prefab/Wnd_Shop"] = BuildShop;
             s_Prefabs["Prefab/Wnd_MyPackage"] = BuildMyPackage;
+            s_Prefabs["Prefab/Wnd_SimpleShop"] = BuildSimpleShop;
+            s_Prefabs["Prefab/Wnd_SimplePackage"] = BuildSimplePackage;
+            AddToScene("waitingRoom", () => GameObject.Find("UI Root (2D)/Camera").AddComponent<CRoomScreen>());
+            AddToScene("marriage", () => GameObject.Find("UI Root (2D)/Camera").AddComponent<CRoomScreen>());
             s_Prefabs["Prefab/Wnd_Gift"] = BuildGift;
             s_Prefabs["Prefab/Wnd_RenewBox"] = BuildRenewBox;
             s_Prefabs["Prefab/Wnd_SendEquip"] = BuildSendEquip;
@@ -373,6 +378,24 @@ namespace ZaldaDor.Host
             return root;
         }
 
+        // 房间里的商城 (页 31): 商城本身加上 SimpleShop, 它的 OnOpenPackage 换到房间里的背包 (BtnToPackage)
+        private static GameObject BuildSimpleShop()
+        {
+            GameObject root = BuildShop();
+            root.AddComponent<SimpleShop>();
+            NewButton("BtnToPackage", root, root, "OnOpenPackage");
+            return root;
+        }
+
+        // 房间里的背包 (页 30): 背包本身加上 SimplePackage, BtnToShop 换到房间里的商城 (OnOpenShop)
+        private static GameObject BuildSimplePackage()
+        {
+            GameObject root = BuildMyPackage();
+            root.AddComponent<SimplePackage>();
+            root.transform.Find("BtnToShop").GetComponent<UIButtonMessage>().functionName = "OnOpenShop";
+            return root;
+        }
+
         // 续费框 (CRenewMsgBoxControl): 续费 (BtnRenewOK) 或关闭 (BtnRenewCancel)
         private static GameObject BuildRenewBox()
         {
@@ -551,6 +574,34 @@ namespace ZaldaDor.Host
             middle = wnd.transform.Find("MiddleStatic").GetComponent<UILabel>();
             user = wnd.transform.Find("UserName").GetComponent<UILabel>();
             end = wnd.transform.Find("EndStatic").GetComponent<UILabel>();
+        }
+    }
+
+    // 没有画面: 房间里的背包 (页 30) 列出的物品一有变化就打印出来 (页面本身由 CLobbyScreen 打印)
+    public class CRoomScreen : MonoBehaviour
+    {
+        private string m_Shown;
+
+        void Update()
+        {
+            string text = null;
+            Transform pkg = transform.Find("Wnd_SimplePackage");
+            if (null != pkg && pkg.gameObject.activeSelf)
+            {
+                text = "package:";
+                foreach (ScenePersonalPkgItem item in pkg.GetComponentsInChildren<ScenePersonalPkgItem>())
+                {
+                    text += item.m_UIRoot.activeSelf ? " " + item.m_LabelName.text + ";" : string.Empty;
+                }
+            }
+            if (m_Shown != text)
+            {
+                m_Shown = text;
+                if (null != text)
+                {
+                    Debug.Log("screen: " + text);
+                }
+            }
         }
     }
 }
