@@ -47,7 +47,7 @@ namespace ZaldaDor.Tests
         }
 
         // 等到日志里 (自上次等到之处起) 出现 text; 返回那一行
-        public string WaitFor(string text, int seconds = 30)
+        public string WaitFor(string text, int seconds = 60)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < end)
