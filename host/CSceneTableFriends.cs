@@ -30,6 +30,8 @@ namespace ZaldaDor.Host
             panel.clipRange = new Vector4(0, 0, 400, 400);
             DMListView list = panel.gameObject.AddComponent<DMListView>();
             list.m_child = item.transform;
+            list.m_ActiveReceiver = parent;                 // 触摸选中一项: 页面的 OnShowMenu (玩家菜单, 邮件详情)
+            list.m_ActiveReceiverName = "OnShowMenu";
             item.AddComponent<DMListViewItem>();
             return list;
         }
@@ -117,6 +119,7 @@ namespace ZaldaDor.Host
             wnd.m_GiftImage = NewWidget<UISprite>("GiftImage", wnd.m_WndDetail.gameObject);
             wnd.m_ReceivedSign = NewWidget<UISprite>("ReceivedSign", wnd.m_WndDetail.gameObject);
             wnd.m_WndReceiveTip = NewObj("WndReceiveTip", root).transform;
+            wnd.m_WndDetail.gameObject.AddComponent<CHostWndLog>();      // 详情页的文字打印出来
 
             GameObject item = new GameObject("MailItem");
             uiMsgCell cell = item.AddComponent<uiMsgCell>();

@@ -179,6 +179,7 @@ namespace ZaldaDor.Host
             cell.m_DisActiveRoot = NewObj("DisActiveRoot", row);
             GameObject bottom = NewObj("Bottom", wnd);
             my.m_MemberList = NewGuildListView("MemberRows", bottom, row);
+            my.m_MemberList.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 400f, 400f);     // 触摸选成员: 列表在屏幕上
             my.m_MemberList.m_ActiveReceiver = sub;
             my.m_MemberList.m_ActiveReceiverName = "OnSelectedChangedProc";
 
@@ -280,6 +281,7 @@ namespace ZaldaDor.Host
                 NewButton("BtnMLCard", menu, sub, "OnMLCardProc");
                 NewButton("BtnMLChat", menu, sub, "OnMLChatProc");
                 NewButton("BtnMLPresent", menu, sub, "OnMLPresentProc");
+                menu.AddComponent<CHostWndLog>();
             }
             NewButton("BtnMLConcern", mgr.m_MenuOrignal, sub, "OnMLConcernProc");
             mgr.m_MenuEditOnMember = NewObj("MenuEditMember", sub);
@@ -290,6 +292,7 @@ namespace ZaldaDor.Host
             {
                 NewButton("BtnMLTransfer", menu, sub, "OnMLTransferProc");
                 NewButton("BtnMLExpel", menu, sub, "OnMLExpelProc");
+                menu.AddComponent<CHostWndLog>();
             }
         }
 
@@ -539,6 +542,15 @@ namespace ZaldaDor.Host
                 foreach (UILabel label in page.GetComponentsInChildren<UILabel>())
                 {
                     Show(Path(label.transform), label.text);
+                }
+                // 触摸选中一行 (列表有收选中的): 行的中心, 屏幕左上为原点
+                foreach (DMListViewItem row in page.GetComponentsInChildren<DMListViewItem>())
+                {
+                    Vector3 at = ZaldaDor.Framework.Misc.CMiscHelp.GetLocalPositionReal(row.transform);
+                    if (null != row.transform.parent.parent.GetComponent<DMListView>().m_ActiveReceiver)
+                    {
+                        Show(Path(row.transform), "(Touch " + (0.5f * Screen.width + at.x) + " " + (0.5f * Screen.height - at.y + 0.5f * row.GetLength()) + ")");
+                    }
                 }
                 foreach (uiTopListItem item in page.GetComponentsInChildren<uiTopListItem>())
                 {
