@@ -90,7 +90,10 @@ namespace ZaldaDor.Tests
             RunUntil(() => 0 < CPlayerSearchTable.GetInstance().GetCount(), "the players near");
             Type("InputSearchKey OnInput " + name1, "BtnSearchPlayer OnClick");
             RunUntil(() => 1 == CPlayerSearchTable.GetInstance().GetCount(), "the search");
-            Type("ListSearch/Controler/item0 OnActive", "BtnSearchCard OnClick");
+            // 手指点找到的第一行: 玩家菜单, 看名片
+            Type("Touch 480 170");
+            RunUntil(() => null != GameObject.Find("Wnd_Menu/List0/Controler/item0"), "the player menu");
+            Type("Wnd_Menu/List0/Controler/item0 OnClick");
             RunUntil(() => GameObject.Find("label_Sign")?.GetComponent<UILabel>().text == "Hello there", "her card");
             RunUntil(() => null != GameObject.Find("album/photo0/Texture"), "her photo");
             Assert.Equal(32, GameObject.Find("album/photo0/Texture").GetComponent<UITexture>().mainTexture.width);
