@@ -245,11 +245,15 @@ namespace ZaldaDor.Logic
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.ExpFirstWinFlag );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.ExpDoubleFlag );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.ExpVipFlag );
+                array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.ExpLoverFlag );
+                array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.ExpMemberFlag );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldBase );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldAdd );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldFirstWinFlag );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldDoubleFlag );
                 array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldVipFlag );
+                array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldLoverFlag );
+                array2.Push( IHelp.GetBeatKeyManager().RevenueDetail.GoldMemberFlag );
 
                 SimulateSend2MySelf_Custom( array2 );
             }
