@@ -78,8 +78,9 @@ namespace ZaldaDor.Tests
             Type("BtnLoginManager OnClick", "InputAccount OnInput " + account, "InputSecret OnInput pw", "BtnLoginAcc OnClick");
             RunUntil(() => "Personal" == Application.loadedLevelName, "the lobby");
             m_Host.RunFrames(30);
+            int mark = CTestEnv.s_Log.Count;
             Type("Camera OnClkBeginGame", "BtnStartPVE OnClick");
-            RunUntil(() => CTestEnv.LogContains("screen: chapter1: "), "the PVE page");
+            RunUntil(() => Array.Exists(CTestEnv.s_Log.ToArray()[mark..], l => l.StartsWith("screen: chapter1: ")), "the PVE page");
         }
 
         [Fact]
@@ -160,6 +161,7 @@ namespace ZaldaDor.Tests
 
             // VIP 1, 一张扫荡卡, 1-1 三星, 1-2 两星: 两星的关不扫荡, 五次要五张卡 (客户端与服务器都查)
             LoginToThePvePage("pvesweep");
+            Assert.Equal("screen: chapter1: 1 open ***, 2 open **-, 3 open --- (NPC)", LastLine("screen: chapter1: "));
             Type("chapter1/2 OnClick", "BtnSweep OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: hint Only a stage passed with three stars can be swept."), "the stars refused");
             Type("BtnPveReturn OnClick", "chapter1/1 OnClick", "BtnSweep OnClick", "BtnSweepFive OnClick");
