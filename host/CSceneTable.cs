@@ -108,6 +108,18 @@ namespace ZaldaDor.Host
             return NewObj(name, parent).AddComponent<T>();
         }
 
+        // 列表: DMListView (裁剪范围大到全部可见), 行模板是它关着的子物体
+        private static DMListView NewRowList(string name, GameObject parent, GameObject row)
+        {
+            DMListView list = NewWidget<DMListView>(name, parent);
+            list.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 100000f, 100000f);
+            row.AddComponent<DMListViewItem>();
+            row.transform.parent = list.transform;
+            row.SetActive(false);
+            list.m_child = row.transform;
+            return list;
+        }
+
         // 按钮: 点击 (OnClick) 时把 functionName 送给 target
         private static GameObject NewButton(string name, GameObject parent, GameObject target, string functionName)
         {

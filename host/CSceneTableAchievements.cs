@@ -20,18 +20,6 @@ namespace ZaldaDor.Host
             s_Prefabs["ui/Workshop/Wnd_WorkShop"] = BuildWorkShop;
         }
 
-        // 列表: DMListView (裁剪范围大到全部可见), 行模板是它关着的子物体
-        private static DMListView NewRowList(string name, GameObject parent, GameObject row)
-        {
-            DMListView list = NewWidget<DMListView>(name, parent);
-            list.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 100000f, 100000f);
-            row.AddComponent<DMListViewItem>();
-            row.transform.parent = list.transform;
-            row.SetActive(false);
-            list.m_child = row.transform;
-            return list;
-        }
-
         // 打印这些标签的新文字
         private static void LogLabels(GameObject obj, params UILabel[] labels)
         {

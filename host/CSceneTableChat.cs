@@ -50,18 +50,6 @@ namespace ZaldaDor.Host
             return sprites;
         }
 
-        // 列表: DMListView (裁剪范围大到全部可见), 行模板是它关着的子物体
-        private static DMListView NewChatList(string name, GameObject parent, GameObject row)
-        {
-            DMListView list = NewWidget<DMListView>(name, parent);
-            list.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 100000f, 100000f);
-            row.AddComponent<DMListViewItem>();
-            row.transform.parent = list.transform;
-            row.SetActive(false);
-            list.m_child = row.transform;
-            return list;
-        }
-
         // 聊天页: 频道 (btn_ChooseChannel 打开频道表, btn_Selection1..4 选频道), 输入 (Input_Chat, 私聊 Input_Private),
         // 发送 btn_Send, 图片 btn_Picture, 表情 btn_Emoticon 与表情按钮 (以表情名为名), 语音 btn_Voice 与按住说话 btn_Talk,
         // 世界频道号 btn_WorldChannel / Input_Channel / btn_SubmitChannel, 联系人标签与列表 ContactList, 聊天内容 ChatContent
@@ -178,14 +166,14 @@ namespace ZaldaDor.Host
             cellContact.m_uiState = NewChatSprites("State", row, 3);
             cellContact.m_uiOnlineState = NewChatSprites("Online", row, 2);
             cellContact.m_uiUnreadTag = NewObj("Unread", row);
-            chat.m_ContactList = NewChatList("ContactList", contact, row);
+            chat.m_ContactList = NewRowList("ContactList", contact, row);
 
             // 聊天内容: 每行一个 uiChatCellMgr, 它按说话的人装上 Wnd_ChatMe 或 Wnd_ChatOther
             GameObject area = NewObj("ChatArea", wnd);
             chat.m_SubWndChatArea = area.transform;
             GameObject bubbleRow = new GameObject("ChatRow");
             bubbleRow.AddComponent<uiChatCellMgr>();
-            chat.m_ChatContent = NewChatList("ChatContent", area, bubbleRow);
+            chat.m_ChatContent = NewRowList("ChatContent", area, bubbleRow);
             return wnd;
         }
 

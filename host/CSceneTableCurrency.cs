@@ -131,7 +131,7 @@ namespace ZaldaDor.Host
             uiRechargeRow rechargeRow = row.AddComponent<uiRechargeRow>();
             rechargeRow.m_Cell0 = BuildRechargeCell("Cell0", row);
             rechargeRow.m_Cell1 = BuildRechargeCell("Cell1", row);
-            wnd.m_RechargeUnitList = NewList("List", root, row);
+            wnd.m_RechargeUnitList = NewRowList("List", root, row);
             root.AddComponent<CHostWndLog>();
             return root;
         }
@@ -189,7 +189,7 @@ namespace ZaldaDor.Host
 
             GameObject row = NewObj("Row", null);
             row.AddComponent<uiPrivilegeCell>().m_PrivilegeDesc = NewWidget<UILabel>("Label", row);
-            wnd.m_PrivilegeList = NewList("PrivilegeList", root, row);
+            wnd.m_PrivilegeList = NewRowList("PrivilegeList", root, row);
 
             GameObject detail = NewObj("GiftDetail", root);
             wnd.m_WndGiftDetail = detail.transform;

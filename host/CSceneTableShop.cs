@@ -53,18 +53,6 @@ namespace ZaldaDor.Host
             return bg;
         }
 
-        // 列表: DMListView (裁剪范围大到全部可见), 行模板是它关着的子物体
-        private static DMListView NewList(string name, GameObject parent, GameObject row)
-        {
-            DMListView list = NewWidget<DMListView>(name, parent);
-            list.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 100000f, 100000f);
-            row.AddComponent<DMListViewItem>();
-            row.transform.parent = list.transform;
-            row.SetActive(false);
-            list.m_child = row.transform;
-            return list;
-        }
-
         private static GameObject[] NewObjs(GameObject parent, params string[] names)
         {
             return Array.ConvertAll(names, n => NewObj(n, parent));
@@ -87,7 +75,7 @@ namespace ZaldaDor.Host
             uiButtonItem btn = row.AddComponent<uiButtonItem>();
             btn.m_Active = NewWidget<UISprite>("Active", row);
             btn.m_Disactive = NewWidget<UISprite>("Disactive", row);
-            DMListView view = NewList("BtnList", parent, row);
+            DMListView view = NewRowList("BtnList", parent, row);
             uiBtnList list = view.gameObject.AddComponent<uiBtnList>();
             list.m_ListView = view;
             return list;
@@ -150,7 +138,7 @@ namespace ZaldaDor.Host
             GameObject goods = NewObj("ShopGoods", root);
             ScenePersonalShopList shopList = goods.AddComponent<ScenePersonalShopList>();
             shopList.m_kong = NewObj("Empty", goods);
-            shopList.m_ListView = NewList("ShopList", goods, NewRowOfThree<ScenePersonalShopItemGroup, ScenePersonalShopItem>("ShopRow", NewShopItem,
+            shopList.m_ListView = NewRowList("ShopList", goods, NewRowOfThree<ScenePersonalShopItemGroup, ScenePersonalShopItem>("ShopRow", NewShopItem,
                 (g, i) => { g.m_Obj0 = i[0]; g.m_Obj1 = i[1]; g.m_Obj2 = i[2]; }));
             shop.m_ShopList = shopList;
             NewButton("BtnCart", goods, root, "OnShowShopCartWnd");
@@ -159,7 +147,7 @@ namespace ZaldaDor.Host
             GameObject cart = NewObj("ShopCart", root);
             ScenePersonalWndShopCart cartWnd = cart.AddComponent<ScenePersonalWndShopCart>();
             cartWnd.m_LabelTotalPrice = NewWidget<UILabel>("TotalPrice", cart);
-            cartWnd.m_ListView = NewList("CartList", cart, NewRowOfThree<ScenePersonalShopCartItemGroup, ScenePersonalShopCartItem>("CartRow", NewCartItem,
+            cartWnd.m_ListView = NewRowList("CartList", cart, NewRowOfThree<ScenePersonalShopCartItemGroup, ScenePersonalShopCartItem>("CartRow", NewCartItem,
                 (g, i) => { g.m_Obj0 = i[0]; g.m_Obj1 = i[1]; g.m_Obj2 = i[2]; }));
             NewButton("BtnCartBuy", cart, cart, "OnClkBuy");
             shop.m_ShopCartWnd = cart.transform;
@@ -223,7 +211,7 @@ namespace ZaldaDor.Host
             quickItem.m_TextureICON = NewWidget<UITexture>("Icon", quickRow);
             quickItem.m_CashIcon = NewWidget<UISprite>("CashIcon", quickRow);
             NewButton("BtnQuickBuyDelete", quickRow, quickRow, "OnClkDelete");
-            quickBuy.m_uiListView = NewList("QuickBuyList", quick, quickRow);
+            quickBuy.m_uiListView = NewRowList("QuickBuyList", quick, quickRow);
             quickBuy.m_labelMyGold = NewWidget<UILabel>("MyGold", quick);
             quickBuy.m_labelMyDiamond = NewWidget<UILabel>("MyDiamond", quick);
             quickBuy.m_labelGoldTotalEnough = NewWidget<UILabel>("GoldTotalEnough", quick);
@@ -356,7 +344,7 @@ namespace ZaldaDor.Host
 
             GameObject items = NewObj("PkgItems", root);
             pkg.m_PkgList = items.AddComponent<ScenePersonalPkgList>();
-            pkg.m_PkgList.m_ListView = NewList("PkgList", items, NewRowOfThree<ScenePersonalPkgItemGroup, ScenePersonalPkgItem>("PkgRow", obj =>
+            pkg.m_PkgList.m_ListView = NewRowList("PkgList", items, NewRowOfThree<ScenePersonalPkgItemGroup, ScenePersonalPkgItem>("PkgRow", obj =>
             {
                 ScenePersonalPkgItem item = obj.AddComponent<ScenePersonalPkgItem>();
                 item.m_UIRoot = NewObj("UIRoot", obj);
@@ -428,7 +416,7 @@ namespace ZaldaDor.Host
             cell.m_FashionLevel = NewObj("FashionLevel", row).transform;
             cell.m_StateActive = NewObj("StateActive", row);
             cell.m_StateDisactive = NewObj("StateDisactive", row);
-            send.m_TargetList = NewList("TargetList", root, row);
+            send.m_TargetList = NewRowList("TargetList", root, row);
             send.m_ActiveFriend = NewWidget<UISprite>("ActiveFriend", root);
             send.m_DisactiveFriend = NewWidget<UISprite>("DisactiveFriend", root);
             send.m_ActiveFocused = NewWidget<UISprite>("ActiveFocused", root);
