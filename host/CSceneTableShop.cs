@@ -17,8 +17,6 @@ namespace ZaldaDor.Host
             s_Prefabs["Prefab/Wnd_MyPackage"] = BuildMyPackage;
             s_Prefabs["Prefab/Wnd_SimpleShop"] = BuildSimpleShop;
             s_Prefabs["Prefab/Wnd_SimplePackage"] = BuildSimplePackage;
-            AddToScene("waitingRoom", () => GameObject.Find("UI Root (2D)/Camera").AddComponent<CRoomScreen>());
-            AddToScene("marriage", () => GameObject.Find("UI Root (2D)/Camera").AddComponent<CRoomScreen>());
             s_Prefabs["Prefab/Wnd_Gift"] = BuildGift;
             s_Prefabs["Prefab/Wnd_RenewBox"] = BuildRenewBox;
             s_Prefabs["Prefab/Wnd_SendEquip"] = BuildSendEquip;
@@ -363,6 +361,7 @@ namespace ZaldaDor.Host
                 item.m_QualitySign = NewObjs(item.m_UIRoot, "Quality2", "Quality3", "Quality4", "Quality5");
                 return item;
             }, (g, i) => { g.m_Obj0 = i[0]; g.m_Obj1 = i[1]; g.m_Obj2 = i[2]; }));
+            root.AddComponent<CPackageScreen>();
             return root;
         }
 
@@ -565,31 +564,28 @@ namespace ZaldaDor.Host
         }
     }
 
-    // 没有画面: 房间里的背包 (页 30) 列出的物品一有变化就打印出来 (页面本身由 CLobbyScreen 打印)
-    public class CRoomScreen : MonoBehaviour
+    // 没有画面: 背包页 (大厅的页 2, 房间里的页 30) 列出的物品一有变化就打印出来
+    public class CPackageScreen : MonoBehaviour
     {
         private string m_Shown;
 
         void Update()
         {
-            string text = null;
-            Transform pkg = transform.Find("Wnd_SimplePackage");
-            if (null != pkg && pkg.gameObject.activeSelf)
+            string text = "package:";
+            foreach (ScenePersonalPkgItem item in GetComponentsInChildren<ScenePersonalPkgItem>())
             {
-                text = "package:";
-                foreach (ScenePersonalPkgItem item in pkg.GetComponentsInChildren<ScenePersonalPkgItem>())
-                {
-                    text += item.m_UIRoot.activeSelf ? " " + item.m_LabelName.text + ";" : string.Empty;
-                }
+                text += item.m_UIRoot.activeSelf ? " " + item.m_LabelName.text + ";" : string.Empty;
             }
             if (m_Shown != text)
             {
                 m_Shown = text;
-                if (null != text)
-                {
-                    Debug.Log("screen: " + text);
-                }
+                Debug.Log("screen: " + text);
             }
+        }
+
+        void OnDisable()
+        {
+            m_Shown = null;     // 再打开时再打印
         }
     }
 }
