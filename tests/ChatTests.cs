@@ -11,7 +11,8 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 聊天的服务器替身: 它的状态里已有三个角色 (alice 与 carol 各有 100 钻石, 即一条小喇叭的钱, carol 还有一个小喇叭, 编号不与别的测试的物品相同; bob 什么也没有)
+    // 聊天的服务器替身: 它的状态里已有三个角色 (alice 与 carol 各有 100 钻石, 即一条小喇叭的钱, carol 还有一个小喇叭, 编号不与别的测试的物品相同;
+    // alice 还有 200 金币, 即两句世界频道的话; bob 什么也没有)
     public class CChatServerProcess : CServerProcess
     {
         public CChatServerProcess() : base(new[] { "--data", Seed() })
@@ -29,7 +30,7 @@ namespace ZaldaDor.Tests
                 string sep = 0 < i ? "," : string.Empty;
                 accounts += sep + "{\"Name\":\"chat" + names[i] + "\",\"Secret\":\"pw\",\"UserId\":" + (10001 + i) + ",\"Activated\":true}";
                 roles += sep + "{\"UserId\":" + (10001 + i) + ",\"Props\":{\"Name\":\"" + char.ToUpper(names[i][0]) + names[i].Substring(1)
-                    + "\",\"Sex\":\"" + (i % 2) + "\",\"Model\":\"" + (i % 2) + "\",\"Level\":\"1\",\"Tili\":\"100\",\"MaxTili\":\"100\",\"Vip\":\"0\",\"GCash\":\"0\",\"DCash\":\""
+                    + "\",\"Sex\":\"" + (i % 2) + "\",\"Model\":\"" + (i % 2) + "\",\"Level\":\"1\",\"Tili\":\"100\",\"MaxTili\":\"100\",\"Vip\":\"0\",\"GCash\":\"" + (0 == i ? 200 : 0) + "\",\"DCash\":\""
                     + (1 == i ? 0 : 100) + "\",\"Fashion\":\"0\",\"mbship_lv\":\"0\",\"Title\":\"0\",\"HeadPhoto\":\"0\",\"IsRecharge\":\"0\"}"
                     + (2 == i ? ",\"Items\":[{\"ConfigId\":20001,\"ItemId\":90001,\"Count\":1}],\"NextItemId\":90002}" : "}");
             }
@@ -160,8 +161,16 @@ namespace ZaldaDor.Tests
                 ChooseChannel(enumChatChannel.enumChatChannel_World);
                 Type("btn_WorldChannel OnClick", "Input_Channel OnInput 7", "btn_SubmitChannel OnClick");
                 RunUntil(() => "7" == CChatManager.GetInstance().GetWorldChannel() && 1 == CChatManager.GetInstance().GetCurChannelNum(), "channel 7 alone");
+                // 世界频道的话经 Yunva 的频道只到同一频道的人: 7 上的这句她自己看到, 1 上的 bob 收不到
+                bob.Type("Camera OnClkToChatPage");
+                Type("Input_Chat OnInput on seven", "btn_Send OnClick", "BtnMsgOK OnClick");
+                RunUntil(() => CTestEnv.LogContains("screen: chat Alice: on seven"), "her line on 7");
                 Type("Input_Channel OnInput 1", "btn_SubmitChannel OnClick");
                 RunUntil(() => "1" == CChatManager.GetInstance().GetWorldChannel() && 2 == CChatManager.GetInstance().GetCurChannelNum(), "channel 1 with bob");
+                Type("Input_Chat OnInput on one", "btn_Send OnClick", "BtnMsgOK OnClick");
+                RunUntil(() => CTestEnv.LogContains("screen: chat Alice: on one"), "her line on 1");
+                bob.WaitFor("screen: chat Alice: on one");
+                Assert.False(bob.LogContains("on seven"));
                 Type("btn_Close OnClick");
             }
         }

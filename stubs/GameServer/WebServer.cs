@@ -2,7 +2,8 @@
 // lobby read (URL proxy, app version, announcement, server list and state, activity pictures), the
 // resource server (the files under files/res at version 1, or at the version --res-version PATH=VER gives;
 // {ver}/version.db lists the files at version ver, up to the newest; a file is at {ver}/PATH)
-// and the photos (GET {name}.jpg, POST multipart field "file"; kept in memory and in --data DIR/photos).
+// and the photos (GET {name}.jpg, POST multipart field "file"; kept in memory and in --data DIR/photos);
+// under /yunva/ the channels of the Yunva chat (CYunvaChannels), which log for themselves.
 namespace ZaldaDor.GameServer
 {
     using System;
@@ -178,11 +179,18 @@ namespace ZaldaDor.GameServer
                     s_Photos.TryGetValue(name.Replace("_s.jpg", ".jpg"), out body);
                 }
             }
+            else if (path.StartsWith("/yunva/"))
+            {
+                text = CYunvaChannels.Serve(path.Substring("/yunva/".Length), c.Request.QueryString);
+            }
             if (null != text)
             {
                 body = Encoding.UTF8.GetBytes(text);
             }
-            Console.WriteLine("[web] " + c.Request.HttpMethod + " " + path + (null == body ? " 404" : string.Empty));
+            if (!path.StartsWith("/yunva/"))
+            {
+                Console.WriteLine("[web] " + c.Request.HttpMethod + " " + path + (null == body ? " 404" : string.Empty));
+            }
             c.Response.StatusCode = null == body ? 404 : 200;
             if (null != body)
             {

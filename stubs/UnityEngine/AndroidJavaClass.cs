@@ -1,11 +1,12 @@
 // Stand-in for UnityEngine's AndroidJavaClass: there is no Android device here. Only the system-tool plugin
 // (com.plugin.systemtool.SystemTool) answers, with this machine's facts, since the login sends them, and the
 // snapshot plugin clips a picture already on disk (the picture itself is handed back as the device does, by
-// the typed line "uiCamera SnapDone PATH": there is no camera or album here). Every other plugin (PriroNor SDK
-// and billing, Yunva, ShareSDK, auto-update) has nothing on the other side: a call does nothing and returns the
-// type's default, an empty string for a Java string. A call that waits for an answer is logged ("device: ...")
-// and answered as nobody there would: the camera and the album cancel (SnapCancel), the update check fails
-// (UpdateError); the SDK signs nobody in and shares nothing.
+// the typed line "uiCamera SnapDone PATH": there is no camera or album here), and Yunva's chat is its
+// replacement in stubs/Yunva. Every other plugin (PriroNor SDK and billing, ShareSDK, auto-update) has nothing
+// on the other side: a call does nothing and returns the type's default, an empty string for a Java string.
+// A call that waits for an answer is logged ("device: ...") and answered as nobody there would: the camera
+// and the album cancel (SnapCancel), the update check fails (UpdateError); the SDK signs nobody in and shares
+// nothing.
 using System;
 using System.Collections.Generic;
 
@@ -17,7 +18,7 @@ namespace UnityEngine
         {
             { "com.plugin.systemtool.SystemTool", SystemTool },
             { "com.plugin.snapshot.Snapshot", Snapshot },
-            { "com.yunva.sdk.core.YvChatManager", Yunva },
+            { "com.yunva.sdk.core.YvChatManager", com.yunva.sdk.core.YvChatManager.Call },
             { "com.plugin.belterio.BelterioSDK", PriroNor },
             { "cn.sharesdk.onekeyshare.ShareMgr", (m, a) => Nobody("ShareSDK", m, a, "nobody to share with") },
             { "com.plugin.autoupdate.AutoUpdate", AutoUpdate },
@@ -82,14 +83,6 @@ namespace UnityEngine
             if ((string)args[0] != (string)args[1]) System.IO.File.Copy((string)args[0], (string)args[1], true);
             System.IO.File.Copy((string)args[0], (string)args[2], true);
             return true;
-        }
-
-        // The Yunva voice service (voice lines, recording, playing, the world channel's text): nobody is on the other
-        // side; each call is logged and does nothing (no record, no upload, SendMessage gives false)
-        static object Yunva(string methodName, object[] args)
-        {
-            Debug.Log("device: Yunva " + methodName + "(" + string.Join(", ", args) + "): no voice service here");
-            return null;
         }
 
         static object SystemTool(string methodName, object[] args)

@@ -1,10 +1,11 @@
 // Stand-in for the Unity player itself (not a Unity API): the host drives it. It keeps every live
-// GameObject and script, and Frame runs one frame in Unity's order: Start for new scripts, Update,
-// Invoke timers, coroutines, LateUpdate, the objects destroyed during the frame, then a pending
-// Application.LoadLevel. An exception from a script is logged through Debug.LogException and the loop
+// GameObject and script, and Frame runs one frame in Unity's order: the device plugins' calls, Start
+// for new scripts, Update, Invoke timers, coroutines, LateUpdate, the objects destroyed during the frame,
+// then a pending Application.LoadLevel. An exception from a script is logged through Debug.LogException and the loop
 // goes on, as in Unity.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -43,6 +44,14 @@ namespace UnityEngine
         internal static string s_pendingLevel;
         internal static AsyncOperation s_pendingOp;
         internal static int s_frame;
+        static readonly ConcurrentQueue<Action> s_pluginCalls = new ConcurrentQueue<Action>();
+
+        // A device plugin's call back into the game from one of its own threads (what its UnitySendMessage does):
+        // run at the start of the next frame, as the Unity player runs it on its main thread.
+        public static void Post(Action call)
+        {
+            s_pluginCalls.Enqueue(call);
+        }
 
         internal sealed class Invocation
         {
@@ -56,6 +65,7 @@ namespace UnityEngine
         {
             s_frame++;
             Time.Advance(deltaTime);
+            for (Action call; s_pluginCalls.TryDequeue(out call); ) call();
             foreach (MonoBehaviour mb in s_scripts.ToArray())
                 if (!mb.m_started && mb.m_awake && Live(mb))
                 {
