@@ -109,6 +109,14 @@ namespace ZaldaDor.Host
                 Debug.LogWarning("host: no GameObject '" + parts[0] + "' or no method in: " + line);
                 return false;
             }
+            UIButton button = target.GetComponent<UIButton>();
+            Collider collider = target.GetComponent<Collider>();
+            if ((null != button && !button.isEnabled) || (null != collider && !collider.enabled))
+            {
+                // NGUI 不把点击给关掉的按钮 (碰撞体关掉了)
+                Debug.Log("host: " + parts[0] + " is disabled: NGUI gives it no touch");
+                return false;
+            }
             Debug.Log("host: " + line);
             UIInput input = target.GetComponent<UIInput>();
             if ("OnInput" == parts[1] && null != input)

@@ -2,7 +2,7 @@
 // server's activities and their sub-pages on one content object: gift code, level awards, fast level-up, "more to
 // come"), the gift list (37), the sign-in (15), the online award (33) and the tasks (9, ScenePersonalWndTask with
 // uiMainTask) that CDelayBindWndCtrl makes from text/uiPageCfg. Lists are DMListViews ("ActivityList/Controler/item1
-// OnActive" selects a row); CHostLabelLog prints the labels that change.
+// OnActive" selects a row); CHostLabelLog prints the labels that change, CHostSignInLog the sign-in's days.
 using UnityEngine;
 
 namespace ZaldaDor.Host
@@ -158,6 +158,8 @@ namespace ZaldaDor.Host
             detail.gameObject.SetActive(false);
             wnd.m_itemDetail = detail;
             wnd.m_Description.SetActive(false);
+            LogLabels(root, wnd.m_AwardDescTitle, wnd.m_AwardDescription);
+            root.AddComponent<CHostSignInLog>();
             return root;
         }
 
@@ -269,6 +271,27 @@ namespace ZaldaDor.Host
             }
             LogLabels(wnd.m_uiDailyRoot, wnd.m_uiActiveValue, boxes[0], boxes[1], boxes[2]);
             return root;
+        }
+    }
+
+    // 签到页: 签到的天数 (两个数字图), 每天的奖励数与它的印 (已签 Complete, 今天盖上的 Seal), 变了就打印
+    public class CHostSignInLog : MonoBehaviour
+    {
+        private string m_Shown;
+
+        void Update()
+        {
+            ScenePersonalWndSignIn wnd = GetComponent<ScenePersonalWndSignIn>();
+            string text = "sign-in day " + wnd.m_uiSignInDay[1].spriteName + wnd.m_uiSignInDay[0].spriteName;
+            foreach (uiSignInItem day in GetComponentsInChildren<uiSignInItem>())
+            {
+                text += " | " + day.m_count.text + (day.m_uiComplete.activeSelf ? " signed" : string.Empty) + (day.m_uiSeal.activeSelf ? " stamped" : string.Empty);
+            }
+            if (text != m_Shown)
+            {
+                m_Shown = text;
+                Debug.Log("screen: " + text);
+            }
         }
     }
 }

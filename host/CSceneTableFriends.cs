@@ -5,6 +5,7 @@
 // view (uiPhotoView). A list item is a prefab the list clones ("ListSearch/Controler/item0"); the typed line
 // "ITEM OnActive" chooses it, as a touch on the list does, and shows its buttons. The lobby's "UI Root/Camera",
 // which the friend item and the card look up, is the lobby's button handlers under that name.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ZaldaDor.Host
@@ -75,6 +76,7 @@ namespace ZaldaDor.Host
             f.m_OnLine = NewObj("OnLine", friend);
             f.m_OffLine = NewObj("OffLine", friend);
             wnd.m_ListFriends = NewItemList("ListFriends", root, friend);
+            wnd.m_ListFriends.m_bEnableActiveMulti = true;       // 同一项再触摸, 再打开它的菜单
 
             // 搜索项: 选中后显示关注 (BtnFollow) 与看名片 (BtnSearchCard)
             GameObject found = new GameObject("SearchItem");
@@ -93,6 +95,7 @@ namespace ZaldaDor.Host
             s.m_OnLine = NewObj("OnLine", found);
             s.m_OffLine = NewObj("OffLine", found);
             wnd.m_ListSearch = NewItemList("ListSearch", root, found);
+            wnd.m_ListSearch.m_bEnableActiveMulti = true;       // 同一项再触摸, 再打开它的菜单
             return root;
         }
 
@@ -145,6 +148,7 @@ namespace ZaldaDor.Host
             cell.m_CharmValueOnes = NewWidget<UISprite>("Ones", cell.m_CharmValueRoot.gameObject);
             cell.m_CharmValueTens = NewWidget<UISprite>("Tens", cell.m_CharmValueRoot.gameObject);
             wnd.m_MessageList = NewItemList("ListMail", root, item);
+            wnd.m_MessageList.m_bEnableActiveMulti = true;       // 同一项再触摸, 再打开它的菜单
             return root;
         }
 
@@ -161,19 +165,21 @@ namespace ZaldaDor.Host
             GameObject view = NewObj("SubWnd_ViewCard", main);
             GameObject wnd = NewObj("wnd", NewObj("panel1", view));
             GameObject info = NewObj("info", NewObj("infomation", wnd));
+            List<UILabel> shown = new List<UILabel>();
             foreach (string label in new[] { "label(name)", "label_Charm", "label(Title)", "label_StarSign", "label(hometown)", "label_Sign", "label_fashion", "label_Profile", "label(lv)", "label_Priased", "label(id)", "label(Title)1" })
             {
-                NewWidget<UILabel>(label, info);
+                shown.Add(NewWidget<UILabel>(label, info));
             }
             NewWidget<UISprite>("SpriteVip", info);
             NewObj("GameObject", info);
             NewWidget<UITexture>("photo_avatar", info.transform.parent.gameObject);
             GameObject other = NewObj("subWndOther", wnd);
-            NewWidget<UILabel>("labelDistance", other);
+            shown.Add(NewWidget<UILabel>("labelDistance", other));
             NewButton("Btn_Prise", other, view, "OnClkPrise").AddComponent<UIButton>();
             GameObject exp = NewObj("exp", NewObj("subWndMine", wnd));
             NewWidget<UISprite>("Sprite(Exp2)", exp);
-            NewWidget<UILabel>("label(exp)", exp);
+            shown.Add(NewWidget<UILabel>("label(exp)", exp));
+            LogLabels(view, shown.ToArray());
             GameObject album = NewObj("album", info.transform.parent.gameObject);
             uiPhotoRoot photos = album.AddComponent<uiPhotoRoot>();
             photos.m_PhotoItems = new UITexture[8];

@@ -182,6 +182,7 @@ namespace ZaldaDor.Host
             my.m_MemberList.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 400f, 400f);     // 触摸选成员: 列表在屏幕上
             my.m_MemberList.m_ActiveReceiver = sub;
             my.m_MemberList.m_ActiveReceiverName = "OnSelectedChangedProc";
+            my.m_MemberList.m_bEnableActiveMulti = true;       // 同一成员再触摸, 再打开他的菜单
 
             my.m_WndGuildLog = NewObj("WndGuildLog", wnd);
             GameObject logRow = new GameObject("Row");

@@ -300,11 +300,12 @@ namespace ZaldaDor.Host
         // 房间聊天: 快捷语 (Btn_ChooseMsg, 列表 QuickMsgList/item0 ... OnActive), 输入 (Input_Other), 发出 (Btn_Send)
         private static void BuildRoomChat(GameObject root)
         {
-            NewObj("message", root);
+            NewObj("message", root).SetActive(false);          // 快捷语表如页面打开时那样关着, Btn_ChooseMsg 打开它
             NewObj("contentList", root);
             NewInput("Input_Other", NewObj("root", root));
             uiWaitingRoomChat chat = root.AddComponent<uiWaitingRoomChat>();
             chat.m_MessageList = NewListView("QuickMsgList", root, "Prefab/WaitingRoom/MsgCell");
+            chat.m_MessageList.gameObject.SetActive(false);
             chat.m_ContentList = NewListView("ChatList", root, "Prefab/WaitingRoom/ChatCell");
             chat.m_ListEmoticon = NewObj("Emoticon", root);
             chat.m_PageActiveFlag = new Transform[0];

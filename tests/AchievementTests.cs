@@ -86,16 +86,16 @@ namespace ZaldaDor.Tests
             m_Host.RunFrames(30);
             Assert.Equal(before + won._count, Amount(won._goodsId));
 
-            // 每次更贵: 200, 300, 400 金, 第五次金币不够用 50 钻, 第六次 (600 金或 60 钻) 什么也不转
+            // 每次更贵: 200, 300 金; 第四次金币正好 400, 不多于花费, 如客户端所问付 40 钻; 第五次 50 钻; 第六次 (600 金或 60 钻) 什么也不转
             for (int i = 0; i < 5; ++i)
             {
                 CDataArray spin = new CDataArray();
                 spin.Push((int)ZaldaDor.Net.CustomClient.CustomClient_BEGEN_LOTTERY);
                 spin.Flush();
             }
-            RunUntil(() => 0 == Prop("GCash") && 50 == Prop("DCash"), "the four paid spins");
+            RunUntil(() => 400 == Prop("GCash") && 10 == Prop("DCash"), "the four paid spins");
             m_Host.RunFrames(60);
-            Assert.Equal(50, Prop("DCash"));
+            Assert.Equal(10, Prop("DCash"));
             Assert.Equal(5, lottery.GetCurrentLotteryCount());
         }
 

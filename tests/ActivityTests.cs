@@ -53,7 +53,9 @@ namespace ZaldaDor.Tests
             RunUntil(() => null != GameObject.Find("Award0/BtnAccept"), "the online awards");
             Type("Award0/BtnAccept OnClick");
             RunUntil(() => cards + 2 == Amount(10001), "the first online award");
-            ExpectHint("This award can't be taken yet.", () => Type("Award1/BtnAccept OnClick"));
+            // 没到时间的奖励: 按钮关着, 点不到; 服务器也不给
+            Assert.False(m_Host.Deliver("Award1/BtnAccept OnClick"));
+            ExpectHint("This award can't be taken yet.", () => CActivityManager.GetInstance().AcceptAward(enumActivity.Activity_OnlineAward, 1));
             Type("BtnOnlineClose OnClick");
 
             OpenPage("Camera OnClkToActivity", "Wnd_Activity");

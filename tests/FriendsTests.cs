@@ -50,7 +50,13 @@ namespace ZaldaDor.Tests
                 RunUntil(() => null != logicCardManager.GetInstance().GetUserCardInfo(id2) && GameObject.Find("label(name)")?.GetComponent<UILabel>().text == name2, "his card");
                 Type("Btn_Prise OnClick");
                 RunUntil(() => CTestEnv.LogContains("screen: hint You praised this player."), "the praise");
-                Type("Btn_Prise OnClick");
+                // 赞过了: 赞的按钮关了, 点不到; 服务器也不收第二次
+                RunUntil(() => !GameObject.Find("Btn_Prise").GetComponent<UIButton>().isEnabled, "the praise button off");
+                Assert.False(m_Host.Deliver("Btn_Prise OnClick"));
+                CDataArray again = new CDataArray();
+                again.Push(1007);
+                again.Push(id2);
+                again.Flush();
                 RunUntil(() => CTestEnv.LogContains("screen: hint You have praised this player today already."), "the second praise refused");
                 Assert.Equal(1, logicCardManager.GetInstance().GetUserCardInfo(id2).GetInt(enumCardParams.enumCardParam_Praise, 0));
             }

@@ -78,8 +78,11 @@ namespace ZaldaDor.Tests
             RunUntil(() => 3 == Prop("Title"), "the title worn");
             RunUntil(() => 3 == logicCardManager.GetInstance().GetUserCardInfo(id).GetInt(enumCardParams.enumCardParam_TitleID, 0), "the card's title");
 
-            // 没有的称号 (亚军) 随签名一起保存: 签名存了, 称号不变
-            Type("Btn_Edit OnClick", "Btn_Title OnClick", "TitleList/Controler/item1 OnClickTitleItem", "BtnWearTitle OnClick", "BtnCloseTitleList OnClick", "InputCardSign OnInput Third place", "Btn_Save OnClick");
+            // 没有的称号 (亚军): 戴的按钮关着, NGUI 不给它点击; 签名存了, 称号不变
+            Type("Btn_Edit OnClick", "Btn_Title OnClick", "TitleList/Controler/item1 OnClickTitleItem");
+            Assert.False(m_Host.Deliver("BtnWearTitle OnClick"));
+            Assert.True(CTestEnv.LogContains("host: BtnWearTitle is disabled: NGUI gives it no touch"));
+            Type("BtnCloseTitleList OnClick", "InputCardSign OnInput Third place", "Btn_Save OnClick");
             RunUntil(() => "Third place" == logicCardManager.GetInstance().GetUserCardInfo(id).GetWideStr(enumCardParams.enumCardParam_ProfileSign), "the signature saved");
             Assert.Equal(3, Prop("Title"));
 

@@ -145,7 +145,9 @@ namespace ZaldaDor.GameServer
         {
             CLotteryState l = GetLottery(session.m_Role);
             int n = l.Count + 1;
-            if (LOTTERY_SLOTS < n || !PayGoldOrDiamonds(session, 100 * n, 10 * n))
+            // 金币多于花费才付金币, 如客户端所问 (ScenePersonalWnd_Lottery 的 GCash > cost_gold); 不然付钻石
+            int gold = 100 * n < session.m_Role.GetInt("GCash") ? 100 * n : 0;
+            if (LOTTERY_SLOTS < n || !PayGoldOrDiamonds(session, gold, 10 * n))
             {
                 CGameServer.Log("role " + session.m_Role.UserId + " spins the wheel: refused (" + (LOTTERY_SLOTS < n ? "every slot won" : "too little money") + ")");
                 CDataArray no = NewAnswer(CustomServer.CustomServer_LOTTERY_RESULT);
