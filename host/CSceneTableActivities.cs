@@ -128,6 +128,8 @@ namespace ZaldaDor.Host
                 day.m_uiComplete = NewObj("Complete", day.gameObject);
                 day.m_uiSeal = NewObj("Seal", day.gameObject);
                 day.m_uiSeal.AddComponent<Animation>();
+                day.m_uiComplete.SetActive(false);              // 印与已签的标记如预制件里那样先不显示
+                day.m_uiSeal.SetActive(false);
                 day.m_tag = NewObj("Vip", day.gameObject);
                 day.m_count = NewWidget<UILabel>("Count", day.gameObject);
                 day.m_icon = NewWidget<UITexture>("Icon", day.gameObject);
@@ -282,7 +284,11 @@ namespace ZaldaDor.Host
         void Update()
         {
             ScenePersonalWndSignIn wnd = GetComponent<ScenePersonalWndSignIn>();
-            string text = "sign-in day " + wnd.m_uiSignInDay[1].spriteName + wnd.m_uiSignInDay[0].spriteName;
+            if (string.IsNullOrEmpty(wnd.m_uiSignInDay[0].spriteName))
+            {
+                return;
+            }
+            string text = "sign-in day " + int.Parse(wnd.m_uiSignInDay[1].spriteName + wnd.m_uiSignInDay[0].spriteName);
             foreach (uiSignInItem day in GetComponentsInChildren<uiSignInItem>())
             {
                 text += " | " + day.m_count.text + (day.m_uiComplete.activeSelf ? " signed" : string.Empty) + (day.m_uiSeal.activeSelf ? " stamped" : string.Empty);
