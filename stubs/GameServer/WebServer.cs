@@ -115,6 +115,7 @@ namespace ZaldaDor.GameServer
         static void Serve(HttpListenerContext c)
         {
             string path = Uri.UnescapeDataString(c.Request.Url.AbsolutePath).ToLowerInvariant();
+            bool yunva = path.StartsWith("/yunva/");
             string host = "127.0.0.1:" + CGameServer.s_HttpPort;
             string text = null;
             byte[] body = null;
@@ -179,7 +180,7 @@ namespace ZaldaDor.GameServer
                     s_Photos.TryGetValue(name.Replace("_s.jpg", ".jpg"), out body);
                 }
             }
-            else if (path.StartsWith("/yunva/"))
+            else if (yunva)
             {
                 text = CYunvaChannels.Serve(path.Substring("/yunva/".Length), c.Request.QueryString);
             }
@@ -187,7 +188,7 @@ namespace ZaldaDor.GameServer
             {
                 body = Encoding.UTF8.GetBytes(text);
             }
-            if (!path.StartsWith("/yunva/"))
+            if (!yunva)
             {
                 Console.WriteLine("[web] " + c.Request.HttpMethod + " " + path + (null == body ? " 404" : string.Empty));
             }

@@ -1,8 +1,8 @@
 // Stand-in for the Unity player itself (not a Unity API): the host drives it. It keeps every live
 // GameObject and script, and Frame runs one frame in Unity's order: the device plugins' calls, Start
 // for new scripts, Update, Invoke timers, coroutines, LateUpdate, the objects destroyed during the frame,
-// then a pending Application.LoadLevel. An exception from a script is logged through Debug.LogException and the loop
-// goes on, as in Unity.
+// then a pending Application.LoadLevel. An exception from a script is logged through Debug.LogException
+// and the loop goes on, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
