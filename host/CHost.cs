@@ -126,7 +126,17 @@ namespace ZaldaDor.Host
             }
             else if (parts.Length > 2)
             {
-                target.SendMessage(parts[1], TypedArg(target, parts[1], parts[2]), SendMessageOptions.RequireReceiver);
+                object arg;
+                try
+                {
+                    arg = TypedArg(target, parts[1], parts[2]);
+                }
+                catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException)
+                {
+                    Debug.LogWarning("host: argument '" + parts[2] + "' does not fit " + parts[1] + ": " + e.Message);
+                    return false;
+                }
+                target.SendMessage(parts[1], arg, SendMessageOptions.RequireReceiver);
             }
             else
             {

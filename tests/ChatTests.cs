@@ -102,6 +102,8 @@ namespace ZaldaDor.Tests
             if (InFreshClient()) return;
             // 对方离线时的私聊: 服务器留着, 他进大厅时收到
             LoginToLobby("chatalice");
+            // 打错的用户 ID 不是数字: 宿主说一声, 不退出
+            Assert.False(m_Host.Deliver("Camera OnOpenPrivateChatPage bob"));
             Type("Camera OnOpenPrivateChatPage " + BOB);
             RunUntil(() => null != GameObject.Find("PrivateName") && "@Bob: " == GameObject.Find("PrivateName").GetComponent<UILabel>().text, "his name from the server");
             Type("Input_Private OnInput hi bob, admin here", "btn_Send OnClick");
