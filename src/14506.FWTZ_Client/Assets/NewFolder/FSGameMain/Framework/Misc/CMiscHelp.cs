@@ -171,7 +171,7 @@ namespace ZaldaDor.Framework.Misc
 				return defaultVal;
 			}
 			
-			return elemNode.GetAttribute(key);
+			return elemNode.HasAttribute(key) ? elemNode.GetAttribute(key) : defaultVal;
 		}
 		
 		/// <summary>
