@@ -22,7 +22,7 @@ namespace ZaldaDor.Logic
             }
         }
 
-        private static List<DanceSceneNode> s_DanceSceneList;
+        private static List<DanceSceneNode> s_DanceSceneList = new List<DanceSceneNode>();
 
         public static int GetSceneCount()
         {
