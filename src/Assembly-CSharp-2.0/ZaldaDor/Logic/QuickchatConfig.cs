@@ -19,7 +19,7 @@ namespace ZaldaDor.Logic
         {
             if (null == s_StaticMessageList || 0 == s_StaticMessageList.Count)
                 _LoadConfig();
-            return s_StaticMessageList.Count;
+            return null == s_StaticMessageList ? 0 : s_StaticMessageList.Count;
         }
 
         public static string GetStaticChatContent(int index)
@@ -27,7 +27,7 @@ namespace ZaldaDor.Logic
             if (null == s_StaticMessageList || 0 == s_StaticMessageList.Count)
                 _LoadConfig();
 
-            if (index < 0 || index >= s_StaticMessageList.Count)
+            if (null == s_StaticMessageList || index < 0 || index >= s_StaticMessageList.Count)
                 return string.Empty;
             return s_StaticMessageList[index];
         }
