@@ -33,6 +33,8 @@ public class ScenePersonalShopGroupbuying : MonoBehaviour {
             CShopGroupBuyingData data = CShopManager.GetInstance().GetGroupBuyingData();
             if (data == null)
                 return;
+            if (m_nConfigid != data.nConfigid)
+                m_bLoad = false;
             m_nConfigid = data.nConfigid;
 
             bool best = data.CurPrice == 0 ? true : false;
