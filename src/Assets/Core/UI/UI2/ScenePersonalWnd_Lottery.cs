@@ -395,7 +395,7 @@ public class ScenePersonalWndLottery : MonoBehaviour
             CMsgBoxControl.GetInstance().Push(enumMsgBoxType.enumMsgBox_ConfirmCancel,
                 str, OnConfirmLotteryCost, null);
         }
-        else if (lottery_cost.cost_gold != 0 && IHelp.GetMainRole().GetNetProperty().GetInt("GCash", 0) < lottery_cost.cost_gold)
+        else
         {
             if (CurrencyGetManager.CheckCurrencyState(enumCurrencyType.DIAMOND, lottery_cost.cost_diamond))
             {
