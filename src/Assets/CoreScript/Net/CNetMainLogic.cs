@@ -312,8 +312,9 @@ namespace ZaldaDor.Net
 				CRoot.GetInstance().GetSceneService().GetMainRole().SetUserId( loginMsg.userID );
 				Framework.Plugin.CUserInfoApi.GetInstance().SetUserID(loginMsg.userID);
 				
-				CPriroNorApi prironorAPi = (GameObject.Find("prironorApi") as GameObject).GetComponent<CPriroNorApi>();
-				if( prironorAPi == null && !prironorAPi.IsEnable())
+				GameObject prironorObj = GameObject.Find("prironorApi");
+				CPriroNorApi prironorAPi = ( null != prironorObj ) ? prironorObj.GetComponent<CPriroNorApi>() : null;
+				if( prironorAPi == null )
 				{
 					return;
 				}
