@@ -29,12 +29,14 @@ namespace ZaldaDor.Framework.Resource
         protected override void OnAddRef()
         {
             UnityEngine.Debug.Log(m_guid.ToString() + "=> " + GetRefVal().ToString());
-            if (GetRefVal() == 1 && CResInfoService.GetInstance().Check(m_guid))
+            if ((GetRefVal() == 1 || m_callBackPtr != null) && CResInfoService.GetInstance().Check(m_guid))
             {
                 if (CResourceAdapter.GetInstance().IfUsePkgSystem())
                     IResourceManager.GetInstance().CreateResource("ui/" + m_guid.ToString(), true, m_callBackPtr, m_callUserData);
                 else
                     IResourceManager.GetInstance().CreateResource(CResInfoService.GetInstance().GetResPathByGUID(m_guid), true, m_callBackPtr, m_callUserData);
+                m_callBackPtr = null;
+                m_callUserData = 0;
             }
         }
 
