@@ -124,12 +124,12 @@ public class ScenePersonalShopCartItem : MonoBehaviour
         if (destData.itemPrice == 0)
         {
             m_LabelPrice.text = CMiscHelp.ToCacheFormat(destData.itemDiamond);
-            m_CashIcon.mainTexture.name = "diamondIcon";
+            m_CashIcon.spriteName = "diamondIcon";
         }
         else
         {
             m_LabelPrice.text = CMiscHelp.ToCacheFormat(destData.itemPrice);
-            m_CashIcon.mainTexture.name = "godlIcon";
+            m_CashIcon.spriteName = "goldIcon";
         }
 
         //时装显示名称
