@@ -317,6 +317,8 @@ public class uiGiftManager : MonoBehaviour
 		m_CountRose.SetActive(false);
 
         GiveGift(CGiftManager.GetInstance().GetActiveGift());
+        CGiftManager.GetInstance().SetSendCount(count);
+        m_ItemSendCount.text = count.ToString();
     }
 
 
