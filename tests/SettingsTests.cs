@@ -198,6 +198,12 @@ namespace ZaldaDor.Tests
             if (InFreshClient()) return;
             m_Host.Start();
             RunUntil(() => CTestEnv.LogContains("screen: message box [Notice] The update could not be checked."), "the update error");
+            // 更新的确认框点了取消: 不下载
+            CDataArray update = new CDataArray();
+            update.Push("2.0.0");
+            update.Push("An update of 1.0 MB is ready.");
+            new GameObject("update").AddComponent<CAutoUpdate>().OnContinueUpdate(false, update);
+            Assert.False(CTestEnv.LogContains("device: AutoUpdate downloadUpdate("));
             Type("BtnMsgOK OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: message box [Announcement]"), "the announcement");
             Type("BtnMsgOK OnClick");

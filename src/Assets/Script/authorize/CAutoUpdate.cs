@@ -46,6 +46,10 @@ public class CAutoUpdate : UnityEngine.MonoBehaviour {
         }
     }
     public void OnContinueUpdate(bool bConfirmed, ZaldaDor.CDataArray userData) {
+        if (!bConfirmed) {
+            this.CallCheckEnd();
+            return;
+        }
         if (userData == null) {
             UnityEngine.Debug.Log("OnContinueUpdate: userData is null");
             if (this.m_LoginTarget != null) {
