@@ -9,6 +9,7 @@ using ZaldaDor.DanceMode;
 public class uiDanceScorePlayerScore : MonoBehaviour
 {
     private int m_MyIndex;
+    private CRoleBeatKeyData_Total m_DataTotal;
 
     public UILabel m_LabelName;
     public UILabel m_LabelScore;
@@ -85,6 +86,8 @@ public class uiDanceScorePlayerScore : MonoBehaviour
             return;
         }
         //------------------------------------------------------------------------------
+
+        m_DataTotal = data_total;
 
         // 玩家名字
         m_LabelName.text = data_total.userName;
@@ -204,7 +207,7 @@ public class uiDanceScorePlayerScore : MonoBehaviour
             return;
         }
 
-        CRoleBeatKeyData_Total data_total = CDanceModeManager.GetDanceModeIns().GetData_TotalByIndex(iRoleIndex);
+        CRoleBeatKeyData_Total data_total = m_DataTotal;
         if (null == data_total)
         {
             m_ObjFocus.SetActive(false);
