@@ -242,7 +242,7 @@ namespace ZaldaDor.Framework.Resource
                 string resPath = sourcePath.ToLower();
                 foreach (var task in m_taskListCached)
                 {
-                    if (task.m_resName.CompareTo(resPath) == 0)
+                    if (task.m_resName.CompareTo(resPath) == 0 && task.m_callBack == callBack && task.m_userData == userData)
                     {
                         bAlreadyExist = true;
                         break;
