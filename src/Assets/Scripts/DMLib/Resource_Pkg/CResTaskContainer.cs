@@ -106,6 +106,7 @@ namespace ZaldaDor.Framework.Resource
         public void SetResult(string resPath, bool success)
         {
             CResTaskItem DataInfo = null;
+            resPath = resPath.ToLower();
             if (m_array.TryGetValue(resPath, out DataInfo))
             {
                 ++m_nCountDone;
