@@ -21,7 +21,7 @@ namespace ZaldaDor.Framework.Movie
             lhs.GetTimeRange(ref fStartLhs, ref fEndLhs);
             rhs.GetTimeRange(ref fStartRhs, ref fEndRhs);
 
-            return (int)Mathf.Sign(fStartLhs - fStartRhs);
+            return fStartLhs.CompareTo(fStartRhs);
         }
     }
 
