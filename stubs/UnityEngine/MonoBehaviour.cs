@@ -16,6 +16,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
+    // Nothing is drawn: the end of the frame is reached at the next frame.
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.IO;
 using UnityEngine;
 
 namespace ZaldaDor.Framework.Plugin
@@ -29,9 +31,31 @@ namespace ZaldaDor.Framework.Plugin
         {
             if(m_ShareSDK != null)
             {
+                string path = Application.persistentDataPath + "/screencapture.png";
+                if (File.Exists(path))
+                {
+                    File.Delete(path);
+                }
                 Application.CaptureScreenshot("screencapture.png");
-                m_ShareSDK.CallStatic("ScreenShotShare", Application.persistentDataPath + "/screencapture.png", text);
+                GameObject runner = new GameObject("CShareApiRunner");
+                Object.DontDestroyOnLoad(runner);
+                runner.AddComponent<ShareRunner>().StartCoroutine(ShareWhenCaptured(runner, path, text));
             }
+        }
+
+        private IEnumerator ShareWhenCaptured(GameObject runner, string path, string text)
+        {
+            while (!File.Exists(path))
+            {
+                yield return null;
+            }
+            yield return new WaitForEndOfFrame();
+            m_ShareSDK.CallStatic("ScreenShotShare", path, text);
+            Object.Destroy(runner);
+        }
+
+        private class ShareRunner : MonoBehaviour
+        {
         }
     }
 }
