@@ -78,7 +78,7 @@ public class CAchievementCfg : ITextBase
             xmlDoc.XmlResolver = null;
             xmlDoc.LoadXml(loadedObj.text);
 
-            XmlElement rootElement = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+            XmlElement rootElement = xmlDoc != null ? xmlDoc.DocumentElement : null;
 
             XmlNodeList groupList = rootElement.ChildNodes;
             if (null == groupList)
