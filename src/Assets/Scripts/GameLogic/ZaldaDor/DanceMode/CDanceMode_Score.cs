@@ -520,7 +520,7 @@ namespace ZaldaDor.DanceMode
                 destObj.GetUserProperty().Add("OldPosPoint", tempPosPt); 
 
                 //如果是最后一个位置则不动作
-                if (false == isEnd && destObj.IsValid() && curPosPoint == tempPosPt)
+                if (false == isEnd && destObj.IsValid() && curPosPoint != tempPosPt)
                 {
                     destObj.SetScenePoint(curPosPoint);
                 }
