@@ -300,7 +300,7 @@ namespace ZaldaDor.Logic
             {
                 return ret;
             }
-            return lth.UserInfo.SenderID < rth.UserInfo.SenderID ? 0 : -1;
+            return lth.UserInfo.SenderID < rth.UserInfo.SenderID ? -1 : (lth.UserInfo.SenderID > rth.UserInfo.SenderID ? 1 : 0);
         }
     }
     /// <summary>
