@@ -318,6 +318,11 @@ namespace ZaldaDor.Logic
                 return;
             }
 
+            if (m_lastPlayedType >= 0 && !m_listArray[m_lastPlayedType].IsOnShow())
+            {
+                m_lastPlayedType = -1;
+            }
+
             for (int i = 0; i < m_listArray.Count; ++i)
             {
                 if (m_listArray[i].IsOnShow())
