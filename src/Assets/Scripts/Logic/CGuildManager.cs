@@ -538,7 +538,7 @@ namespace ZaldaDor.Logic
                                                 CSignsManager.GetInstance().DeleteSigns(dataBuffer);
                                             }
                                         }
-                                        self.Data.Duty = (int)enumGuildIndentity.enumGuildIndentity_President;
+                                        curMember.Data.Duty = (int)enumGuildIndentity.enumGuildIndentity_President;
                                     }
                                     break;
                             }
@@ -655,7 +655,7 @@ namespace ZaldaDor.Logic
                 return true;
             }
 
-            return true;
+            return false;
         }
         /// <summary>
         /// 是否已经加入了帮会(跟服务器数据关联)
