@@ -91,7 +91,7 @@ namespace ZaldaDor.Logic
             m_uiActiveItem = -1;
 
 
-            for (int i = 0; i < 16; ++i)
+            for (int i = 0; i < (int)enumShopUIDef.MAX_ENTRY_TYPE; ++i)
             {
                 m_listItemGroupMale[i].listDatas.Clear();
                 m_listItemGroupMale[i].sendRequestCount = -1;
@@ -125,7 +125,7 @@ namespace ZaldaDor.Logic
                 }
                 else
                 {
-                    return m_uiActivePage;
+                    return 0;
                 }
             }
         }
