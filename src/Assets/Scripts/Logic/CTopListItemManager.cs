@@ -144,6 +144,7 @@ namespace ZaldaDor.Logic
                     CloneTransform = CopyObj.transform;
                     _gameobj_list.Add(CopyObj);
                 }
+                CloneTransform.gameObject.SetActive(true);
 
                 string name = text.Substring(i, 1);
                 UISprite CloneSprite = CloneTransform.GetComponent<UISprite>();
@@ -164,6 +165,15 @@ namespace ZaldaDor.Logic
                     fXTemp = CloneTransform.localPosition.x + sizeofgrid;
                 }
 
+            }
+
+            int j = text.Length;
+            Transform CloneTransform_End = ObjZero.parent.Find("Number" + j.ToString());
+            while (null != CloneTransform_End)
+            {
+                CloneTransform_End.gameObject.SetActive(false);
+                j++;
+                CloneTransform_End = ObjZero.parent.Find("Number" + j.ToString());
             }
         }
 
