@@ -40,7 +40,7 @@ public class logicLogin_main_page : MonoBehaviour {
 
     void OnReturnServerChoice()
     {
-        ChangePage(logicLogin_main_page.emPage.em_Page_Account);
+        ChangePage(logicLogin_main_page.emPage.em_Page_ServerChoice);
     }
 
 	void OnReturnLogin() {
