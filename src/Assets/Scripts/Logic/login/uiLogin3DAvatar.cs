@@ -71,12 +71,15 @@ public class uiLogin3DAvatar : MonoBehaviour
         //male
         ZaldaDor.Framework.Scene.ISceneRole roleMale = ZaldaDor.IHelp.GetSceneManager().FindRoleByUserID(0);
         AnimationClip animClipMale = CAnimManager.GetAnimClip("misc/boy/B_EnterStage");//临时动画
-        if ( roleMale.IsValid() )
+        if ( null != roleMale )
         {
-            roleMale.SetIdleAnim(null);
+            if ( roleMale.IsValid() )
+            {
+                roleMale.SetIdleAnim(null);
+            }
+            roleMale.PlayAnimClip(animClipMale, "misc/EnterStage",1,animClipMale.length-0.001f, 0, false, 0);
+            roleMale.Update(0.0001f);//刷新一次
         }
-        roleMale.PlayAnimClip(animClipMale, "misc/EnterStage",1,animClipMale.length-0.001f, 0, false, 0);
-        roleMale.Update(0.0001f);//刷新一次
         //female
         ZaldaDor.Framework.Scene.ISceneRole roleFemale = ZaldaDor.IHelp.GetSceneManager().FindRoleByUserID(1);
         roleFemale.StopAnim();
@@ -101,9 +104,12 @@ public class uiLogin3DAvatar : MonoBehaviour
 
         //male
         ZaldaDor.Framework.Scene.ISceneRole roleFemale = ZaldaDor.IHelp.GetSceneManager().FindRoleByUserID(0);
-        roleFemale.StopAnim();
-        roleFemale.SetIdleAnim(CAnimManager.GetAnimClip("misc/boy/B_Standby01"));
-        roleFemale.Update(0.0001f);//刷新一次
+        if ( null != roleFemale )
+        {
+            roleFemale.StopAnim();
+            roleFemale.SetIdleAnim(CAnimManager.GetAnimClip("misc/boy/B_Standby01"));
+            roleFemale.Update(0.0001f);//刷新一次
+        }
         //激活
         m_EffectMale.SetActive(false);
         m_EffectFemale.SetActive(true);
