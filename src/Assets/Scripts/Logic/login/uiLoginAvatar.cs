@@ -42,6 +42,7 @@ public class uiLoginAvatar : MonoBehaviour {
                     LabelName.text = CTextHelp.GetInstance().GetText("CreateRole_Input_Name");
                 }
                 uiInput.defaultText = CTextHelp.GetInstance().GetText("CreateRole_Input_Name");
+                m_InitString = LabelName.text;
             }
         }
 
@@ -159,8 +160,9 @@ public class uiLoginAvatar : MonoBehaviour {
 
     void RegisterAvatar( string name, bool bIsMale, int nModelID)
     {
-        CPriroNorApi prironorScript = GameObject.Find("prironorApi").GetComponent<CPriroNorApi>();//乐逗 
-        if (prironorScript == null && !prironorScript.IsEnable())
+        GameObject prironorObj = GameObject.Find("prironorApi");
+        CPriroNorApi prironorScript = prironorObj == null ? null : prironorObj.GetComponent<CPriroNorApi>();//乐逗 
+        if (prironorScript == null)
             return;
 
         CMsgCreateRole msg = new CMsgCreateRole();
