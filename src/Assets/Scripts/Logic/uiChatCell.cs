@@ -97,6 +97,12 @@ public class uiChatCell : MonoBehaviour
 
     /** 头像大小 */
     private Vector3 m_PhotoSize;
+
+    private Vector3 m_VoiceColliderSize = Vector3.zero;
+
+    private Vector3 m_VoiceColliderCenter = Vector3.zero;
+
+    private static int s_ImageSequence = 0;
     #endregion
 
     #region Public Func
@@ -117,6 +123,12 @@ public class uiChatCell : MonoBehaviour
         m_IsNeedPlay = false;
         m_IsUserPhotoReady = false;
         m_PhotoSize = m_uiUserPhoto.transform.localScale;
+        BoxCollider voiceCollider = m_uiVoiceRoot.GetComponent<BoxCollider>();
+        if (null != voiceCollider)
+        {
+            m_VoiceColliderSize = voiceCollider.size;
+            m_VoiceColliderCenter = voiceCollider.center;
+        }
     }
 
     void Start()
@@ -211,8 +223,8 @@ public class uiChatCell : MonoBehaviour
         if (null != m_uiImageContainer.mainTexture && m_image_is_ready)
         {
             UnityEngine.Object.Destroy(m_uiImageContainer.mainTexture);
-            m_uiImageContainer.mainTexture = null;
         }
+        m_uiImageContainer.mainTexture = null;
     }
 
     private bool LoadImageMessage(string image_name, bool is_sended_by_myself, DMListViewItem list_view_item, out float width, out float height)
@@ -418,22 +430,22 @@ public class uiChatCell : MonoBehaviour
                     m_ResIdentifier = chatInfo.MessageInfo.ChatContent;
                     m_ResType = chatInfo.MessageInfo.Type;
                     float valLeftDispText = Mathf.RoundToInt(Mathf.Clamp(chatInfo.MessageInfo.VoiceLength / 1000.0f, 0.01f, MAX_VOICE_LENGTH));
-                    float valRightDispText = Mathf.Clamp(chatInfo.MessageInfo.VoiceLength, 10, MAX_VOICE_LENGTH);
+                    float valRightDispText = Mathf.Clamp(chatInfo.MessageInfo.VoiceLength / 1000.0f, 10, MAX_VOICE_LENGTH);
 
                     bubble_size.x = (valRightDispText / MAX_VOICE_LENGTH) * MAX_VOICE_LENGTH_UI;
-                    Vector3 size = boxCollider.size;
+                    Vector3 size = m_VoiceColliderSize;
                     size.x += bubble_size.x;
                     boxCollider.size = size;
                     if (is_sended_by_myself)
                     {
-                        Vector3 center = boxCollider.center;
+                        Vector3 center = m_VoiceColliderCenter;
                         center.x -= (bubble_size.x) * (0.5f);
                         boxCollider.center = center;
                         m_uiVoiceLength.text = valLeftDispText.ToString() + "\'\' ";
                     }
                     else
                     {
-                        Vector3 center = boxCollider.center;
+                        Vector3 center = m_VoiceColliderCenter;
                         center.x += (bubble_size.x) * (0.5f);
                         boxCollider.center = center;
                         m_uiVoiceLength.text = "  " + valLeftDispText.ToString() + "\'\'";
@@ -456,7 +468,7 @@ public class uiChatCell : MonoBehaviour
                 m_uiImageContainer.GetComponent<BoxCollider>().enabled = true;
 
                 m_ResType = chatInfo.MessageInfo.Type;
-                m_ResIdentifier = CIOVar.GetUserRootPath() + "/" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                m_ResIdentifier = CIOVar.GetUserRootPath() + "/" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + (s_ImageSequence++).ToString();
                 m_small_image_name = m_ResIdentifier;
                 CYunvaSDK.GetInstance().AddDownload(chatInfo.MessageInfo.ChatContent, m_ResIdentifier);
 
