@@ -92,6 +92,7 @@ namespace ZaldaDor.Net
         private TcpClient m_TcpClient;
         private byte[] m_Buffer;
         private Boolean m_beforeClose;
+        private readonly object m_Lock = new object();
         public CNetLink()
             : base()
         {
@@ -127,6 +128,8 @@ namespace ZaldaDor.Net
 
         public override void Close()
         {
+            lock (m_Lock)
+            {
             TcpClient client = m_TcpClient;    // 读回调线程可能同时关闭
             if (client != null)
             {
@@ -144,6 +147,20 @@ namespace ZaldaDor.Net
                 m_beforeClose = false;
 
                 GC.Collect();
+            }
+            }
+        }
+
+        private bool CloseIfCurrent(TcpClient client)
+        {
+            lock (m_Lock)
+            {
+                if (m_TcpClient != client)
+                {
+                    return false;
+                }
+                Close();
+                return true;
             }
         }
 
@@ -187,6 +204,12 @@ namespace ZaldaDor.Net
                 TcpClient client = ar.AsyncState as TcpClient;
                 bool bSuccess = (client.Client != null && client.Connected) ? true : false;
 
+                if (bSuccess)
+                {
+                    m_TcpClient = client;
+                    client.EndConnect(ar);
+                }
+
                 if (GetListener() != null)
                 {
                     if (bSuccess)
@@ -201,9 +224,7 @@ namespace ZaldaDor.Net
 
                 if (bSuccess)
                 {
-                    m_TcpClient = client;
-                    client.EndConnect(ar);
-                    m_TcpClient.GetStream().BeginRead(m_Buffer, 0, BUFFER_LEN, OnEndReadBytes, null);
+                    client.GetStream().BeginRead(m_Buffer, 0, BUFFER_LEN, OnEndReadBytes, null);
                 }
             }
             catch (Exception e)
@@ -214,7 +235,8 @@ namespace ZaldaDor.Net
 
         private void OnEndReadBytes(IAsyncResult ar)
         {
-            if (!IsValid())
+            TcpClient client = m_TcpClient;
+            if (client == null)
             {
                 return;
             }
@@ -225,16 +247,19 @@ namespace ZaldaDor.Net
             {
                 //http://msdn.microsoft.com/zh-cn/library/fb5w42ez.aspx
                 //close! http://msdn.microsoft.com/zh-cn/library/fb5w42ez.aspx last comments
-                if(!m_TcpClient.GetStream().CanRead && m_beforeClose)
+                if(!client.GetStream().CanRead && m_beforeClose)
                 {
                     return;
                 }
 
-                iReadLen = m_TcpClient.GetStream().EndRead(ar);
+                iReadLen = client.GetStream().EndRead(ar);
 
                 if (iReadLen < 1)
                 {
-                    Close();
+                    if (!CloseIfCurrent(client))
+                    {
+                        return;
+                    }
 
                     if (GetListener() != null)
                     {
@@ -245,7 +270,7 @@ namespace ZaldaDor.Net
                 }
 
                 m_Receiver.OnGetStream(m_Buffer, 0, iReadLen);
-                m_TcpClient.GetStream().BeginRead(m_Buffer, 0, BUFFER_LEN, OnEndReadBytes, null);
+                client.GetStream().BeginRead(m_Buffer, 0, BUFFER_LEN, OnEndReadBytes, null);
 
                 return;
             }
@@ -258,7 +283,10 @@ namespace ZaldaDor.Net
                 IHelp.GetLogManager().LogAuto("[Net Exception End Read]:" + e.Message);
             }
 
-            Close();
+            if (!CloseIfCurrent(client))
+            {
+                return;
+            }
 
             if (GetListener() != null)
             {
@@ -269,9 +297,15 @@ namespace ZaldaDor.Net
 
         private void OnEndWriteBytes(IAsyncResult ar)
         {
+            TcpClient client = m_TcpClient;
+            if (client == null)
+            {
+                return;
+            }
+
             try
             {
-                m_TcpClient.GetStream().EndWrite(ar);
+                client.GetStream().EndWrite(ar);
 
                 //Dispose
                 System.IO.MemoryStream pMemEnd = (System.IO.MemoryStream)ar.AsyncState;
@@ -294,7 +328,10 @@ namespace ZaldaDor.Net
                 IHelp.GetLogManager().LogAuto("[Net Exception End Send]:" + e.Message);
             }
 
-            Close();
+            if (!CloseIfCurrent(client))
+            {
+                return;
+            }
 
             if (GetListener() != null)
             {
