@@ -283,7 +283,9 @@ namespace ZaldaDor.Net
 			else
 			{
 				s_sendBuffer.Clear();
-				NetEncrypt.Encrypt(ref s_sendBuffer, inVar,encryptKay);
+				byte[] rangeData = new byte[nLen];
+				System.Array.Copy(inVar.buffer, nStartIndex, rangeData, 0, nLen);
+				NetEncrypt.Encrypt(ref s_sendBuffer, BetterList<byte>.Create(rangeData),encryptKay);
 
 				BetterList<byte>KeyBuffer=new BetterList<byte>();
 
