@@ -16,6 +16,7 @@ public class ChestSimulator : MonoBehaviour
     {
         for (int i = 0; i < 4; i++)
         {
+            if (null == this.m_BoneChest[i]) continue;
             Vector3 vector = this.m_LastPos[i];
             Vector3 vector2 = new Vector3(vector.x, vector.y, vector.z);
             this.m_BoneChest[i].localPosition = vector2;
@@ -30,6 +31,7 @@ public class ChestSimulator : MonoBehaviour
         Quaternion quaternion = Quaternion.Euler(new Vector3(leftright, 0f, updown));
         for (int i = 0; i < 4; i++)
         {
+            if (null == this.m_BoneChest[i]) continue;
             this.m_BoneChest[i].localRotation = quaternion * this.m_BoneChest[i].localRotation;
         }
     }
