@@ -44,7 +44,7 @@ public class AmountWnd : MonoBehaviour
     bool m_pressAdd;
     bool m_pressSubtrac;
 
-    private int m_itemIndex;
+    private int m_itemIndex = -1;
 
     public void SetListener(OnConfirmAmount confirmHandler, OnCancelAndExit cancelHandler)
     {
@@ -60,8 +60,6 @@ public class AmountWnd : MonoBehaviour
 
         m_pressAdd = false;
         m_pressSubtrac = false;
-
-        m_itemIndex = -1;
     }
 
     // Update is called once per frame
