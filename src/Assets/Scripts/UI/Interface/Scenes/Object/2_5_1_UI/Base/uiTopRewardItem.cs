@@ -40,7 +40,7 @@ public class uiTopRewardItem : MonoBehaviour
 
     void Update()
     {
-        if (!_is_ready)
+        if (!_is_ready && _item_information != null)
         {
             _is_ready = LoadIcon();
         }
@@ -62,6 +62,8 @@ public class uiTopRewardItem : MonoBehaviour
             _cur_page++;
         }
         LoadIcon();
+        m_BtnLeft.gameObject.SetActive(_cur_page > 0);
+        m_BtnRight.gameObject.SetActive(_cur_page < _max_page - 1);
 
     }
 
@@ -116,13 +118,14 @@ public class uiTopRewardItem : MonoBehaviour
         m_RewardRoot.gameObject.SetActive(true)  ;           //礼包大节点显示
 
         int     pageAmount      = 0 ;
-        if(resultAmount%MAX_ITEMS_ONE_COLUMN==0)
+        int     totalAmount     = resultAmount + (CTopRewardManager.GetInstance().GetTitlesByGrade(rank_type, grade) != null ? 1 : 0);
+        if(totalAmount%MAX_ITEMS_ONE_COLUMN==0)
         {
-            pageAmount = resultAmount/MAX_ITEMS_ONE_COLUMN ;
+            pageAmount = totalAmount/MAX_ITEMS_ONE_COLUMN ;
         }
         else
         {
-            pageAmount = resultAmount/MAX_ITEMS_ONE_COLUMN +1;
+            pageAmount = totalAmount/MAX_ITEMS_ONE_COLUMN +1;
         }
         if(pageAmount>1)
         {
@@ -155,7 +158,7 @@ public class uiTopRewardItem : MonoBehaviour
         }
 
         int amount = resultReward._items.Count;
-        for(int i=0;i< amount;i++)
+        for(int i=0;i< amount && i < m_ItemRoot.Length;i++)
         {
             m_ItemRoot[i].gameObject.SetActive(true)     ;
         }
