@@ -9,6 +9,7 @@ public class uiTopRewardWnd : MonoBehaviour {
 
     //排名类型
     private enumTopListType _current_rank_type    = enumTopListType.enumTaskType_Max;
+    private bool            _reward_content_set   = false;
 
 	// Use this for initialization
 	void Start () {
@@ -21,8 +22,12 @@ public class uiTopRewardWnd : MonoBehaviour {
         if(_current_rank_type != CTopListItemManager.GetInstance().TopListType)
         {
             _current_rank_type     =  CTopListItemManager.GetInstance().TopListType;
-            if(CTopRewardManager.GetInstance().IsRewardsDataReady)
-                SetRewardContent()  ;
+            _reward_content_set    =  false;
+        }
+        if(!_reward_content_set && CTopRewardManager.GetInstance().IsRewardsDataReady)
+        {
+            SetRewardContent()  ;
+            _reward_content_set    =  true;
         }
         SetRewardTitle()   ;
 	}
