@@ -100,7 +100,7 @@ public class uiContriShop : MonoBehaviour
     public void Refresh()
     {
         int num = this.mDMListViewContri.GetCount();
-        this.mRequestIndex = num - 1;
+        this.mRequestIndex = ContriShopManager.GetInstance().GetCount() - 1;
         for (int i = 0; i < num; i++)
         {
             int num3 = i * 2;
