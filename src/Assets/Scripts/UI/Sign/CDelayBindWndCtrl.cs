@@ -761,6 +761,10 @@ namespace ZaldaDor.Logic
             if (null == obj)
             {
                 GameObject prefab = Resources.Load(GetPrefabName()) as GameObject;
+                if (null == prefab)
+                {
+                    return null;
+                }
                 obj = CMiscHelp.Instantiate(prefab) as GameObject;
                 obj.transform.parent = uiCamera.transform;
                 obj.transform.localPosition = new Vector3(0, 0, GetDepthZ());
