@@ -178,7 +178,7 @@ namespace ZaldaDor.DanceMode
         public override void SerialToXml(XmlDocument document, ref XmlElement element)
         {
             base.SerialToXml(document, ref element);
-            element.SetAttribute("raduisInside", m_fInsideRadius.ToString());
+            element.SetAttribute("raduisInside", (m_fInsideRadius / GetScale()).ToString());
             element.SetAttribute("angleMin", m_fAngleBegin.ToString());
             element.SetAttribute("angleMax", m_fAngleEnd.ToString());
             element.SetAttribute("ccw", m_bCCW ? "1" : "0");
