@@ -65,6 +65,8 @@ public class uiPhotoEdit : MonoBehaviour
 			}
 			else if (enumUrlState.enumUrlState_Failed == state)
 			{
+				IHelp.GetLogManager().LogFile("Upload Failed!");
+				m_CurPath = null;
 			}
 		}
 		// Check Texture
