@@ -188,7 +188,7 @@ namespace ZaldaDor.Camera
         //
         public Matrix4x4 GetWorldProjectionMatrix()
         {
-            return m_activeCamera.worldToCameraMatrix;
+            return m_activeCamera.projectionMatrix * m_activeCamera.worldToCameraMatrix;
         }
 
         protected void SnapCameraState(ref CCameraState state, UnityEngine.Camera cam)
