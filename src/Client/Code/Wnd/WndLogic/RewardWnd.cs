@@ -190,7 +190,7 @@ public class RewardWnd : MonoBehaviour
 					int itemArg3 = msg.GetInt(index++, 0);
 					this.m_rewardItemList[i].OnInitData(itemId, itemArg1, itemArg2, itemArg3);
 					CShopManager.GetInstance().UpdataShopItemState(itemId, true);
-					isClothing = CShopManager.IsClothing(itemId);
+					isClothing |= CShopManager.IsClothing(itemId);
 				}
 			}
 			this.m_uiTenRoot.gameObject.SetActive(true);
