@@ -394,6 +394,7 @@ public class uiChatManager : MonoBehaviour
         do
         {
             //头像
+            m_oldShowAvatar = shopModel.GetInstance().IfAvatarEnable();
             if (s_RoomSceneName != Application.loadedLevelName
                 && s_MarryRoomSceneName != Application.loadedLevelName)
             {
