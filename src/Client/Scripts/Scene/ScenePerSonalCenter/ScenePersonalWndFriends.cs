@@ -170,6 +170,7 @@ public class ScenePersonalWndFriends : MonoBehaviour
     public UILabel m_LabelSearchKey;
 
     enumFriendType m_activeFriendType;
+    List<CFriendInfo> m_ShownFriends = new List<CFriendInfo>();
     public enum enumFriendPage
     {
         enumPageList,
@@ -401,6 +402,7 @@ public class ScenePersonalWndFriends : MonoBehaviour
         {
             list.Insert(0, lover);
         }
+        m_ShownFriends = list;
         bool pass = true;
         for (int i = 0; i < list.Count; ++i)
         {
@@ -465,7 +467,11 @@ public class ScenePersonalWndFriends : MonoBehaviour
         if (enumFriendPage.enumPageSearch == this.m_ActivePage)
             info = CPlayerSearchTable.GetInstance().GetPlayer(Mathf.RoundToInt(posAndIndex.z));
         else
-            info = CFriendManager.GetInstance().GetFriend(m_activeFriendType, Mathf.RoundToInt(posAndIndex.z));
+        {
+            int index = Mathf.RoundToInt(posAndIndex.z);
+            if (index >= 0 && index < m_ShownFriends.Count)
+                info = m_ShownFriends[index];
+        }
 
         if (null == info)
         {
