@@ -142,7 +142,7 @@ public class DMListView : MonoBehaviour
             m_controler.transform.parent = transform;
         }
 
-        MoveToPos(m_fPosMin);        
+        MoveToPos((m_Type == Type.Vertical) ? m_fPosMin : m_fPosMax);        
     }
 
     public void MoveToEnd()
@@ -155,7 +155,7 @@ public class DMListView : MonoBehaviour
             m_controler.transform.parent = transform;
         }
 
-        MoveToPos(m_fPosMax);
+        MoveToPos((m_Type == Type.Vertical) ? m_fPosMax : m_fPosMin);
     }
 
     public void MoveToIndex(int idx)
@@ -197,8 +197,10 @@ public class DMListView : MonoBehaviour
             offsetVal += item.GetLength();            
         }
 
-        float scVal = (m_Type == Type.Vertical)?GetLocalScaleX():GetLocalScaleY();
-        float moveToVal = Mathf.Clamp(m_fPosMin + offsetVal * scVal, m_fPosMin, m_fPosMax);
+        float scVal = (m_Type == Type.Vertical)?GetLocalScaleY():GetLocalScaleX();
+        float moveToVal = (m_Type == Type.Vertical) ?
+            Mathf.Clamp(m_fPosMin + offsetVal * scVal, m_fPosMin, m_fPosMax) :
+            Mathf.Clamp(m_fPosMax - offsetVal * scVal, m_fPosMin, m_fPosMax);
         MoveToPos(moveToVal);
     }
 
@@ -540,6 +542,10 @@ public class DMListView : MonoBehaviour
             {
                 m_ActiveReceiver.SendMessage(m_ActiveReceiverName, new Vector3(m_ClkPos.x, m_ClkPos.y, m_nActiveIndex), SendMessageOptions.DontRequireReceiver);
             }
+        }
+        else if (m_nActiveIndex > nIndex)
+        {
+            m_nActiveIndex--;
         }
 
         ReCalculate();
