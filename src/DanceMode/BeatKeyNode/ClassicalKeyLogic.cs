@@ -574,12 +574,12 @@ namespace ZaldaDor.DanceMode
 			if (0 < vOtherRectOffset.x)
 				margin.xMax -= vOtherRectOffset.x;
 			else 
-				margin.x += vOtherRectOffset.x;
+				margin.xMin -= vOtherRectOffset.x;
 			
 			if (0 < vOtherRectOffset.y)
 				margin.yMax -= vOtherRectOffset.y;
 			else 
-				margin.y += vOtherRectOffset.y;
+				margin.yMin -= vOtherRectOffset.y;
 			
 			m_BeatCenter.x = Mathf.Clamp (pointCenter.x, margin.x, margin.xMax);
 			m_BeatCenter.y = Mathf.Clamp (pointCenter.y, margin.y, margin.yMax);
