@@ -369,7 +369,7 @@ public class ScenePersonalShopItem : MonoBehaviour {
         {
             return;
         }
-        if (ZaldaDor.Logic.CShopManager.IsClothing(data.itemServerID))
+        if (ZaldaDor.Logic.CShopManager.IsClothing(data.modelID))
         {
             if (data.itemOwnd)
             {
