@@ -313,9 +313,15 @@ namespace ZaldaDor.Logic
                 if (PhotoID == m_PhotoList[i]._photoID)
                 {
                     if (bigOne)
-                        m_PhotoList[i]._tex2DBig = tex;
+                    {
+                        if (null != tex && null != m_PhotoList[i]._tex2DBig) GameObject.Destroy(tex);
+                        else m_PhotoList[i]._tex2DBig = tex;
+                    }
                     else
-                        m_PhotoList[i]._tex2D = tex;
+                    {
+                        if (null != tex && null != m_PhotoList[i]._tex2D) GameObject.Destroy(tex);
+                        else m_PhotoList[i]._tex2D = tex;
+                    }
                     added = true;
                     break;
                 }
