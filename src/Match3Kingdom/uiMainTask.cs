@@ -114,6 +114,7 @@ public class uiMainTask : MonoBehaviour {
 			m_expImageDone = false;
 			m_itemImageDone = false;
 			m_goldValue = 0;
+			m_diamond = 0;
 			m_expValue = 0;
 			m_itemID = 0;
 			m_itemCount = 0;  
@@ -143,6 +144,14 @@ public class uiMainTask : MonoBehaviour {
 				{
 					// 查找Text
 					m_wndGifts[nPos].Find("Label").GetComponent<UILabel>().text = "x"+m_itemCount;
+					m_wndGifts[nPos].Find("icon").gameObject.SetActive(false);
+					m_wndGifts[nPos].gameObject.SetActive(true);
+					nPos ++;	
+				}
+				if( 0 < m_diamond && nPos < m_wndGifts.Length )
+				{
+					// 查找Text
+					m_wndGifts[nPos].Find("Label").GetComponent<UILabel>().text = "x"+m_diamond;
 					m_wndGifts[nPos].Find("icon").gameObject.SetActive(false);
 					m_wndGifts[nPos].gameObject.SetActive(true);
 					nPos ++;	
