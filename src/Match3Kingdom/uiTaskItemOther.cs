@@ -43,11 +43,14 @@ public class uiTaskItemOther : MonoBehaviour
 		{
 		    m_btnGetAward.gameObject.SetActive(true);
 		    m_btnGetAward.isEnabled = true;
+		    mGeted.SetActive(false);
 		    m_imageGetAward.spriteName = "GetButton";
 		}
 		else
 		{
+		    m_btnGetAward.gameObject.SetActive(true);
 		    m_btnGetAward.isEnabled = false;
+		    mGeted.SetActive(false);
 		    m_imageGetAward.spriteName = "getMark";
 		}
 
