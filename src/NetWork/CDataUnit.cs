@@ -210,7 +210,7 @@ namespace ZaldaDor
         {
             if (null == other || other.GetUnitType() != GetUnitType())
                 return null;
-            CDataInt res = new CDataInt() { Data = (int)Mathf.Lerp((float)Data, (float)((CDataInt)other).Data, 1.0f - fOtherRate) };
+            CDataInt res = new CDataInt() { Data = (int)(Data + (((CDataInt)other).Data - (double)Data) * Mathf.Clamp01(1.0f - fOtherRate)) };
             return res;
            
         }
@@ -365,12 +365,12 @@ namespace ZaldaDor
 
 		public override string GetStringData()
 		{
-			return Data.ToString();
+			return null == Data ? string.Empty : Encoding.UTF8.GetString(Data);
 		}
 
 		public override int GetBytesSize()
         {
-            int nLen = 2 + Data.Length;
+            int nLen = 2 + (null == Data ? 0 : Data.Length);
             return nLen;
         }
 
@@ -392,22 +392,25 @@ namespace ZaldaDor
 
         public override bool ToStream(ref BetterList<byte> buffer)
         {
-            byte[] blen = BitConverter.GetBytes((short)Data.Length);
+            byte[] blen = BitConverter.GetBytes((short)(null == Data ? 0 : Data.Length));
             foreach (var b in blen)
             {
                 buffer.Add(b);
             }
 
-            foreach (var c in Data)
+            if (null != Data)
             {
-                buffer.Add(c);
+                foreach (var c in Data)
+                {
+                    buffer.Add(c);
+                }
             }
             return true;
         }
 
         public override string ToWString()
         {
-            return "[CharString]:"+Data.ToString();
+            return "[CharString]:"+GetStringData();
         }
     }
     // String
@@ -443,7 +446,7 @@ namespace ZaldaDor
 
 		public override int GetBytesSize()
         {
-            int nLen = Data.Length * 2 + 2 + 2;
+            int nLen = (null == Data ? 0 : Data.Length) * 2 + 2 + 2;
             return nLen;
         }
 
@@ -471,11 +474,11 @@ namespace ZaldaDor
 
         public override bool ToStream(ref BetterList<byte> buffer)
         {
-            Int16 byLen = (Int16)(Data.Length * 2 + 2);
+            Int16 byLen = (Int16)((null == Data ? 0 : Data.Length) * 2 + 2);
             byte[] blen = BitConverter.GetBytes(byLen);
             buffer.Add(blen[0]);
             buffer.Add(blen[1]);
-            if (0 < Data.Length)
+            if (null != Data && 0 < Data.Length)
             {
                 foreach (var c in Data.ToCharArray())
                 {
@@ -507,7 +510,9 @@ namespace ZaldaDor
         {
             if (null == other || other.GetUnitType() != GetUnitType())
                 return null;
-            CDataLong res = new CDataLong() { Data = (Int64)Mathf.Lerp((float)Data, (float)((CDataLong)other).Data, 1.0f - fOtherRate) };
+            Int64 nOther = ((CDataLong)other).Data;
+            decimal t = (decimal)Mathf.Clamp01(1.0f - fOtherRate);
+            CDataLong res = new CDataLong() { Data = (Int64)(Data + (nOther - (decimal)Data) * t) };
             return res;
             
         }
