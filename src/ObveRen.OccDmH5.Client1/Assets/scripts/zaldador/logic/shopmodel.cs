@@ -537,10 +537,10 @@ namespace ZaldaDor.Logic
                 mModelCouple1.SetModelID(mCoupleSex1);
                 mModelCouple1.GetNetProperty().SetInt("Sex", mCoupleSex1);
 
-                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryHair, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryHair));
-                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryCoat, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryCoat));
-                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryUnderwear, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryUnderwear));
-                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryShoes, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryShoes));
+                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryHair, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex1, enumModelCategory.CategoryHair));
+                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryCoat, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex1, enumModelCategory.CategoryCoat));
+                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryUnderwear, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex1, enumModelCategory.CategoryUnderwear));
+                mModelCouple1.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryShoes, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex1, enumModelCategory.CategoryShoes));
 
                 mModelCouple1.LoadRoleModel();
             }
@@ -561,10 +561,10 @@ namespace ZaldaDor.Logic
                 mModelCouple2.GetNetProperty().SetInt("Sex", mCoupleSex2);
 
 
-                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryHair, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryHair));
-                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryCoat, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryCoat));
-                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryUnderwear, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryUnderwear));
-                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryShoes, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(bMale, enumModelCategory.CategoryShoes));
+                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryHair, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex2, enumModelCategory.CategoryHair));
+                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryCoat, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex2, enumModelCategory.CategoryCoat));
+                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryUnderwear, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex2, enumModelCategory.CategoryUnderwear));
+                mModelCouple2.GetNetProperty().SetInt("Equip_" + (int)enumModelCategory.CategoryShoes, CJuniorRoleModelItem.GetInstance().GetDefaultModelItem(0 == mCoupleSex2, enumModelCategory.CategoryShoes));
                 mModelCouple2.LoadRoleModel();
 
 
