@@ -167,10 +167,7 @@ namespace ZaldaDor
                 }
                 return false;
             }
-            if (bLoop)
-            {
-                this.m_AudioSource.loop = true;
-            }
+            this.m_AudioSource.loop = bLoop;
             this.m_AudioSource.clip = clip;
             this.m_AudioSource.time = 0f;
             this.m_AudioSource.Play();
