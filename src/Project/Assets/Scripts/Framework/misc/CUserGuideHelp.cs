@@ -98,7 +98,7 @@ namespace ZaldaDor.Framework.Misc
                         item.clickPath = str4;
                         str4 = attributes.GetNamedItem("lightPath").Value;
                         item.lightPath = str4;
-                        float num3 = float.Parse(attributes.GetNamedItem("clickdaley").Value);
+                        float num3 = float.Parse(attributes.GetNamedItem("clickdaley").Value, System.Globalization.CultureInfo.InvariantCulture);
                         item.clickDelay = num3;
                          int num4 = int.Parse(attributes.GetNamedItem("sendover").Value);
                          int num5 = int.Parse(attributes.GetNamedItem("findNext").Value);
