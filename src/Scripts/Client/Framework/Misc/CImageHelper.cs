@@ -438,7 +438,7 @@ namespace ZaldaDor.Framework.Misc
 
                 float tmp0 = 90f - 45f * index;
                 float tmp1 = tmp0 - 45f;
-                if (-181 > tmp0)
+                if (-180f >= tmp0)
                 {
                     tmp0 += 360f;
                     tmp1 += 360f;
