@@ -47,9 +47,9 @@ namespace ZaldaDor.Framework.Misc
             t = Mathf.Clamp01(t);
             if (t < fTopPart)
             {
-                return GetPingPong(1.0f, fTop, 0.5f * t / fTopPart);
+                return GetPingPong(1.0f, fTop, t / fTopPart);
             }
-            return GetPingPong(1.0f, fBottom, 0.5f * (t - fTopPart) / Mathf.Max(0.0001f, 1.0f - fTopPart));
+            return GetPingPong(1.0f, fBottom, (t - fTopPart) / Mathf.Max(0.0001f, 1.0f - fTopPart));
         }
 
         public static bool PtInRect(Vector2 pt, Rect rt)
