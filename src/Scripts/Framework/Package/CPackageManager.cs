@@ -226,7 +226,7 @@ namespace ZaldaDor.Framework.Package
                 info = new stPackageInfo();
                 this.m_dictionary.Add(path, info);
             }
-            if ((abResult != null) && abResult.isDone)
+            if ((abResult != null) && abResult.isDone && (abResult.assetBundle != null))
             {
                 info.state = enumPackageState.enumPackageState_Success;
                 abResult.assetBundle.LoadAllAssets();
