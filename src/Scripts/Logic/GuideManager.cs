@@ -40,12 +40,13 @@ namespace ZaldaDor.Logic
                 int stepCount = CGuideConfig.GetStepCount(m_CurrentModule);
                 if (m_NextStep - 1 >= stepCount)
                 {
+                    int finishedModule = m_CurrentModule;
                     StopGuide();
                     CurrentModule = 10;
                     SaveGuideModule();
 
                     //Switch Next Module
-                    SwitchToNextModule(m_CurrentModule);
+                    SwitchToNextModule(finishedModule);
                 }
                 else
                 {
