@@ -68,7 +68,7 @@ namespace ZaldaDor.Logic
                 this.nResult = roomInfo.nResult;
                 this.nOwnerId = roomInfo.nOwnerId;
                 this.nRoomType = roomInfo.nRoomType;
-                this.enumRoomType = (RoomType)(this.nRoomType - 1);
+                this.enumRoomType = (RoomType)this.nRoomType;
                 this.nRoomId = roomInfo.nRoomId;
                 this.nPlayMode = roomInfo.nPlayMode;
                 this.nRoomState = (enumRoomState)roomInfo.nRoomState;
