@@ -89,13 +89,17 @@ namespace ZaldaDor.Net
             if (string.IsNullOrEmpty(oldURL) || string.IsNullOrEmpty(newURL))
                 return strOut;
             int nStart = 0;
-            if (oldURL.StartsWith("http"))
+            if (oldURL.StartsWith("https"))
+                nStart = "https://".Length;
+            else if (oldURL.StartsWith("http"))
                 nStart = "http://".Length;
             else if (oldURL.StartsWith("ftp"))
                 nStart = "ftp://".Length;
             if (nStart > 0)
             {
                 int nEnd = oldURL.IndexOf('/', nStart);
+                if (nEnd < 0)
+                    nEnd = oldURL.Length;
                 strOut = oldURL.Replace(oldURL.Substring(nStart, nEnd - nStart), newURL);
             }
             return strOut;
