@@ -174,6 +174,7 @@ namespace ZaldaDor.Net
             }
             if (Application.loadedLevelName.CompareTo("Personal") != 0 || !IHelp.GetAccManager().IfAccept() || isProhibited)
             {
+                mApplyName.Remove(iInventUid);
                 SendInvitationResult(0, iInventUid, iRoomId, iRoomType, iMarryType);
                 return;
             }
