@@ -258,13 +258,13 @@ namespace ZaldaDor.Logic
                 nameArray = m_NameArrayFemale;
             }
 
-            bool isEmpty = true;
+            bool isEmpty = false;
 
             for (int i = 0, iMax = nameArray.Length; i < iMax; ++i)
             {
-                if (nameArray[i].Count > 0)
+                if (nameArray[i].Count == 0)
                 {
-                    isEmpty = false;
+                    isEmpty = true;
                     break;
                 }
             }
