@@ -209,6 +209,18 @@ namespace ZaldaDor.Framework.Scene
             {
                 newObj = m_Scene;
             }
+            else if (type == enumSceneObjType.SCENE_OBJ_MAIN_ROLE)
+            {
+                newObj = null;
+            }
+            else if (type == enumSceneObjType.SCENE_OBJ_ROLE)
+            {
+                newObj = FindSceneRoleByName(strName);
+            }
+            else if (type == enumSceneObjType.SCENE_OBJ_ITEM_MISC)
+            {
+                newObj = FindPropItemByName(strName);
+            }
             else //其他对象 进行查找判定
             {
                 newObj = FindGameObj(strName);
@@ -714,6 +726,20 @@ namespace ZaldaDor.Framework.Scene
         {
             CreateGameObj("mainRole", enumSceneObjType.SCENE_OBJ_MAIN_ROLE);
         }
+        private ISceneBaseObj FindSceneRoleByName(string strName)
+        {
+            if (string.IsNullOrEmpty(strName))
+                return null;
+
+            for (int i = 0; i < m_SceneObjArrayRole.Count; i++)
+            {
+                ISceneRole roleObj = m_SceneObjArrayRole[i] as ISceneRole;
+                if (null != roleObj && string.Compare(roleObj.GetName(), strName) == 0)
+                    return roleObj;
+            }
+            return null;
+        }
+
         private ISceneBaseObj FindSceneOtherObj(string strName)
         {
             int nIndex = FindRoleObjIndex(strName);
