@@ -86,7 +86,7 @@ public class CYunvaApi : MonoBehaviour
 		string filename = string.Empty;
 		int voiceLen = 0;
 		int channelType = 0;
-		int userId = 0;
+		long userId = 0;
 		string voiceType = "VOICE";
 
 		string[] msgs = msg.Split('|');
@@ -103,7 +103,7 @@ public class CYunvaApi : MonoBehaviour
 			channelType = Convert.ToInt32(msgs[3]);
 		
 		if (msgs.Length > 4)
-			userId = Convert.ToInt32(msgs[4]);
+			userId = Convert.ToInt64(msgs[4]);
 		
 		if (m_UnLoadResult != null)
 		{
