@@ -16,6 +16,8 @@ public class uiDoubleAward : uiActivityPage
 
     private long m_left_time;
 
+    private float m_elapsed_seconds;
+
     private int m_reward_type;
 
     private const int TIME_DELTA = 60; // 1 point means 60 seconds.
@@ -57,7 +59,9 @@ public class uiDoubleAward : uiActivityPage
         }
         if(m_left_time > 0)
         {
-            m_left_time -= (long)(Time.deltaTime/TIME_DELTA);
+            m_elapsed_seconds += Time.deltaTime;
+            m_left_time -= (long)(m_elapsed_seconds / TIME_DELTA);
+            m_elapsed_seconds %= TIME_DELTA;
             // 将总分钟数，转换为小时和分钟
             string format_string = string.Empty;
             if (m_reward_type == (int)enumDoubleType.DoubleType_Max)
