@@ -56,11 +56,12 @@ public class uiFstWinAward : uiActivityPage
     protected void OnFreshPage(ZaldaDor.Logic.IActivityDetail activityInfo)
     {
         m_Description.text = ZaldaDor.Logic.CActivityManager.GetInstance().GetCommonDescText(ZaldaDor.Logic.CActivityManager.CurrentActivityID);
+        //save
+        if (m_isIconReady)
+            m_iconTrans = m_uiAwardIcon.transform.localScale;
         //设置默认Icon
         m_isIconReady = true;
         m_awardGoodsId = -1;
-        //save
-        m_iconTrans = m_uiAwardIcon.transform.localScale;
 
         ZaldaDor.Logic.CActivityFirstWinAward info = (ZaldaDor.Logic.CActivityFirstWinAward)activityInfo;
         int state = info.AwardState;
