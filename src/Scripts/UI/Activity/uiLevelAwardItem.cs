@@ -101,7 +101,8 @@ public class uiLevelAwardItem : MonoBehaviour {
         m_award_count.text = "X" + item.Amount;
         m_award_count.alpha = award_alpha;
         m_award_config_id = item.ConfigId;
-        m_icon_local_scale = m_award_icon.transform.localScale;
+        if (Vector3.zero == m_icon_local_scale)
+            m_icon_local_scale = m_award_icon.transform.localScale;
         m_is_icon_ready = LoadIcon(m_award_config_id, m_icon_local_scale);
         m_award_index = award_index;
         m_accept_award_handle = accept_award_handle;
