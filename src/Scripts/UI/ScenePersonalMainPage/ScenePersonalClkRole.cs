@@ -82,7 +82,7 @@ public class ScenePersonalClkRole : MonoBehaviour
             m_RotateStartPos = Vector2.zero;
         }
 
-        if(m_bClkingInside && !bTouchScreen && (UICamera.hoveredObject == gameObject))
+        if(m_bClkingInside && !bTouchScreen)
         {
             m_bClkingInside = bTouchScreen;
             return;
