@@ -116,6 +116,7 @@ namespace ZaldaDor.Tests
             Type("BlueprintList/Controler/item0 OnActive", "btnCompose OnClick");
             RunUntil(() => hair + 1 == Clothes(10200101), "the spiky hair");
             RunUntil(() => silk == Amount(80001) && lace == Amount(80002) && prints + 1 == Amount(90001) && 50 == Prop("GCash"), "the fragments, blueprint and fee taken");
+            RunUntil(() => "X " + (prints + 1) == GameObject.Find("BlueprintList/Controler/item0/Count").GetComponent<UILabel>().text, "the blueprint's count shown again");
 
             Type("BlueprintList/Controler/item0 OnActive", "btnCompose OnClick");
             RunUntil(() => CTestEnv.LogContains("screen: hint Too few fragments or blueprints."), "the refusal");

@@ -194,14 +194,15 @@ public class uiFragmentCompose : MonoBehaviour {
 		int iCount = group.GetCount ();
 		int iCurCount = this.m_BlueprintList.GetCount ();
 
-		// 当前的子项数量比目标值小
-		if (iCurCount < iCount)
+		// 当前的子项数量不大于目标值
+		if (iCurCount <= iCount)
 		{
 			// 增加子列表
-			this.m_BlueprintList.Increase (iCount - iCurCount);
+			if (iCurCount < iCount)
+				this.m_BlueprintList.Increase (iCount - iCurCount);
 
 			// 依次给子列表赋值
-			for (int i = iCurCount; i < iCount; i++)
+			for (int i = 0; i < iCount; i++)
 			{
 				CPropItem item = CPropManager.GetInstance ().GetPropItem (group.GetItemByIndex (i));
 
