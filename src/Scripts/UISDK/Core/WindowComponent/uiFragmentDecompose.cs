@@ -170,16 +170,17 @@ public class uiFragmentDecompose : MonoBehaviour
 			this.m_uiDecomposeItemList.Increase (iCount - iCurCount);
 
 			// 依次给子列表赋值
-			for (int i = iCurCount; i < iCount; i++)
+			for (int i = 0; i < iCount; i++)
 			{
 				this.m_uiDecomposeItemList.GetChild (i).GetComponent<uiEquipListCell> ().SetData (itemList[i]);
 			}
 		}
-		// 当前的子项数量比目标值大
-		else if (iCurCount > iCount)
+		// 当前的子项数量不小于目标值
+		else
 		{
 			// 减少子列表
-			this.m_uiDecomposeItemList.Remove (iCurCount - iCount);
+			if (iCurCount > iCount)
+				this.m_uiDecomposeItemList.Remove (iCurCount - iCount);
 
 			// 依次给子列表赋值
 			for (int i = 0; i < iCount; i++)
