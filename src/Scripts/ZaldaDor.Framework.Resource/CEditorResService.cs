@@ -120,6 +120,10 @@ namespace ZaldaDor.Framework.Resource
 					}
 					return res;
 				}
+				if (callBack != null)
+				{
+					data.m_ptrCallBack += (resName, resObj, resUser) => callBack(resName, resObj, userData);
+				}
 				return null;
 			}
 			
