@@ -172,7 +172,7 @@ public class CVersionWWW : MonoBehaviour
             {
                 if (unpresser.IfDone())
                 {
-                    if (enumVersionState.enumVersionState_Unpress_Start == s_LoadingWWWState)
+                    if (enumVersionState.enumVersionState_DBUpdate_End == s_LoadingWWWState)
                     {
                         SetCheckState(enumVersionState.enumVersionState_Unpress_End);
                         CVersionManager.GetInstance().PushTaskResult(string.Empty);
