@@ -91,7 +91,7 @@ namespace ZaldaDor.Framework.Scene
 
                 IResourceManager.GetInstance().ClearCache(strPath);
 
-                XmlElement elemRoot = (null != doc) ? doc.FirstChild as XmlElement : null;
+                XmlElement elemRoot = (null != doc) ? doc.DocumentElement : null;
                 if (null == elemRoot)
                 {
                     this.m_dictionary[nKey] = null;
