@@ -314,6 +314,7 @@ namespace ZaldaDor.Logic
             if (0 > value) { return false; }
             // 当前分数加上剩余击棍按当前连击能拿到的最大分数仍不够设定的分数，就是失败
             CBeatKeySequenceInfo sequenceInfo = IHelp.GetBeatKeyManager().GetCurBeatKeyTotalInfo();
+            if (null == sequenceInfo) { return false; }
             int futureJudgeCnt = Mathf.Max(0, sequenceInfo.judgeCount - IHelp.GetBeatKeyManager().GetJudgedBeatKeyCnt());
             int maxFutureScore = CBeatKeyCtrlNode.GetShouldGetMaxScore(IHelp.GetBeatKeyManager().GetCombo(), futureJudgeCnt);
             if (this.m_Score > value + maxFutureScore) { return true; }
@@ -383,6 +384,7 @@ namespace ZaldaDor.Logic
             {
                 // 当前连击数加上剩余击棍数仍不够设定的连击数，就是失败
                 CBeatKeySequenceInfo sequenceInfo = IHelp.GetBeatKeyManager().GetCurBeatKeyTotalInfo();
+                if (null == sequenceInfo) { return false; }
                 int futureJudgeCnt = Mathf.Max(0, sequenceInfo.judgeCount - IHelp.GetBeatKeyManager().GetJudgedBeatKeyCnt());
                 if (this.m_Combo > IHelp.GetBeatKeyManager().GetCombo() + futureJudgeCnt) { return true; }
             }
