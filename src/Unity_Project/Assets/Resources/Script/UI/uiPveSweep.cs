@@ -272,7 +272,7 @@ public class uiPveSweep : MonoBehaviour
             string path = CPropManager.GetIconPath(id);
             UITexture txt = showIcons[i].transform.FindChild("iconTexture").GetComponent<UITexture>();
             bool loaded = CMiscHelp.SetTextureIcon(txt, path, new Vector3(110, 110, 1)); 
-            mStateDic.Add(id+"_true");
+            mStateDic.Add(id + "_" + loaded.ToString());
         }
         mDetailCloseAndAgain.SetActive(true);
     }
