@@ -93,6 +93,12 @@ namespace ZaldaDor.Logic
                 if(null != t.TimerProc) 
                 {
                     t.TimerProc();
+                    int curIndex = _IndexOfTimer(t);
+                    if (curIndex < 0)
+                    {
+                        continue;
+                    }
+                    index = curIndex;
                 }
 
                 //runtimes 小于0 是无限次数定时器
@@ -103,6 +109,7 @@ namespace ZaldaDor.Logic
                 else
                 {
                     --t.RunTimes;//次数减1
+                    t.TimeElapsed = t.TimeSpan;
                     if(t.RunTimes <= 0)
                     {
                         _KillTimerByIndex(index);
@@ -115,6 +122,18 @@ namespace ZaldaDor.Logic
             }//end of timerset loop
         }
 
+
+        private int _IndexOfTimer(CTimerData data)
+        {
+            for (int i = 0, icnt = m_TimerSet.size; i < icnt; ++i)
+            {
+                if (m_TimerSet[i] == data)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
 
         private void _KillTimerByIndex(int timerIndex)
         {
