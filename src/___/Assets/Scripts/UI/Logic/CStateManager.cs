@@ -8,6 +8,7 @@ namespace ZaldaDor.Logic
         private int  m_operation;
         private CDataArray m_data;
         private ChangeStateCallback m_callback;
+        private int m_requestSeq;
 
         private CStateManager()
         {
@@ -46,7 +47,12 @@ namespace ZaldaDor.Logic
             m_callback = callback;
             m_bWaitResult = true;
 
-            ZaldaDor.Logic.CTimerManager.GetInstance().CreateTimer(OVERTIME, ChangeOverTimeCallback, 1);
+            int seq = ++m_requestSeq;
+            ZaldaDor.Logic.CTimerManager.GetInstance().CreateTimer(OVERTIME, () =>
+            {
+                if (seq == m_requestSeq && m_bWaitResult)
+                    ChangeOverTimeCallback();
+            }, 1);
 
             ZaldaDor.CDataArray dataArr = new ZaldaDor.CDataArray();
             dataArr.Push((int)ZaldaDor.Net.opID.ChangeStateReqID);
