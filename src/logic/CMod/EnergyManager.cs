@@ -57,7 +57,10 @@ namespace ZaldaDor.Logic
                 int curVipLevel     = msg.GetInt(++index, 0);
                 //超出vip等级的配置请舍去
                 if (curVipLevel > Common.MAX_VIP_LEVEL)
+                {
+                    index += 3;
                     continue;
+                }
 
                 int curBuyTimes     = msg.GetInt(++index, 0);
                 int curCost         = msg.GetInt(++index, 0);
