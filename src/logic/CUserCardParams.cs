@@ -187,6 +187,11 @@ namespace ZaldaDor.Logic
                             m_propAll.Add(key_.ToString(), msg.GetWideStr(nIndex, string.Empty));
                         }
                         break;
+                    case emUnitType.UNIT_TYPE_FLOAT:
+                        {
+                            m_propAll.Add(key_.ToString(), msg.GetFloat(nIndex, 0f));
+                        }
+                        break;
                     default:
                         break;
                 }
