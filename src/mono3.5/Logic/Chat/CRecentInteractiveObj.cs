@@ -57,7 +57,7 @@ namespace ZaldaDor.Logic
                 return;
             }
             Directory.CreateDirectory(CChatHelper.DEST_DIRECTORY);
-            File.WriteAllText(GetFileName(), string.Join("\n", s_List));
+            File.WriteAllText(GetFileName(), string.Join("\n", s_List.ConvertAll<string>(id => id.ToString()).ToArray()));
             s_Changed = false;
         }
 
