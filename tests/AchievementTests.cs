@@ -53,7 +53,10 @@ namespace ZaldaDor.Tests
             Assert.True(CAchievementMgr.GetInstance().GetActiveDetail().IsComp());
             Type("BtnAchDraw OnClick");
             RunUntil(() => cards + 2 == Amount(10001), "the award");
-            Type("BtnAchDraw OnClick");
+            // 领过了: 领奖按钮收起, 点不到; 服务器也不发第二次
+            RunUntil(() => null == GameObject.Find("BtnAchDraw"), "the claim button hidden");
+            Assert.False(m_Host.Deliver("BtnAchDraw OnClick"));
+            CAchievementMgr.GetInstance().OnDrawAward();
             m_Host.RunFrames(60);
             Assert.Equal(cards + 2, Amount(10001));
             Assert.True(CAchievementMgr.GetInstance().GetActiveDetail().IsGetAward());

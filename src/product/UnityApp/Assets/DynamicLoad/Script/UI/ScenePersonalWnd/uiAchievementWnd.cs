@@ -181,8 +181,8 @@ public class uiAchievementWnd : MonoBehaviour
             }
             else
             {
-                m_uiDraw.isEnabled = true;
-                m_uiDraw.gameObject.SetActive(true);
+                m_uiDraw.isEnabled = !detail.isDraw;
+                m_uiDraw.gameObject.SetActive(!detail.isDraw);
             }
 
             // 图片是没有过度做法，比如有多个frame
