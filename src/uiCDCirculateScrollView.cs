@@ -181,7 +181,7 @@ public class DMCDCirculateScrollView : MonoBehaviour
                 if (!m_circulate)
                     return false;
 
-                m_LogicStart = (1 - m_listView.Length % 2) + m_HalfOffset;
+                m_LogicStart = m_maxCount - 1 - m_HalfOffset;
             }
             else
             {
