@@ -174,7 +174,7 @@ public class uiChatManager : MonoBehaviour
 
     void OnDestroy()
     {
-        if (m_ChatImageContainer.mainTexture != null)
+        if (m_ChatImageContainer.mainTexture != null && m_ChatImageContainer.mainTexture != IResourceManager.GetInstance().GetTexture("ui/personal/wait"))
         {
             Destroy(m_ChatImageContainer.mainTexture);
         }
@@ -364,11 +364,11 @@ public class uiChatManager : MonoBehaviour
     void OnHideChatImageProc()
     {
         m_ChatImageContainer.gameObject.SetActive(false);
-        if (m_ChatImageContainer.mainTexture != null)
+        if (m_ChatImageContainer.mainTexture != null && m_ChatImageContainer.mainTexture != IResourceManager.GetInstance().GetTexture("ui/personal/wait"))
         {
             Destroy(m_ChatImageContainer.mainTexture);
-            m_ChatImageContainer.mainTexture = null;
         }
+        m_ChatImageContainer.mainTexture = null;
     }
 
     // 输入内容改变
