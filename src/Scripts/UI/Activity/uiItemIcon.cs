@@ -65,7 +65,8 @@ public class uiItemIcon : MonoBehaviour
         }
         if (null != m_uiIcon)
         {
-            m_iconScale = m_uiIcon.transform.localScale;
+            if (Vector3.zero == m_iconScale)
+                m_iconScale = m_uiIcon.transform.localScale;
             m_isIconReady = CMiscHelp.SetTextureIcon(m_uiIcon, CShopManager.GetIconPath(m_configId), m_iconScale);
         }
             

@@ -117,7 +117,8 @@ public class uiLevelFastAwardItem : MonoBehaviour
 
         //获取物品ID更新图标
         m_award_config_id = award_item.ConfigId;
-        m_icon_local_scale = m_award_icon.transform.localScale;
+        if (Vector3.zero == m_icon_local_scale)
+            m_icon_local_scale = m_award_icon.transform.localScale;
         m_is_icon_ready = CMiscHelp.SetTextureIcon(m_award_icon, CShopManager.GetIconPath(m_award_config_id), m_icon_local_scale);
 
         //记录基本信息
