@@ -29,7 +29,7 @@ namespace ZaldaDor.Framework.Movie
 			
 			public int Compare(stData_t lhs, stData_t rhs)
 			{
-				return (int)Mathf.Sign(lhs._Time - rhs._Time);
+				return lhs._Time.CompareTo(rhs._Time);
 			}
 		}
 		
