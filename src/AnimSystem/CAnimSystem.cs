@@ -620,7 +620,7 @@ namespace ZaldaDor.Framework.Movie
 					return false;
 				}
 
-				XmlNode element = doc?.FirstChild;
+				XmlNode element = doc?.DocumentElement;
 				XmlNodeList xmlNodeList = element?.ChildNodes;
 				
 				if (null == xmlNodeList)
@@ -713,7 +713,7 @@ namespace ZaldaDor.Framework.Movie
 		{
 			this.DelSequenceAll();
 			
-			XmlNode rootElement = element?.FirstChild;
+			XmlNode rootElement = element?.DocumentElement;
 			XmlNodeList xmlNode = rootElement?.ChildNodes;
 			if (null == xmlNode)
 				return false;

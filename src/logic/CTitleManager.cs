@@ -234,7 +234,7 @@ namespace ZaldaDor.Logic
                 IResourceManager.GetInstance().ClearCache("text/titleCfg");
                 loadedObj = null;
 
-                XmlElement root = null != xmlDoc ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement root = null != xmlDoc ? xmlDoc.DocumentElement : null;
            
                 XmlNodeList nodelist = root.ChildNodes;
                 if (null == nodelist)

@@ -76,7 +76,7 @@ namespace ZaldaDor.Logic
             doc.LoadXml(text_asset.text);
             text_asset = null;
 
-            XmlElement root = doc.FirstChild as XmlElement;
+            XmlElement root = doc.DocumentElement;
             XmlNodeList nodelist = root.ChildNodes;
 
             if (null == nodelist)

@@ -196,7 +196,7 @@ namespace ZaldaDor.Logic
 				{
 					xmldoc.XmlResolver = null;
 					xmldoc.LoadXml(text.text);
-					XmlElement root = xmldoc.FirstChild as XmlElement;
+					XmlElement root = xmldoc.DocumentElement;
 					nodelist = root != null ? root.ChildNodes : null;
 				}
 

@@ -88,7 +88,7 @@ namespace ZaldaDor.Logic
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(loadedObj.text);
-                XmlElement root = (null != doc) ? doc.FirstChild as XmlElement : null;
+                XmlElement root = (null != doc) ? doc.DocumentElement : null;
 
                 XmlNodeList listRootNode = root.ChildNodes;
 

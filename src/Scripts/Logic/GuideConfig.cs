@@ -232,7 +232,7 @@ namespace ZaldaDor.Logic
                 if (null != xml)
                 {
                     xml.LoadXml(configAsset.text);
-                    XmlElement rootElem = xml.FirstChild as XmlElement;
+                    XmlElement rootElem = xml.DocumentElement;
                     moduleNodes = null != rootElem ? rootElem.ChildNodes : null;
                 }
                 if (null == moduleNodes)

@@ -393,7 +393,7 @@ namespace ZaldaDor.Logic
 				xmlDocument.LoadXml(_json_asset.text);
 				IResourceManager.GetInstance().ClearCache("Config/NewMenuConfig");
 				_json_asset = null;
-				var xmlRoot = xmlDocument?.FirstChild as XmlElement;
+				var xmlRoot = xmlDocument?.DocumentElement;
 				XmlNodeList xmlNodeList = xmlRoot.ChildNodes;
 				if (null == xmlNodeList)
 				{

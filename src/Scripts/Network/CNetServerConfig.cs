@@ -42,7 +42,7 @@ namespace ZaldaDor.Net
             try
             {
                 xmlDoc.LoadXml(tmpRes.text);
-                XmlElement rootElem = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement rootElem = xmlDoc != null ? xmlDoc.DocumentElement : null;
                 if (rootElem != null)
                 {
                     XmlNodeList arrServerSetting = rootElem != null ? rootElem.ChildNodes : null;

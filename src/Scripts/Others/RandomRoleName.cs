@@ -171,7 +171,7 @@ namespace ZaldaDor.Logic
                     doc.XmlResolver = null;
                     doc.LoadXml(configRes.text);
 
-                    XmlElement root = (null != doc) ? doc.FirstChild as XmlElement : null;
+                    XmlElement root = (null != doc) ? doc.DocumentElement : null;
 
                     nameNodes = (null != root) ? root.ChildNodes : null;
                 }

@@ -71,7 +71,7 @@ namespace ZaldaDor.Framework.Scene
             try
             {
                 doc.LoadXml(text.text);
-                XmlNode root = doc.FirstChild;
+                XmlNode root = doc.DocumentElement;
                 XmlNodeList nodeItemList =(null!=root)?root.ChildNodes:null;
                 if (null!=nodeItemList)
                 {

@@ -111,7 +111,7 @@ namespace ZaldaDor.Logic
                 {
                     document.XmlResolver = null;
                     document.LoadXml(textData.text);
-                    System.Xml.XmlElement root = document.FirstChild as System.Xml.XmlElement;
+                    System.Xml.XmlElement root = document.DocumentElement;
                     nodeList = null != root ? root.ChildNodes : null;
                 }
                 if (null == nodeList) { return false; }

@@ -66,7 +66,7 @@ namespace ZaldaDor.Logic
                 {
                     document.XmlResolver = null;
                     document.LoadXml(textData.text);
-                    XmlElement root = document.FirstChild as XmlElement;
+                    XmlElement root = document.DocumentElement;
                     nodeList = null != root ? root.ChildNodes : null;
                 }
                 if (null == nodeList) { return false; }

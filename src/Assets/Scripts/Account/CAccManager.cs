@@ -162,7 +162,7 @@ namespace ZaldaDor
                 XmlNode root = null;
                 if (doc != null)
                 {
-                    root = doc.FirstChild;
+                    root = doc.DocumentElement;
                 }
 
                 XmlNodeList childCollection = null;
@@ -236,7 +236,7 @@ namespace ZaldaDor
                 XmlNode root = null;
                 if (doc != null)
                 {
-                    root = doc.FirstChild;
+                    root = doc.DocumentElement;
                 }
 
                 XmlNodeList childCollection = null;

@@ -28,7 +28,7 @@ namespace ZaldaDor.Logic
                     document.LoadXml(asset.text);
                     IResourceManager.GetInstance().ClearCache("Config/interactiveCfg");
                     asset = null;
-                    XmlElement firstChild = document.FirstChild as XmlElement;
+                    XmlElement firstChild = document.DocumentElement;
                     XmlNodeList childNodes = firstChild.ChildNodes;
                     if (childNodes != null)
                     {

@@ -28,7 +28,7 @@ namespace ZaldaDor.Framework.Package
                 document.XmlResolver = null;
                 string xml = System.Text.Encoding.Default.GetString(wwwTarget.bytes);
                 document.LoadXml(xml);
-                System.Xml.XmlNode firstChild = document.FirstChild;
+                System.Xml.XmlNode firstChild = document.DocumentElement;
                 System.Xml.XmlNodeList childNodes = (firstChild != null) ? firstChild.ChildNodes : null;
                 if (childNodes == null)
                 {

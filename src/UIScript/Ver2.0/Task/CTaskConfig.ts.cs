@@ -136,7 +136,7 @@ namespace ZaldaDor.Logic
                 doc.XmlResolver = null;
                 doc.LoadXml(loadedObj.text);
 
-                XmlElement rootData = doc?.FirstChild as XmlElement;
+                XmlElement rootData = doc?.DocumentElement;
                 XmlNodeList dataNodeLst = rootData?.ChildNodes;
                 if (null == dataNodeLst)
                 {

@@ -152,7 +152,7 @@ public abstract class CSignsBase
             IResourceManager.GetInstance().ClearCache("Config/reminderBaseConfig");
             obj = null;
 
-            XmlElement elem = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+            XmlElement elem = xmlDoc != null ? xmlDoc.DocumentElement : null;
             XmlNodeList item_list = elem.ChildNodes;
 
             if (null == item_list)

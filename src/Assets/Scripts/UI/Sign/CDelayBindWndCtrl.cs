@@ -701,7 +701,7 @@ namespace ZaldaDor.Logic
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.XmlResolver = null;
                 xmldoc.LoadXml(loadedObj.text);
-                XmlElement rootelem = xmldoc.FirstChild as XmlElement;
+                XmlElement rootelem = xmldoc.DocumentElement;
                 XmlNodeList nodeList = rootelem.ChildNodes;
                 if (null == nodeList)
                 {

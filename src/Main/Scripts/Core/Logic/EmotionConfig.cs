@@ -31,7 +31,7 @@ namespace ZaldaDor.Logic
                 IResourceManager.GetInstance().ClearCache("Config/emotionCfg");
                 emotionFile = null;
 
-                XmlElement element = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement element = xmlDoc != null ? xmlDoc.DocumentElement : null;
                 XmlNodeList nodes = element.ChildNodes;
                 if (null == nodes)
                 {

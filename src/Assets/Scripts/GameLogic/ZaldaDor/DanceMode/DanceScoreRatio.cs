@@ -141,7 +141,7 @@ namespace ZaldaDor.DanceMode
                     {
                         xmlDoc.XmlResolver = null;
                         xmlDoc.LoadXml(loadedObj.text);
-                        XmlElement rootElement = xmlDoc.FirstChild as XmlElement;
+                        XmlElement rootElement = xmlDoc.DocumentElement;
                         if(null != rootElement)
                         {
                             allGroupList = rootElement.ChildNodes;

@@ -466,7 +466,7 @@ namespace ZaldaDor.Logic
                 xmlDoc.XmlResolver = null;
                 xmlDoc.LoadXml(xmlAsset.text);
 
-                XmlElement rootElement = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement rootElement = xmlDoc != null ? xmlDoc.DocumentElement : null;
                 XmlNodeList nodeList = rootElement.ChildNodes;
                 if (null == nodeList)
                 {
@@ -600,7 +600,7 @@ namespace ZaldaDor.Logic
                 IResourceManager.GetInstance().ClearCache("Config/pveStoryConfig");
                 xmlAsset = null;
 
-                XmlElement rootElement = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement rootElement = xmlDoc != null ? xmlDoc.DocumentElement : null;
                 XmlNodeList nodeList = rootElement.ChildNodes;
                 if (null == nodeList)
                 {

@@ -362,7 +362,7 @@ namespace ZaldaDor.Logic
             try
             {
                 XmlDocument xmlDoc = GetPVEConfig(level, subLevel);
-                XmlElement rootElement = xmlDoc != null ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement rootElement = xmlDoc != null ? xmlDoc.DocumentElement : null;
                 XmlNodeList nodeList = rootElement != null ? rootElement.ChildNodes : null;
                 if (null == nodeList)
                 {

@@ -62,7 +62,7 @@ namespace ZaldaDor.Framework.Scene
 				xmlDoc.LoadXml(xml.text);
                 IResourceManager.GetInstance().ClearCache(resPath);
 
-                XmlElement root = (null != xmlDoc) ? xmlDoc.FirstChild as XmlElement : null;
+                XmlElement root = (null != xmlDoc) ? xmlDoc.DocumentElement : null;
                 if (null == root)
                 {
                     m_dictionary[animName] = null;

@@ -96,7 +96,7 @@ namespace ZaldaDor.Logic
                 document.LoadXml(loadedObj.text);
 
                 // read all the items
-                XmlNode xmlRoot = document.FirstChild; ;
+                XmlNode xmlRoot = document.DocumentElement; ;
                 if (null == xmlRoot
                     || null == xmlRoot.ChildNodes)
                 {

@@ -160,7 +160,7 @@ namespace ZaldaDor.Framework
                 doc.XmlResolver = null;
                 doc.LoadXml(asset.text);
                 IResourceManager.GetInstance().ClearCache("SoundInfo/SoundAll");
-                XmlNode node = doc.FirstChild;
+                XmlNode node = doc.DocumentElement;
                 if ((node == null) || (node.ChildNodes == null))
                 {
                     return false;

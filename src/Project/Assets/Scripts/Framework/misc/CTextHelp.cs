@@ -84,7 +84,7 @@ namespace ZaldaDor.Framework.Misc
                  XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(texAsset.text);
-                 XmlNode node = doc.FirstChild;
+                 XmlNode node = doc.DocumentElement;
                 if ((node == null) || (node.ChildNodes == null))
                 {
                     return false;

@@ -62,7 +62,7 @@ namespace ZaldaDor.Logic
                 IResourceManager.GetInstance().ClearCache("Config/propEquipCfg");
                 configFile = null;
 
-                XmlElement SubscribeList = doc.FirstChild as XmlElement;
+                XmlElement SubscribeList = doc.DocumentElement;
                 XmlNodeList table = SubscribeList.ChildNodes;
 
                 if (null == table)

@@ -51,7 +51,7 @@ namespace ZaldaDor.Logic
                 doc.XmlResolver = null;
                 doc.LoadXml(loadedObj.text);
                 
-                XmlElement rootElement = doc.FirstChild as XmlElement;
+                XmlElement rootElement = doc.DocumentElement;
                 XmlNodeList table = rootElement.ChildNodes;
  
                 if (null == table)

@@ -265,7 +265,7 @@ public class CSignsManager
             ZaldaDor.Framework.Resource.IResourceManager.GetInstance().ClearCache("Config/reminderPathConfig");
             text = null;
 
-            System.Xml.XmlElement rootElem = (null != xmlDoc) ? (xmlDoc.FirstChild as System.Xml.XmlElement) : null;
+            System.Xml.XmlElement rootElem = (null != xmlDoc) ? xmlDoc.DocumentElement : null;
 
             // Get the config table.
             System.Xml.XmlNodeList tableNodes = rootElem.ChildNodes;
