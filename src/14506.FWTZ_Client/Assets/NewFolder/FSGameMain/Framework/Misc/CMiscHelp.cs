@@ -789,7 +789,7 @@ namespace ZaldaDor.Framework.Misc
 			
 			try
 			{
-				fResult = Convert.ToSingle(strValue);
+				fResult = Convert.ToSingle(strValue, System.Globalization.CultureInfo.InvariantCulture);
 				return true;
 			}
 			catch
@@ -835,7 +835,7 @@ namespace ZaldaDor.Framework.Misc
 			
 			try
 			{
-				dResult = Convert.ToDouble(strValue);
+				dResult = Convert.ToDouble(strValue, System.Globalization.CultureInfo.InvariantCulture);
 				return true;
 			}
 			catch
