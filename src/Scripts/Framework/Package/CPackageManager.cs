@@ -149,16 +149,9 @@ namespace ZaldaDor.Framework.Package
                         callBack(path, info.result, userData);
                     }
                 }
-                else
+                else if (callBack != null)
                 {
-                    if (callBack != null)
-                    {
-                        info.m_callBackPtr = callBack;
-                    }
-                    if ((info.m_userData != userData) && (userData != 0))
-                    {
-                        info.m_userData = userData;
-                    }
+                    info.m_callBackPtr += (resName, resObj, resUser) => callBack(resName, resObj, userData);
                 }
                 return result;
             }
