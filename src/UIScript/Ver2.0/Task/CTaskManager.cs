@@ -316,7 +316,8 @@ namespace ZaldaDor.Logic
             arr.Push(awardLevel);
             arr.Flush();
             m_isWaitingResult = true;
-            CTimerManager.GetInstance().CreateTimer(5, new TimerCallbackProc(this.AcceptAwardOverTime), 1);
+            CTimerManager.GetInstance().KillTimer(m_overTimeTimer);
+            m_overTimeTimer = CTimerManager.GetInstance().CreateTimer(5, new TimerCallbackProc(this.AcceptAwardOverTime), 1);
         }
 
         public void RequestDailyAwardInfo()
@@ -326,7 +327,8 @@ namespace ZaldaDor.Logic
             arr.Flush();
             m_isWaitingResult = true;
             m_isDailyAwardReady = false;
-            CTimerManager.GetInstance().CreateTimer(5, new TimerCallbackProc(this.RequestDataOverTime), 1);
+            CTimerManager.GetInstance().KillTimer(m_overTimeTimer);
+            m_overTimeTimer = CTimerManager.GetInstance().CreateTimer(5, new TimerCallbackProc(this.RequestDataOverTime), 1);
         }
 
         public void FreshDailyAwardInfo(CDataArray data)
@@ -459,6 +461,7 @@ namespace ZaldaDor.Logic
         private int m_dailyActiveLevel;
         private CTaskDailyAward[] m_dailyAwardArr;
         private bool m_isWaitingResult;
+        private int m_overTimeTimer = -1;
         private bool m_isDailyAwardReady;
         private bool m_isNeedFreshAward;
         private bool m_isNeedFreshGiftList;
