@@ -211,7 +211,7 @@ public class ScenePersonalShopCartItem : MonoBehaviour
             return;
         }
 
-        if (!CShopManager.IsClothing(destData.itemServerID))
+        if (!CShopManager.IsClothing(destData.modelID))
         {
             ScenePersonalWndShop personalShopWnd = ScenePersonalWndShop.GetInstance();
             if (null != personalShopWnd)
@@ -241,7 +241,7 @@ public class ScenePersonalShopCartItem : MonoBehaviour
             return;
         }
 
-        if (null != m_ShopCartBtn && !CShopManager.IsClothing(destData.itemServerID) )
+        if (null != m_ShopCartBtn && !CShopManager.IsClothing(destData.modelID) )
         {
             m_ShopCartBtn.SetActive(false);
         }
@@ -260,7 +260,7 @@ public class ScenePersonalShopCartItem : MonoBehaviour
             return;
         }
 
-        if (!CShopManager.IsClothing(destData.itemServerID))
+        if (!CShopManager.IsClothing(destData.modelID))
         {
             OnClkShopCart();
             return;
