@@ -40,7 +40,7 @@ namespace ZaldaDor.Logic
 	{
 		static bool s_IsRechargeUnitChange;
 		static string CONFIG_PATH = "Config/rechargeCfg";
-		static List<CRechargeUnit> m_RechargeUnitSet;
+		static List<CRechargeUnit> m_RechargeUnitSet = new List<CRechargeUnit>();
 
 		public static int GetUnitCount()
 		{
