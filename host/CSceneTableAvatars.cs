@@ -1,4 +1,4 @@
-// The roles in the scenes (job 11): nothing is drawn, so in each scene that shows roles the host watches
+// The roles in the scenes: nothing is drawn, so in each scene that shows roles the host watches
 // them (CRoleWatch) and prints, as it prints the message boxes, what a player would see of each role: its
 // name, the clothes on it (the model items under its category nodes) and the animation it plays, each time
 // that changes ("screen: role ..."). In the waiting room a touch on another role opens its menu

@@ -1,4 +1,4 @@
-// The chat windows (job 14), read off their scripts: the lobby page Chat (13, uiChatManager on "Wnd_Chat")
+// The chat windows, read off their scripts: the lobby page Chat (13, uiChatManager on "Wnd_Chat")
 // that CDelayBindWndCtrl makes from text/uiPageCfg, its chat bubbles ui/chatHistory/Wnd_ChatMe and
 // Wnd_ChatOther (uiChatCell), the emotion atlas ui/chatButton/emoticonsPrefab, the loudspeaker window
 // ui/Speaker/Wnd_Speaker (uiSpeaker, its box "Panel/anchorT/box" uiSpeakBox) that logicRegisterUICamera keeps,

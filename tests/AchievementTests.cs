@@ -5,7 +5,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 成就与成就馆、转盘与许愿池、碎片工坊 (任务 28, 30, 31): 新角色 (1000 金 100 钻) 用 README 的输入行;
+    // 成就与成就馆、转盘与许愿池、碎片工坊: 新角色 (1000 金 100 钻) 用 README 的输入行;
     // 同一进程里先前角色的道具还在客户端的道具池里, 所以数的是变化
     public class AchievementTests : CHostDriver, IClassFixture<CServerProcess>
     {

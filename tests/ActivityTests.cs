@@ -5,7 +5,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 活动、签到、在线与等级奖励、礼品码, 任务与活跃度 (任务 26, 27): 新角色 (1000 金) 用 README 的输入行;
+    // 活动、签到、在线与等级奖励、礼品码, 任务与活跃度: 新角色 (1000 金) 用 README 的输入行;
     // 同一进程里先前角色的道具还在客户端的道具池里, 所以数的是变化
     public class ActivityTests : CHostDriver, IClassFixture<CServerProcess>
     {

@@ -5,7 +5,7 @@ using ZaldaDor.Framework.Scene;
 
 namespace ZaldaDor.Tests
 {
-    // 场景里的角色 (任务 11): 模型、衣服、动画, 用输入行驱动客户端, 对着本机的游戏服务器替身
+    // 场景里的角色: 模型、衣服、动画, 用输入行驱动客户端, 对着本机的游戏服务器替身
     public class AvatarTests : CHostDriver, IClassFixture<CServerProcess>
     {
         private static string PlayingClip(ISceneRole role)

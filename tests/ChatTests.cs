@@ -39,7 +39,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 聊天 (任务 14): 公共频道 (小喇叭)、私聊 (对方离线时留给他)、屏蔽词、记录; 世界频道号; 小喇叭的花费
+    // 聊天: 公共频道 (小喇叭)、私聊 (对方离线时留给他)、屏蔽词、记录; 世界频道号; 小喇叭的花费
     public class ChatTests : CHostDriver, IClassFixture<CChatServerProcess>, IDisposable
     {
         const long ALICE = 10001, BOB = 10002;

@@ -4,7 +4,7 @@ using ZaldaDor.Net;
 
 namespace ZaldaDor.Tests
 {
-    // 货币: 体力、兑换、充值 (不付款)、VIP (任务 25)
+    // 货币: 体力、兑换、充值 (不付款)、VIP
     public class CurrencyTests : CHostDriver, IClassFixture<CServerProcess>
     {
         static int Prop(string name)

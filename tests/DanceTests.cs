@@ -9,7 +9,7 @@ using ZaldaDor.Host;
 
 namespace ZaldaDor.Tests
 {
-    // 跳舞: 教学 (任务 12) 按键的时刻由日志给出, 输入行 Touch 在判定时刻按下去; 判定、连击与分数的规则
+    // 跳舞: 教学按键的时刻由日志给出, 输入行 Touch 在判定时刻按下去; 判定、连击与分数的规则
     public class DanceTests : CHostDriver, IClassFixture<CServerProcess>
     {
         private int m_nLogMark = 0;

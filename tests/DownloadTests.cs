@@ -19,7 +19,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 资源版本与下载, 完整下载与它的奖励 (任务 4)
+    // 资源版本与下载, 完整下载与它的奖励
     public class DownloadTests : CHostDriver, IClassFixture<CServerSongListAtVersion2>
     {
         static string FilesSnapshot(string dir)

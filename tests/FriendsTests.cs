@@ -6,7 +6,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 好友, 名片与相片 (任务 15), 用输入行驱动: 本进程的玩家与另一个 host 进程的玩家
+    // 好友, 名片与相片, 用输入行驱动: 本进程的玩家与另一个 host 进程的玩家
     public class FriendsTests : CHostDriver, IClassFixture<CServerProcess>
     {
         static CFriendInfo Friend(enumFriendType type, long userId)

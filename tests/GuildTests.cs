@@ -6,7 +6,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 公会与贡献商店, 排行榜 (任务 18, 19): 两个玩家用 README 的输入行
+    // 公会与贡献商店, 排行榜: 两个玩家用 README 的输入行
     public class GuildTests : CHostDriver, IClassFixture<CServerProcess>
     {
         private static string Text(string path)

@@ -5,7 +5,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 大厅 (任务 6, 17, 29): 页面、新手引导、音乐、提醒、玩家菜单, 用输入行驱动, 对着游戏服务器替身
+    // 大厅: 页面、新手引导、音乐、提醒、玩家菜单, 用输入行驱动, 对着游戏服务器替身
     public class LobbyTests : CHostDriver, IClassFixture<CServerProcess>
     {
         private static string Guide()

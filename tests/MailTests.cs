@@ -31,7 +31,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 邮件与附件 (任务 16)
+    // 邮件与附件
     public class MailTests : CHostDriver, IClassFixture<CMailServerProcess>
     {
         static int Index(string title)

@@ -21,7 +21,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 情侣与表白 (任务 21): 两个新角色在一个等待房间里, 一个向另一个表白, 被接受后是情侣, 名片上的情侣页有亲密度
+    // 情侣与表白: 两个新角色在一个等待房间里, 一个向另一个表白, 被接受后是情侣, 名片上的情侣页有亲密度
     public class CoupleTests : CMarriageDriver, IClassFixture<CServerProcess>
     {
         private static ISceneRole FindRole(string name)
@@ -86,7 +86,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 结婚与婚礼房间 (任务 20): 服务器从一份存档开始, Ann 与 Bob 是情侣, Cid 是客人, Dan 与 Eve 已经结婚
+    // 结婚与婚礼房间: 服务器从一份存档开始, Ann 与 Bob 是情侣, Cid 是客人, Dan 与 Eve 已经结婚
     public class CMarriageStateServer : CServerProcess
     {
         public const long ANN = 40001, BOB = 40002, CID = 40003, DAN = 40004, EVE = 40005;

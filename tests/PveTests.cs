@@ -10,7 +10,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // PVE (任务 13): 关卡对着 NPC 跳, 舞由客户端的本地服务器模拟器应答; 星、奖励、体力与扫荡由服务器替身记下
+    // PVE: 关卡对着 NPC 跳, 舞由客户端的本地服务器模拟器应答; 星、奖励、体力与扫荡由服务器替身记下
     public class PveTests : CHostDriver, IClassFixture<CPveStateServer>
     {
         private static readonly Regex s_Key = new Regex(@"screen: key \w+ at (\d+) (\d+), judged at [\d.]+ s \(in ([\d.]+) s\)");

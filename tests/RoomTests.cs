@@ -5,7 +5,7 @@ using ZaldaDor.Framework.Scene;
 
 namespace ZaldaDor.Tests
 {
-    // 房间与等待房间 (任务 7, 8): 两个玩家在同一个服务器替身上, 第一个在本进程, 第二个是 host 进程
+    // 房间与等待房间: 两个玩家在同一个服务器替身上, 第一个在本进程, 第二个是 host 进程
     public class RoomTests : CHostDriver, IClassFixture<CServerProcess>
     {
         // 第一个玩家进大厅, 在舞厅建一个有密码的房间, 直到等待房间

@@ -40,7 +40,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 称号, 改名, 舞蹈动作定制 (任务 32), 系统设置与切换账号 (任务 33)
+    // 称号, 改名, 舞蹈动作定制, 系统设置与切换账号
     public class SettingsTests : CHostDriver, IClassFixture<CSettingsServerProcess>
     {
         static int Prop(string name)
@@ -189,7 +189,7 @@ namespace ZaldaDor.Tests
         }
     }
 
-    // 平台 (任务 33): 自动更新没有更新服务, 激活码被拒绝, 平台 SDK 的登录没人应
+    // 平台: 自动更新没有更新服务, 激活码被拒绝, 平台 SDK 的登录没人应
     public class PlatformTests : CHostDriver, IClassFixture<CPlatformServerProcess>
     {
         [Fact]

@@ -5,7 +5,7 @@ using ZaldaDor.Logic;
 
 namespace ZaldaDor.Tests
 {
-    // 商城、背包与道具、送礼 (任务 22, 23, 24): 新角色 (女, 1000 金 100 钻) 用 README 的输入行
+    // 商城、背包与道具、送礼: 新角色 (女, 1000 金 100 钻) 用 README 的输入行
     public class ShopTests : CHostDriver, IClassFixture<CServerProcess>
     {
         private static int Prop(string name)

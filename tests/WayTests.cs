@@ -9,7 +9,7 @@ using ZaldaDor.Net;
 
 namespace ZaldaDor.Tests
 {
-    // 从启动场景到大厅的路 (任务 1, 2, 3, 5), 用输入行驱动客户端, 对着本机的游戏服务器替身
+    // 从启动场景到大厅的路, 用输入行驱动客户端, 对着本机的游戏服务器替身
     public class WayTests : CHostDriver, IClassFixture<CServerProcess>
     {
         [Fact]

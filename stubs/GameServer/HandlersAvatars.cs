@@ -1,4 +1,4 @@
-// Plain stand-in for ZaldaDor's game server: a role's clothes and the paired interactions (job 11). A role
+// Plain stand-in for ZaldaDor's game server: a role's clothes and the paired interactions. A role
 // wears one model item per category in its properties Equip_<category> (ISceneRole reads every Equip_
 // property); a new role is dressed in the default clothes of its sex (CJuniorRoleModelItem) as it is made.
 // An interaction: the sender's invitation (1080) is passed to the invited role (1150) and kept on its link

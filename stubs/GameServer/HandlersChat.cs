@@ -1,4 +1,4 @@
-// Plain stand-in for ZaldaDor's game server: the chat (job 14). Lines go between the players linked to it:
+// Plain stand-in for ZaldaDor's game server: the chat. Lines go between the players linked to it:
 // public (loudspeaker) 1016 -> 1037 to the sender, 1033 to everyone; world 1021 -> 1038 (the line itself then
 // goes through the voice service, which is not here); private 1022 -> 1030 to the sender, 1031 to the
 // receiver, kept for a receiver who is offline and given when it comes into the lobby (marked as history);

@@ -1,4 +1,4 @@
-// Plain stand-in for ZaldaDor's game server: the currencies (job 25). Energy (the role's "Tili", what it has
+// Plain stand-in for ZaldaDor's game server: the currencies. Energy (the role's "Tili", what it has
 // got and spent): the price list by VIP level (1503 -> 1502 [n, (vip, buys a day, diamonds, energy)]), a buy
 // for diamonds (1502) up to the VIP level's buys a day (BuyTiliCount), and the day's free energy (1504) while
 // TiliActSDTime shows it. Exchange: the day's exchanges left (959 -> 1190 [left, a day]) and diamonds into gold

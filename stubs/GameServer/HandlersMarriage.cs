@@ -1,5 +1,5 @@
-// Plain stand-in for ZaldaDor's game server: marriage and the wedding room (job 20), couples and the love
-// confession (job 21). It keeps the couples (saved in state.json): the two lovers, since when, the wedding day,
+// Plain stand-in for ZaldaDor's game server: marriage and the wedding room, couples and the love
+// confession. It keeps the couples (saved in state.json): the two lovers, since when, the wedding day,
 // intimacy (and today's part of it), the love tree's waterings, the couple's gift, a parting under way, the
 // blessings the wedding got and the love history. A wedding room is a room of the rooms' stand-in (type
 // MARRY_ROOM_TYPE, scene 2001) with the couple as its hosts, the candies they hand out and the red envelope each

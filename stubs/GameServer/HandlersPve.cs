@@ -1,4 +1,4 @@
-// Plain stand-in for ZaldaDor's game server: the PVE campaign (job 13). The chapters are Config/pveCfg (id,
+// Plain stand-in for ZaldaDor's game server: the PVE campaign. The chapters are Config/pveCfg (id,
 // stage_count, and for the server unlock_level and award: a gift of the gift config) and each stage is
 // PVE/<chapter>_<stage> (for the server: Energy, what a dance of it takes, Award and Material, "id,count;..."),
 // the client's own files. 1059 -> 1236 gives that config (each stage's energy, awards and materials, each

@@ -1,4 +1,4 @@
-// Plain stand-in for the Yunva chat service's channels (the world channel's lines, job 14), served on the web
+// Plain stand-in for the Yunva chat service's channels (the world channel's lines), served on the web
 // port to the clients' Yunva replacement (stubs/Yunva): /yunva/channel?user=U&channel=C puts user U in channel C
 // (in none without C) and drops the lines kept for it; /yunva/send?user=U&channel=C&line=L keeps L for every
 // other user in C who asked for its lines in the last minute; /yunva/lines?user=U gives the lines kept for U,
