@@ -52,7 +52,7 @@ namespace ZaldaDor.Logic
             m_listItemGroupMale = new CShopItemGroup[(int)enumShopUIDef.MAX_ENTRY_TYPE];
             m_listItemGroupFemale = new CShopItemGroup[(int)enumShopUIDef.MAX_ENTRY_TYPE];
 
-            for (int i = 0; i < 41; ++i)
+            for (int i = 0; i < (int)enumShopUIDef.MAX_ENTRY_TYPE; ++i)
             {
                 m_listItemGroupMale[i] = new CShopItemGroup();
                 m_listItemGroupFemale[i] = new CShopItemGroup();
