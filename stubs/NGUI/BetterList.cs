@@ -37,9 +37,11 @@ public class BetterList<T>
 
     public void RemoveAt(int index) { RemoveRange(index, 1); }
 
+    public int IndexOf(T item) => buffer == null ? -1 : Array.IndexOf(buffer, item, 0, size);
+
     public bool Remove(T item)
     {
-        int index = buffer == null ? -1 : Array.IndexOf(buffer, item, 0, size);
+        int index = IndexOf(item);
         if (index < 0) return false;
         RemoveAt(index);
         return true;

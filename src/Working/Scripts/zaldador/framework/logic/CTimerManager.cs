@@ -93,7 +93,7 @@ namespace ZaldaDor.Logic
                 if(null != t.TimerProc) 
                 {
                     t.TimerProc();
-                    int curIndex = _IndexOfTimer(t);
+                    int curIndex = m_TimerSet.IndexOf(t);
                     if (curIndex < 0)
                     {
                         continue;
@@ -122,18 +122,6 @@ namespace ZaldaDor.Logic
             }//end of timerset loop
         }
 
-
-        private int _IndexOfTimer(CTimerData data)
-        {
-            for (int i = 0, icnt = m_TimerSet.size; i < icnt; ++i)
-            {
-                if (m_TimerSet[i] == data)
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
 
         private void _KillTimerByIndex(int timerIndex)
         {
