@@ -8,7 +8,7 @@ namespace ZaldaDor.Logic
         private int  m_operation;
         private CDataArray m_data;
         private ChangeStateCallback m_callback;
-        private int m_requestSeq;
+        private int m_overTimeTimer = -1;
 
         private CStateManager()
         {
@@ -47,12 +47,8 @@ namespace ZaldaDor.Logic
             m_callback = callback;
             m_bWaitResult = true;
 
-            int seq = ++m_requestSeq;
-            ZaldaDor.Logic.CTimerManager.GetInstance().CreateTimer(OVERTIME, () =>
-            {
-                if (seq == m_requestSeq && m_bWaitResult)
-                    ChangeOverTimeCallback();
-            }, 1);
+            ZaldaDor.Logic.CTimerManager.GetInstance().KillTimer(m_overTimeTimer);
+            m_overTimeTimer = ZaldaDor.Logic.CTimerManager.GetInstance().CreateTimer(OVERTIME, ChangeOverTimeCallback, 1);
 
             ZaldaDor.CDataArray dataArr = new ZaldaDor.CDataArray();
             dataArr.Push((int)ZaldaDor.Net.opID.ChangeStateReqID);
