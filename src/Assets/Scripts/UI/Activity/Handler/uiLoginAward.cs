@@ -77,7 +77,7 @@ public class uiLoginAward : uiActivityPage
             enumAwardState awardState = enumAwardState.Invalid;
             if (1 == acceptedState[i])
             {//奖品已经领取
-                awardState = enumAwardState.EnableAccept; ;
+                awardState = enumAwardState.Accepted; ;
             }
             else if (i > loginDays)
             {//当天未登录
@@ -85,7 +85,7 @@ public class uiLoginAward : uiActivityPage
             }
             else
             {//可领取
-                awardState = enumAwardState.Accepted;
+                awardState = enumAwardState.EnableAccept;
             }
 
             CAwardInfo currentAward = awardArr[i];
