@@ -1,5 +1,5 @@
 // The PVE campaign's prefabs, read off their scripts: the play-mode page (ScenePersonalWndPlayMode: BtnStartPVE),
-// the PVE page (ScenePersonalWndPVE in GUIPvp.cs, with its stage info uiLogicStageInfo and chapter award
+// the PVE page (ScenePersonalWndPVE, with its stage info uiLogicStageInfo and chapter award
 // uiLogicSectionAward), the chapters it loads (Prefab/ui/pve/chapter<N>, uiLogicSection: stages "1".. with
 // pass/star1-3 and miss, and "NPC"), the story (ui/pveStage/npc, uiPVEStory), the result (Prefab/PVEScoreRoot:
 // 3DRoot/RolePos, UIRoot/Camera/UI_PVE with PVEScore) and the sweep window (uiPveSweep). Nothing is drawn: the host
